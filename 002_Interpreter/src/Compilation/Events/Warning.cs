@@ -1,0 +1,20 @@
+using Common.Documents;
+
+namespace Interpreter.Compilation.Events
+{
+	/// <summary>
+	/// Id says which warning this is; message and ordering come from Event.
+	/// </summary>
+	public class Warning : Event
+	{
+		private WarningId id;
+
+		public WarningId Id
+		{
+			get
+			{
+				return this.id;
+			}
+		}
+	}
+}

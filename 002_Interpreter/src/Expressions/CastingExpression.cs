@@ -1,0 +1,21 @@
+using Interpreter.CSharp;
+using Interpreter.Expressions.Operators;
+
+namespace Interpreter.Expressions
+{
+    internal class CastingExpression : UnaryExpression
+    {
+        internal CastingExpression(CastingOperator theOperator, IExpression operand)
+            : base(theOperator, operand)
+        {
+        }
+
+        public override void ToSource(CSContext context)
+        {
+            theOperator.ToSource(context);
+            // A space separates the cast operator's text from the operand's text in the output.
+            context.Write(" ");
+            operand.ToSource(context);
+        }
+    }
+}

@@ -1,0 +1,40 @@
+using Interpreter.Execution;
+using Interpreter.State.Types;
+using Interpreter.State.Values;
+using Interpreter.CSharp;
+
+namespace Interpreter.Expressions.Operators
+  {
+//==================================================================================================
+internal class OrOperator : LogicalBinaryOperator
+//==================================================================================================
+{
+//--------------------------------------------------------------------------------------------------
+// Methods
+//--------------------------------------------------------------------------------------------------
+
+    public OrOperator()
+        : base("|")
+      {
+      }
+//..................................................................................................
+    protected override bool LogicalOperation( bool leftValue, bool rightValue )
+      {
+        return ( leftValue || rightValue );
+      }
+//..................................................................................................
+    public override int Precedens
+      {
+        get
+          {
+            return 5;
+          }
+      }
+//..................................................................................................
+    internal override void ToSource( CSContext context )
+      {
+        // Emitted as "|". On bool operands this is C#'s non-short-circuit logical OR.
+        context.Write( "|" );
+      }
+  }
+}

@@ -1,0 +1,56 @@
+using Interpreter.Compilation;
+using Interpreter.Execution;
+using Interpreter.State.Types;
+using Interpreter.State.Values;
+using Interpreter.State.Variables;
+using CSP = CSharpProxy;
+
+namespace Interpreter.Expressions.Operators
+{
+    internal abstract class PostIncDecOperator : IncDecOperator
+    {
+        internal PostIncDecOperator(string text)
+            : base(text)
+        { }
+
+        /// <summary>
+        /// The operand must be a reference to a variable. The value read before the update is
+        /// returned, which gives postfix semantics.
+        /// </summary>
+        internal override IValue Operate(EContext context, IValue operand)
+        {
+            VariableReferenceValue variableReferenceValue = (VariableReferenceValue)operand;
+            Variable variable = (Variable)variableReferenceValue.Value;
+
+            IValue value = null;
+            // This branch is not joined to the else-if chain below, but the int, long, double and
+            // char cases exclude one another, so at most one branch runs.
+            if (variable.Type is IntegerType)
+            {
+                int value1 = (int)variable.GetValue(context).Value;
+                value = variable.GetValue(context);
+                variable.SetValue(context, PrimitiveValue.Create(IntegerType.Type, CalculateInteger(value1)));
+            }
+            if (variable.Type is LongType)
+            {
+                long value1 = (long)variable.GetValue(context).Value;
+                value = variable.GetValue(context);
+                variable.SetValue(context, PrimitiveValue.Create(LongType.Type, CalculateLong(value1)));
+            }
+            else if (variable.Type is DoubleType)
+            {
+                double value1 = (double)variable.GetValue(context).Value;
+                value = variable.GetValue(context);
+                variable.SetValue(context, PrimitiveValue.Create(DoubleType.Type, CalculateDouble(value1)));
+            }
+            else if (variable.Type is CharacterType)
+            {
+                char value1 = (char)variable.GetValue(context).Value;
+                value = variable.GetValue(context);
+                variable.SetValue(context, PrimitiveValue.Create(CharacterType.Type, CalculateCharacter(value1)));
+            }
+            // For any other variable type nothing changes and null is returned.
+            return value;
+        }
+    }
+}

@@ -1,0 +1,35 @@
+using System;
+using Interpreter.State.Types;
+using Interpreter.CSharp;
+using Interpreter.Parsing;
+
+namespace Interpreter.State.Values
+{
+    /// <summary>
+    /// Runtime text value whose ToSource writes a constructor call that rebuilds the same text.
+    /// </summary>
+    class StringValue : IValue
+    {
+        private String value;
+
+        public StringValue(String value) { this.value = value; }
+
+        public Object Value
+        {
+            get { return value; }
+        }
+
+        public IType Type
+        {
+            // Every access returns a new StringType instance.
+            get { return new StringType(); }
+        }
+
+        public void ToSource(CSContext context)
+        {
+            context.Write("new ");
+            context.WriteClassName(new NameSourceInterval("String"));
+            context.Write("( \"" + value + "\" )");
+        }
+    }
+}

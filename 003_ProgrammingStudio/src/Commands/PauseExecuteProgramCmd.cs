@@ -1,0 +1,25 @@
+using Common.Commands;
+using System.Windows;
+using Common.Services;
+using Interpreter.Execution;
+using Common;
+namespace ProgrammingStudio.Commands
+{
+    class PauseExecuteProgramCmd : AbstractCommand
+    {        
+        internal PauseExecuteProgramCmd(UIElement element)
+            : base(element)
+        {
+        }
+
+        protected override bool CanExecuteHook()
+        {
+            // The pause command is enabled in every state other than Waiting.
+            return ServiceLocator.I.Get<ExecutionService>().State != ExecuteState.Waiting;
+        }
+        protected override void ExecuteHook()
+        {
+            ServiceLocator.I.Get<ExecutionService>().Pause();
+        }
+    }
+}

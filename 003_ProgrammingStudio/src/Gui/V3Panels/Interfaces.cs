@@ -1,0 +1,17 @@
+namespace ProgrammingStudio.Gui.V3Panels
+{
+    using OpenTK;
+
+    public interface IV3Updateable
+    {
+        /// <summary>
+        /// Called once per frame with the OpenTK frame timing.
+        /// </summary>
+        void OnUpdate(FrameEventArgs e);
+    }
+
+    public interface V3IRenderable
+    {
+        void OnRender(FrameEventArgs e);
+    }
+}
