@@ -4,7 +4,6 @@ using Interpreter.State.Variables;
 using Interpreter.Methods;
 using Interpreter.Statements;
 using Interpreter.Parsing;
-using Interpreter.Implementation;
 using System;
 using Interpreter.Consoles;
 using Common;

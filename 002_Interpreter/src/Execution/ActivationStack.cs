@@ -4,6 +4,7 @@ using System.Collections.Generic;
 
 using Interpreter.Expressions;
 using Interpreter.Methods;
+using Interpreter.Objects;
 
 using Interpreter.Parsing;
 using Interpreter.State.Values;

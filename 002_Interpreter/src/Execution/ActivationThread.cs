@@ -1,9 +1,7 @@
 namespace Interpreter.Execution
 {
     using Common.Documents.Tokens;
-    using Interpreter.Configuration;
     using Interpreter.Consoles;
-    using Interpreter.Interaction;
     using Interpreter.Statements;
 
     /// <summary>

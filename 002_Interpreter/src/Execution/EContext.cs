@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 
-using Interpreter.Exceptions;
 using Interpreter.Methods;
 using Interpreter.Objects;
 using Interpreter.Parsing;
@@ -109,7 +108,7 @@ namespace Interpreter.Execution {
                 } else {
                     Instance savedPeek = DotInstance;
                     DotInstance = null;
-                    return savedPeek.ResolveVariable(name, super);
+                    return savedPeek.ResolveVariable(name, super, savedPeek.Class);
                 }
             } else if (DotStaticClass != null) {
                 Class savedPeek = DotStaticClass;

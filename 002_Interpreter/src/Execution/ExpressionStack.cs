@@ -1,10 +1,8 @@
 using System.Collections.Generic;
 using Interpreter.Expressions;
 using Common.Documents;
-using Interpreter.Execution.Debugger;
 using Interpreter.State.Types;
 using Interpreter.State.Values;
-using Interpreter.Errors;
 using Common;
 
 namespace Interpreter.Execution

@@ -11,13 +11,6 @@ using Interpreter.Compilation.Events;
 using Interpreter.Compilation;
 
 using Interpreter.Expressions;
-using Interpreter.Expressions.Evaluators;
-using Interpreter.Expressions.Resolvers;
-using Interpreter.Expressions.Result;
-using Interpreter.Expressions.Rvalues;
-using Interpreter.Expressions.Rvalues.Sequencers;
-using Interpreter.Expressions.Lvalues;
-using Interpreter.Expressions.Lvalues.Sequencers;
 using Interpreter.Expressions.Operators;
 
 using Interpreter.Methods;
@@ -63,7 +56,7 @@ namespace Interpreter.Execution
         private static long nextId = 0;
 
         private int tickDelayMillis = 1000;
-        private Thread tickThread;
+        private volatile Thread tickThread;
         private Stopwatch handleTickTimer = new Stopwatch();
 
         internal Process()
@@ -258,8 +251,7 @@ namespace Interpreter.Execution
         {
             if (tickThread != null)
             {
-                // Thread.Abort is the only way this loop ends. TickRunner has no exit condition.
-                tickThread.Abort();
+                // TickRunner ends once tickThread no longer refers to its own thread.
                 tickThread = null;
             }
         }
@@ -284,13 +276,17 @@ namespace Interpreter.Execution
                 {
                     Thread.Sleep(sleepMilliseconds);
                 }
+                if (tickThread != Thread.CurrentThread)
+                {
+                    return;
+                }
 
                 // start timer and a thread running handleTick
                 handleTickTimer.Restart();
                 handleTickThread = DispatchMethodCallInNewThread("handleTick");
 
                 // wait for thread to terminate
-                while (!handleTickThread.Terminated())
+                while (!handleTickThread.Terminated() && (tickThread == Thread.CurrentThread))
                 {
                     // Busy-waits with Yield rather than blocking, because ActivationThread gives
                     // no wait handle here.

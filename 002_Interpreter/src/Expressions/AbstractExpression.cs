@@ -7,7 +7,6 @@ using Interpreter.Parsing;
 using Interpreter.Compilation;
 using Interpreter.Compilation.Events;
 using Interpreter.Execution;
-using Interpreter.Execution.TypeChecking;
 using System;
 using Interpreter.State.Variables;
 using Interpreter.Objects;
@@ -81,6 +80,8 @@ namespace Interpreter.Expressions {
 		public virtual void Cleanup(EContext context) {
 			context.RemoveState(this);
 		}
+
+		public abstract void Evaluate(EContext context);
 
 		internal void ReturnValueToExpression(EContext context, IValue value) {
 			// When there is no current activation, the value is not passed on and the expression

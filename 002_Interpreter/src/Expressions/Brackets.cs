@@ -1,10 +1,8 @@
-using Interpreter.Expressions.Generic;
 using Interpreter.Compilation;
 using Interpreter.Parsing;
 using Interpreter.Compilation.Events;
 using Interpreter.State.Types;
 using Common.Documents;
-using Interpreter.Expressions.Literals;
 using Interpreter.State;
 using Interpreter.Execution;
 using Interpreter.CSharp;

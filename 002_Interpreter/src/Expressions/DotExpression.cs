@@ -1,5 +1,6 @@
 using Interpreter.Compilation;
 using Interpreter.Compilation.Events;
+using Interpreter.Compilation.TypeChecking;
 using Interpreter.CSharp;
 using Common;
 using Interpreter.Execution;

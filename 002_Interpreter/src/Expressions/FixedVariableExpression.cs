@@ -2,7 +2,6 @@ using System;
 using Interpreter.State.Variables;
 using Interpreter.Execution;
 using Interpreter.State.Values;
-using Interpreter.State.Variables.Undefined;
 using Common;
 using Common.Documents;
 using Interpreter.Compilation;

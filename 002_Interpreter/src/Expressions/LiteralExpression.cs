@@ -3,7 +3,6 @@ using Interpreter.Execution;
 using Interpreter.State.Types;
 using Interpreter.State.Values;
 using CSharpProxy;
-using Common.Utils;
 using Interpreter.CSharp;
 
 namespace Interpreter.Expressions

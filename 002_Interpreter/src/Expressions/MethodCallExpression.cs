@@ -4,17 +4,14 @@ using Common.Documents;
 using Interpreter.Execution;
 using Interpreter.Parsing;
 using Common;
-using Common.Structures;
 using Interpreter.Methods;
 using Interpreter.Objects;
 using Interpreter.State.Values;
-using Interpreter.Errors;
 using Interpreter.Tokens;
 using Interpreter.State.Types;
 using Interpreter.Compilation.Events;
 using Interpreter.Compilation.TypeChecking;
 using Interpreter.CSharp;
-using Interpreter.State.Variables.Undefined;
 using Interpreter.State.Variables;
 using Interpreter.Native;
 

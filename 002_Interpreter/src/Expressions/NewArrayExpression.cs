@@ -8,7 +8,6 @@ namespace Interpreter.Expressions
     using Interpreter.Compilation.Events;
     using Interpreter.CSharp;
     using Interpreter.Execution;
-    using Interpreter.Interaction;
     using Interpreter.Parsing;
     using Interpreter.Resolving;
     using Interpreter.State.Types;

@@ -19,6 +19,28 @@ namespace Interpreter.Expressions {
 
 		internal IValue Result { get { return result; } }
 
+		public IType Type {
+			get { return result?.Type; }
+		}
+
+		public void Initialize(EContext context) {
+		}
+
+		public ExpressionTargetType EvaluationTargetType {
+			set { }
+		}
+
+		public bool CanEvaluateToReference() {
+			return false;
+		}
+
+		public void TypeCheck(CContext context) {
+		}
+
+		public void ToSource(CSContext context) {
+			throw new NotSupportedException();
+		}
+
 		public TextFileInterval SourceInterval {
 			get { return null; }
 			set { throw new NotSupportedException(); }

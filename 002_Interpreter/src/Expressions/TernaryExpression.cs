@@ -8,7 +8,6 @@ namespace Interpreter.Expressions
     using Interpreter.CSharp;
     using Interpreter.Execution;
     using Interpreter.Expressions.Operators;
-    using Interpreter.Interaction;
     using Interpreter.Parsing;
     using Interpreter.State.Types;
     using Interpreter.State.Values;

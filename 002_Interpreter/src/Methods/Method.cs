@@ -1,17 +1,14 @@
 using Interpreter.Compilation;
 using Interpreter.Compilation.Events;
-using Interpreter.Debug;
 using Interpreter.Execution;
 using Interpreter.Expressions;
 using Interpreter.Objects;
 using Interpreter.Parsing;
-using Interpreter.ProxyTools;
 using Interpreter.State.Types;
 using Interpreter.State.Values;
 using Interpreter.Statements;
 using Interpreter.Tokens;
 using Common.Documents;
-using Common.Documents.SourceTree;
 using Common.Documents.Tokens;
 using Interpreter.CSharp;
 using Interpreter.Resolving;

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Interpreter.Execution;
 using Interpreter.State.Values;
 
@@ -6,7 +7,8 @@ namespace Interpreter.Native
     /// <summary>
     /// Adds nothing to NativeMethodImplementation; it only provides a separate type.
     /// </summary>
-    class AbstractNativeMethodImplementation: NativeMethodImplementation
+    abstract class AbstractNativeMethodImplementation: NativeMethodImplementation
     {
+        public abstract IValue InvokeImmediately(EContext context, List<IValue> parameters);
     }
 }

@@ -8,7 +8,6 @@ using Interpreter.Expressions;
 using Interpreter.Gui.PixelPanels;
 using Interpreter.Gui.V3Panels;
 using Interpreter.Methods;
-using Interpreter.Native.Impl;
 using Interpreter.Objects;
 using Interpreter.Parsing;
 using Interpreter.State.Types;
@@ -189,11 +188,11 @@ namespace Interpreter.Native
 			{
 				RuntimeError re;
 				// A RuntimeError raised by an implementation keeps its own id. Any other exception
-				// is wrapped under ErrorId.Default, with the .NET message added to the text.
+				// is wrapped under ErrorId.NotSpecified, with the .NET message added to the text.
 				if (ex is RuntimeError)
 					re = (RuntimeError)ex;
 				else
-					re = new RuntimeError(ErrorId.Default, ex, "(Native: " + ex.Message + ")");
+					re = new RuntimeError(ErrorId.NotSpecified, ex, "(Native: " + ex.Message + ")");
 
 				// The error is pinned to the last location in user source, because a native frame
 				// has no source text of its own.
@@ -670,10 +669,10 @@ namespace Interpreter.Native
 		{
 			protected override double Execute(double value)
 			{
-				// Inputs outside [-1, 1] raise DomainError instead of returning NaN the way
+				// Inputs outside [-1, 1] raise ParameterOutOfBounds instead of returning NaN the way
 				// Math.Asin would.
 				if (Math.Abs(value) > 1.0)
-					throw new RuntimeError(ErrorId.DomainError, "x", value);
+					throw new RuntimeError(ErrorId.ParameterOutOfBounds, "x", value);
 				return Math.Asin(value);
 			}
 		}
@@ -698,10 +697,10 @@ namespace Interpreter.Native
 		{
 			protected override double Execute(double value)
 			{
-				// Inputs outside [-1, 1] raise DomainError instead of returning NaN the way
+				// Inputs outside [-1, 1] raise ParameterOutOfBounds instead of returning NaN the way
 				// Math.Acos would.
 				if (Math.Abs(value) > 1.0)
-					throw new RuntimeError(ErrorId.DomainError, "x", value);
+					throw new RuntimeError(ErrorId.ParameterOutOfBounds, "x", value);
 				return Math.Acos(value);
 			}
 		}
@@ -753,7 +752,7 @@ namespace Interpreter.Native
 			{
 				// A negative argument is a domain error. Zero is allowed and gives 0.
 				if (value < 0)
-					throw new RuntimeError(ErrorId.DomainErrorNonNegative, value);
+					throw new RuntimeError(ErrorId.CannotTakeSquareRootOf, value);
 				return Math.Sqrt(value);
 			}
 		}
@@ -773,7 +772,7 @@ namespace Interpreter.Native
 				// Zero and negative inputs are rejected, where Math.Log would return -Infinity or
 				// NaN.
 				if (value <= 0)
-					throw new RuntimeError(ErrorId.DomainError, "x", value);
+					throw new RuntimeError(ErrorId.ParameterOutOfBounds, "x", value);
 				return Math.Log(value);
 			}
 		}
@@ -785,7 +784,7 @@ namespace Interpreter.Native
 				// Zero and negative inputs are rejected, where Math.Log10 would return -Infinity
 				// or NaN.
 				if (value <= 0)
-					throw new RuntimeError(ErrorId.DomainError, "x", value);
+					throw new RuntimeError(ErrorId.ParameterOutOfBounds, "x", value);
 				return Math.Log10(value);
 			}
 		}
@@ -832,11 +831,11 @@ namespace Interpreter.Native
 				double value = (double)TypeUtils.CastValue(DoubleType.Type, parameters[0]).Value;
 				int digits = (int)TypeUtils.CastValue(IntegerType.Type, parameters[1]).Value;
 				// Math.Round accepts only 0 to 15 fractional digits. The range is checked here so
-				// that it shows up as a DomainError.
+				// that it shows up as a ParameterOutOfBounds.
 				if (0 <= digits && digits <= 15)
 					return PrimitiveValue.Create(DoubleType.Type, Math.Round(value, digits));
 				else
-					throw new RuntimeError(ErrorId.DomainError, "digits", digits);
+					throw new RuntimeError(ErrorId.ParameterOutOfBounds, "digits", digits);
 			}
 		}
 
@@ -854,7 +853,7 @@ namespace Interpreter.Native
 				int post = (int)TypeUtils.CastValue(IntegerType.Type, parameters[2]).Value;
 				bool thousands = (bool)parameters[3].Value;
 				if (pre < 0)
-					throw new RuntimeError(ErrorId.DomainError, "pre", pre);
+					throw new RuntimeError(ErrorId.ParameterOutOfBounds, "pre", pre);
 
 				StringBuilder format = new StringBuilder();
 				format.Append("{0:");
@@ -908,7 +907,7 @@ namespace Interpreter.Native
 				// Random.Next(max) returns values in [0, max), so max must be at least 1. For
 				// example, random(6) gives 0 to 5.
 				if (max <= 0)
-					throw new RuntimeError(ErrorId.DomainError, "max", max);
+					throw new RuntimeError(ErrorId.ParameterOutOfBounds, "max", max);
 				return rnd.Next(max);
 			}
 		}
@@ -920,9 +919,9 @@ namespace Interpreter.Native
 				// min must be non-negative and strictly below max. For example, random(1, 7) gives
 				// 1 to 6, since the upper bound is exclusive.
 				if (min < 0 || min >= max)
-					throw new RuntimeError(ErrorId.DomainError, "min", min);
+					throw new RuntimeError(ErrorId.ParameterOutOfBounds, "min", min);
 				if (max <= 0)
-					throw new RuntimeError(ErrorId.DomainError, "max", max);
+					throw new RuntimeError(ErrorId.ParameterOutOfBounds, "max", max);
 				return rnd.Next(min, max);
 			}
 		}
@@ -1017,7 +1016,7 @@ namespace Interpreter.Native
 				// The delay must be positive. It is converted to whole milliseconds by truncation,
 				// so 0.0015 s becomes 1 ms and 0.0001 s becomes 0 ms.
 				if (secsd <= 0)
-					throw new RuntimeError(ErrorId.DomainError, "secs", secsd);
+					throw new RuntimeError(ErrorId.ParameterOutOfBounds, "secs", secsd);
 				int ms = (int)(secsd*1000.0);
 				if (context.Process != null)
 					context.Process.SetTickDelay(ms);
@@ -1049,9 +1048,9 @@ namespace Interpreter.Native
 				PrimitiveValue widthObj = (PrimitiveValue)TypeUtils.CastValue(IntegerType.Type, parameters[0]);
 				PrimitiveValue heightObj = (PrimitiveValue)TypeUtils.CastValue(IntegerType.Type, parameters[1]);
 				if ((int)widthObj.Value <= 0)
-					throw new RuntimeError(ErrorId.DomainError, "width", widthObj.Value);
+					throw new RuntimeError(ErrorId.ParameterOutOfBounds, "width", widthObj.Value);
 				if ((int)heightObj.Value <= 0)
-					throw new RuntimeError(ErrorId.DomainError, "height", heightObj.Value);
+					throw new RuntimeError(ErrorId.ParameterOutOfBounds, "height", heightObj.Value);
 				SetVariableValue(context, "width", widthObj);
 				SetVariableValue(context, "height", heightObj);
 				SetVariableValue(context, "yIsDown", PrimitiveValue.Create(BooleanType.Type, true));
@@ -1242,15 +1241,15 @@ namespace Interpreter.Native
 			public IValue InvokeImmediately(EContext context, List<IValue> parameters)
 			{
 				string path = ClassUtils.StringReferenceToString(context, parameters[0]);
-				// Forward slashes become backslashes. A path with no drive colon counts as
+				// Backslashes become the platform's separator. A path that is not rooted counts as
 				// relative and is resolved against the program's base directory.
-				path = path.Replace ('/', '\\');
-				if (!path.Contains(":"))
+				path = path.Replace ('\\', System.IO.Path.DirectorySeparatorChar);
+				if (!System.IO.Path.IsPathRooted(path))
 				{
 					path = System.IO.Path.Combine(context.Process.ProgramBasePath, path);
 				}
 				if (!File.Exists(path))
-					throw new RuntimeError(ErrorId.FileNotFound, path);
+					throw new RuntimeError(ErrorId.FileNotFoundException, path);
 
 				Bitmap bmp;
 				try
@@ -1310,9 +1309,9 @@ namespace Interpreter.Native
 				PrimitiveValue widthObj = (PrimitiveValue)TypeUtils.CastValue(IntegerType.Type, parameters[0]);
 				PrimitiveValue heightObj = (PrimitiveValue)TypeUtils.CastValue(IntegerType.Type, parameters[1]);
 				if ((int)widthObj.Value <= 0)
-					throw new RuntimeError(ErrorId.DomainError, "width", widthObj.Value);
+					throw new RuntimeError(ErrorId.ParameterOutOfBounds, "width", widthObj.Value);
 				if ((int)heightObj.Value <= 0)
-					throw new RuntimeError(ErrorId.DomainError, "height", heightObj.Value);
+					throw new RuntimeError(ErrorId.ParameterOutOfBounds, "height", heightObj.Value);
 				SetVariableValue(context, "width", widthObj);
 				SetVariableValue(context, "height", heightObj);
 				context.Process.UpKeepAlive();
@@ -1419,10 +1418,10 @@ namespace Interpreter.Native
 				string path = ClassUtils.StringReferenceToString(context, parameters[0]);
 				thiss.NativeState["path"] = path;
 
-				// A missing file raises FileNotFound. Any other open failure raises
-				// CannotOpenFile.
+				// A missing file raises FileNotFoundException. Any other open failure raises
+				// CouldNotOpenFile.
 				if (!File.Exists(path))
-					throw new RuntimeError(ErrorId.FileNotFound, path);
+					throw new RuntimeError(ErrorId.FileNotFoundException, path);
 
 				try
 				{
@@ -1432,7 +1431,7 @@ namespace Interpreter.Native
 				}
 				catch
 				{
-					throw new RuntimeError(ErrorId.CannotOpenFile, path);
+					throw new RuntimeError(ErrorId.CouldNotOpenFile, path);
 				}
 				return new VoidValue();
 			}
@@ -1651,7 +1650,7 @@ namespace Interpreter.Native
 			}
 			catch
 			{
-				throw new RuntimeError(ErrorId.CannotOpenFile, path);
+				throw new RuntimeError(ErrorId.CouldNotOpenFile, path);
 			}
 		}
 
@@ -2065,7 +2064,7 @@ namespace Interpreter.Native
 			ErrorId errorId;
 			bool success = Enum.TryParse(errorIdString, out errorId);
 			// Enum.TryParse matches the text against the ErrorId member names, so a language-level
-			// call such as throwRuntimeError("FileNotFound", path) raises that error with the
+			// call such as throwRuntimeError("FileNotFoundException", path) raises that error with the
 			// remaining strings as its details.
 			if (success)
 			{

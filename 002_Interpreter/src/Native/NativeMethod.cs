@@ -11,7 +11,6 @@ using Interpreter.State;
 using Interpreter.State.Types;
 using Interpreter.State.Values;
 using Interpreter.Methods;
-using Interpreter.Expressions.Primaries;
 
 namespace Interpreter.Native
 {
@@ -35,15 +34,20 @@ namespace Interpreter.Native
             this.ReturnType = VoidType.Type;
         }
 
-        internal void AddNamelessFormalParameter(IType type)
+        internal NativeMethod AddNamelessFormalParameter(IType type)
         {
             // Native parameters carry only a type, never a name.
             formalParameters.Add(new FormalParameter(type));
+            return this;
         }
 
         internal virtual IValue InvokeImmediately(EContext context, List<IValue> parameters)
         {
             return implementation.InvokeImmediately(context, parameters);
+        }
+
+        internal override void ToSource(CSContext context)
+        {
         }
     }
 }

@@ -656,7 +656,7 @@ namespace Interpreter.Objects
 				// Interface members are always public. Elsewhere, a missing access qualifier is
 				// reported but parsing continues.
 				AccessType accessType = this.IsInterface ? AccessType.Public : programElementIterator.Qualifiers.GetAccessType ();
-				if (accessType == AccessType.Unknown) {
+				if (accessType == AccessType.Undefined) {
 					context.AddEvent (new Error (ErrorId.MissingAccessQualifier, iterator.Current.SourceInterval));
 				}
 

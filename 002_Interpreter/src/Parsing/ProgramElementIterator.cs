@@ -23,7 +23,7 @@ namespace Interpreter.Parsing {
         private static TokenCursor lastStartCursor;
         private static int stuckCounter;
 
-        internal ProgramElementIterator (CContext context, SourceTokenIterator iterator, string className) {
+        internal ProgramElementIterator (CContext context, SourceTokenIterator iterator, string className = null) {
             this.context = context;
             this.iterator = iterator;
             this.className = className;

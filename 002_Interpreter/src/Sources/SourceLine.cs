@@ -1,4 +1,3 @@
-using Common.Parsing;
 using Common;
 using Common.Documents;
 

@@ -1,4 +1,3 @@
-using Common.Utility;
 using Common;
 using Common.Documents;
 

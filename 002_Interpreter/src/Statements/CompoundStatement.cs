@@ -8,7 +8,6 @@ using Interpreter.Execution;
 using Common;
 using Common.Documents;
 using Interpreter.Compilation;
-using Common.Extra;
 using Interpreter.Compilation.Events;
 using Interpreter.CSharp;
 using Interpreter.State;

@@ -1,10 +1,7 @@
 using Interpreter.Compilation;
 using Interpreter.Compilation.Events;
-using Interpreter.Debug;
 using Interpreter.Execution;
 using Interpreter.Expressions;
-using Interpreter.Ctg.ExecutionTrees;
-using Interpreter.Ctg.ActionTrees;
 using Interpreter.Parsing;
 using Interpreter.State.Types;
 using Interpreter.State.Values;
@@ -13,7 +10,6 @@ using Common.Documents.Tokens;
 using Interpreter.CSharp;
 using Interpreter.Compilation.TypeChecking;
 using Interpreter.Resolving;
-using Interpreter.Modules;
 
 namespace Interpreter.Statements
 {

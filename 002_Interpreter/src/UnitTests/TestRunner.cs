@@ -423,7 +423,7 @@ namespace Interpreter.UnitTests
                                 csService.Execute(@"Data\CSharp\bin\Release", "Program.exe", null, this);
                                 // Execute returns before the run ends. Busy-waiting until Idle
                                 // makes sure tb holds the full output before it is compared.
-                                while (csService.State != CSharpExecuteState.Idle)
+                                while (csService.State != CSharpExecuteState.Stopped)
                                 {
                                     System.Threading.Thread.Yield();
                                 }
@@ -432,7 +432,7 @@ namespace Interpreter.UnitTests
                             { 
                                 ExecutionService executionService = ServiceLocator.I.Get<ExecutionService>();
                                 executionService.Execute(p, RuntimeErrorHandler, true);
-                                while (executionService.State != ExecutionState.Idle)
+                                while (executionService.State != ExecuteState.Stopped)
                                 {
                                     System.Threading.Thread.Yield();
                                 }

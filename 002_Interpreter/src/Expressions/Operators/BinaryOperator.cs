@@ -1,11 +1,9 @@
 using Interpreter.State.Types;
 using Interpreter.State.Values;
 using Common.Documents;
-using Interpreter.Goto;
 using Interpreter.Execution;
 using Interpreter.Compilation;
 using Interpreter.Compilation.Events;
-using Interpreter.State.Diagnostics;
 using Interpreter.Compilation.TypeChecking;
 using System;
 using Interpreter.Expressions;

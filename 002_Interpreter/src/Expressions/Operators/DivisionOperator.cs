@@ -1,11 +1,9 @@
 using System;
 
-using Interpreter.State.Values.Primitive;
 using Interpreter.State.Types;
 using Interpreter.State.Values;
 using Interpreter.Compilation;
 using Interpreter.Execution;
-using Interpreter.Expressions.Operators.Parslets;
 using Interpreter.Expressions.Operators;
 using Interpreter.CSharp;
 

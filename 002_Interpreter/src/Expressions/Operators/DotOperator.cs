@@ -1,3 +1,4 @@
+using System;
 using Interpreter.Compilation;
 using Interpreter.Execution;
 using Interpreter.State.Values;
@@ -21,6 +22,16 @@ namespace Interpreter.Expressions.Operators
 		/// <summary>
 		/// Member access builds a DotExpression. ToSource writes only the dot, never the operands.
 		/// </summary>
+		internal override IValue Operate(EContext context, IValue leftOperand, IValue rightOperand)
+		{
+			throw new NotSupportedException();
+		}
+
+		internal override IType TypeCheck(CContext context, IExpression leftExpression, IExpression rightExpression)
+		{
+			throw new NotSupportedException();
+		}
+
 		internal override IExpression CreateContainingExpression(IExpression leftOperand, IExpression rightOperand, Compilation.CContext context)
 		{
 			return new DotExpression(this, leftOperand, rightOperand);

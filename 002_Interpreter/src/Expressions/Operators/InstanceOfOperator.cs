@@ -1,5 +1,7 @@
 using Interpreter.Compilation;
 using Interpreter.Compilation.Events;
+using Interpreter.Compilation.TypeChecking;
+using Interpreter.Execution;
 using Interpreter.CSharp;
 using Interpreter.Objects;
 using Interpreter.State.Types;

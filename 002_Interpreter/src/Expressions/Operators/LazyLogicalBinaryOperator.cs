@@ -1,10 +1,8 @@
 using Interpreter.Compilation;
 using Interpreter.Execution;
 using Interpreter.Expressions.Operators;
-using Interpreter.Expressions.Operators.Parslets;
 using Interpreter.State.Values;
 using Interpreter.State.Types;
-using Interpreter.State.Values.Primitive;
 using Interpreter.CSharp;
 
 namespace Interpreter.Expressions.Operators

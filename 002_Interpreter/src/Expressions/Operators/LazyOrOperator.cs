@@ -1,7 +1,6 @@
 using System;
 
 using Interpreter.State.Values;
-using Interpreter.State.Values.Primitive;
 using Interpreter.State.Types;
 using Interpreter.Expressions.Operators;
 using Interpreter.CSharp;

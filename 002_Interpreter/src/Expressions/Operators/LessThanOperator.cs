@@ -6,7 +6,6 @@ using Interpreter.Execution;
 using Interpreter.CSharp;
 using Interpreter.State.Types;
 using Interpreter.State.Values;
-using Interpreter.State.Values.Primitive;
 
 namespace Interpreter.Expressions.Operators
 {

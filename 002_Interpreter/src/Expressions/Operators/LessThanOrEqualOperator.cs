@@ -1,7 +1,6 @@
 using Interpreter.Expressions;
 using Interpreter.Compilation;
 using Interpreter.Execution;
-using Interpreter.Expressions.Result;
 using Interpreter.State.Types;
 using Interpreter.State.Values;
 using Interpreter.CSharp;

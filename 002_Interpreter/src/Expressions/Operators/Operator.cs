@@ -2,13 +2,10 @@ using Interpreter.State;
 using Interpreter.State.Types;
 using Interpreter.State.Values;
 using Common.Documents;
-using Interpreter.Goto;
-using Interpreter.State.Instructions;
 using Interpreter.State.Variables;
 using Interpreter.Execution;
 using Interpreter.Compilation;
 using Interpreter.Compilation.Events;
-using Interpreter.State.Diagnostics;
 using Interpreter.Compilation.TypeChecking;
 using Interpreter.Expressions;
 

@@ -8,7 +8,6 @@ using Interpreter.State.Types;
 using Interpreter.State.Values;
 using Interpreter.Compilation;
 using Interpreter.Execution;
-using Interpreter.Expressions.Operators.Parslets;
 using Interpreter.CSharp;
 
 namespace Interpreter.Expressions.Operators

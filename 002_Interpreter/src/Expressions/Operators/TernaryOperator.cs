@@ -8,7 +8,6 @@ using Interpreter.Compilation;
 using Common;
 using Common.Documents;
 using Interpreter.Compilation.TypeChecking;
-using Interpreter.State.References;
 using Interpreter.Compilation.Events;
 using Interpreter.CSharp;
 

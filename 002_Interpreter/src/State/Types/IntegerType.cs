@@ -1,7 +1,6 @@
 using System;
 
 using Interpreter.Compilation.TypeChecking;
-using Interpreter.Utility;
 using Interpreter.State.Values;
 using Interpreter.CSharp;
 

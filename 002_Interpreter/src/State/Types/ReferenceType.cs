@@ -2,7 +2,6 @@ using System;
 using Interpreter.CSharp;
 using Interpreter.Execution;
 using Interpreter.Objects;
-using Interpreter.Parser;
 using Interpreter.State.Variables;
 
 namespace Interpreter.State.Types

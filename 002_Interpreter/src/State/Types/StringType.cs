@@ -1,7 +1,6 @@
 using System;
 
 using Interpreter.State.Variables;
-using Interpreter.Extra;
 using Interpreter.Compilation.TypeChecking;
 using Interpreter.Execution;
 using Interpreter.CSharp;

@@ -1,5 +1,4 @@
 using Interpreter.State.Values;
-using Interpreter.State.Diagnostics;
 using Common;
 
 namespace Interpreter.State.Types {

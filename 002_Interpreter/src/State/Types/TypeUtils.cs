@@ -14,7 +14,7 @@ using Interpreter.Tokens;
 
 namespace Interpreter.State.Types
 {
-    public   class   TypeUtils
+    public   static class   TypeUtils
     {
         #region Class Constructor
 
@@ -170,7 +170,7 @@ namespace Interpreter.State.Types
         {
             return value.Type == GetStringClass(context);
         }
-        internal static bool IsStringType(IType type)
+        internal static bool IsStringType(this IType type)
         {
             return type is Class && (type as Class).Name.Text == "String";
         }
@@ -314,7 +314,7 @@ namespace Interpreter.State.Types
                 return false;
             }
         }
-        internal static IValue CastValue(IType targetType, IValue value, TextFileInterval sourceInterval)
+        internal static IValue CastValue(IType targetType, IValue value, TextFileInterval sourceInterval = null)
         {
             if (ExactTypeMatch(targetType, value.Type))
             {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Interpreter.Compilation;
-using Interpreter.Ctg.ActionTrees;
 using Interpreter.Execution;
 using Interpreter.Objects;
 using Interpreter.State.Types;
@@ -9,7 +8,6 @@ using Interpreter.State.Variables;
 using Common;
 using Common.Services;
 using Interpreter.CSharp;
-using Common.Utils;
 
 namespace Interpreter.State.Values
 {

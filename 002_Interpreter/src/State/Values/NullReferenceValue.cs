@@ -2,7 +2,6 @@ using System;
 
 using Interpreter.Objects;
 using Interpreter.Execution;
-using Interpreter.Utility;
 using Interpreter.State.Types;
 using Interpreter.CSharp;
 
@@ -15,7 +14,7 @@ internal class NullReferenceValue : IObjectReferenceValue, IArrayReferenceValue,
 //--------------------------------------------------------------------------------------------------
 // Methods
 //--------------------------------------------------------------------------------------------------
-    internal NullReferenceValue( EContext context )
+    internal NullReferenceValue( EContext context = null )
       {
       }
 //..................................................................................................

@@ -1,3 +1,5 @@
+using System;
+using Interpreter.CSharp;
 using Interpreter.State.Variables;
 using Interpreter.State.Types;
 
@@ -20,6 +22,10 @@ namespace Interpreter.State.Values
         public IType   Type
         {
             get { return new ReferenceType(value.Type); }
+        }
+        public void ToSource(CSContext context)
+        {
+            throw new NotSupportedException();
         }
         private Variable value;
     }

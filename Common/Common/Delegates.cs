@@ -1,0 +1,7 @@
+namespace Common {
+
+    public delegate void SenderlessEventHandler();
+
+    public delegate void SenderEventHandler(object sender);
+
+}

@@ -1,0 +1,26 @@
+namespace Common.Documents {
+
+    /// <summary>
+    /// The text from Start to End, both included.
+    /// </summary>
+    public class TextInterval {
+
+        public TextInterval() {
+        }
+
+        public TextInterval(TextLocation start, TextLocation end) {
+            Start = start;
+            End = end;
+        }
+
+        public TextLocation Start { get; set; }
+
+        public TextLocation End { get; set; }
+
+        public override string ToString() {
+            return Start + "-" + End;
+        }
+
+    }
+
+}

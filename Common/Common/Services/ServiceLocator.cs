@@ -1,0 +1,35 @@
+using System;
+using System.Collections.Generic;
+
+namespace Common.Services {
+
+    /// <summary>
+    /// Hands out one instance per service type, created on first use.
+    /// </summary>
+    public class ServiceLocator {
+
+        private static readonly ServiceLocator instance = new ServiceLocator();
+
+        private readonly Dictionary<Type, IService> services = new Dictionary<Type, IService>();
+
+        private ServiceLocator() {
+        }
+
+        public static ServiceLocator I {
+            get { return instance; }
+        }
+
+        public T Get<T>() where T : IService {
+            lock (services) {
+                IService service;
+                if (!services.TryGetValue(typeof(T), out service)) {
+                    service = (IService)Activator.CreateInstance(typeof(T), true);
+                    services[typeof(T)] = service;
+                }
+                return (T)service;
+            }
+        }
+
+    }
+
+}
