@@ -1,6 +1,7 @@
 namespace Interpreter.Compilation
 {
 	using System;
+	using System.Collections.Generic;
 	using System.Globalization;
 	using System.Threading;
 
@@ -141,16 +142,16 @@ namespace Interpreter.Compilation
 			}
 			catch( Exception e )
 			{
-				// Message null means input ran out, as opposed to a wrong token.
+				// No expected value means input ran out, as opposed to a wrong token.
 				if( e is TokenExpectedException )
 				{
 					var ex = ( TokenExpectedException )e;
 					Error error;
 
-					if( ex.Message != null )
+					if( ex.Value != null )
 					{
 						error = new Compilation.Events.Error( ErrorId.ExpectedTokenNotFound, ex.Location );
-						error.AddDetail( ex.Message );
+						error.AddDetail( ex.Value );
 					}
 					else
 					{
@@ -181,7 +182,7 @@ namespace Interpreter.Compilation
 					context.AddEvent( error );
 
 					// Sends the source text for the failing path along with the report.
-					ServiceLocator.I.Get<Common.Reporting.ReportService>().SendReport( "Unknown Compilation Error", e, path, process.SourceTexts[ path ] );
+					ServiceLocator.I.Get<Common.Reporting.ReportService>().SendReport( "Unknown Compilation Error", e, path, path != null ? process.SourceTexts.GetValueOrDefault( path ) : null );
 				}
 			}
 		}

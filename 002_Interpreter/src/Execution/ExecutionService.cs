@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Common;
 using Common.Services;
 using Common.Documents.Tokens;
@@ -200,7 +201,7 @@ namespace Interpreter.Execution
                         // Send report (unless known exception)
                         if (filePath != null)
                         {
-                            ServiceLocator.I.Get<ReportService>().SendReport("Unknown Execution Error", e, filePath, process.SourceTexts[filePath]);
+                            ServiceLocator.I.Get<ReportService>().SendReport("Unknown Execution Error", e, filePath, process.SourceTexts.GetValueOrDefault(filePath));
                         }
 
                         error = new RuntimeError();

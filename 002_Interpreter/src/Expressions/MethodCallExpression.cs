@@ -97,7 +97,7 @@ namespace Interpreter.Expressions
 					// The native lookup replaces resolved, so the instance found by the first
 					// lookup is copied onto the new result.
 					instance = resolved.Instance;
-					resolved = GlobalNativeMethods.I.ResolveMethod(resolved.Method.Class, name, parameterExpressions);
+					resolved = GlobalNativeMethods.I.ResolveMethod(resolved.Method.Class, resolved.Method is Constructor ? null : name, parameterExpressions);
 					resolved.Instance = instance;
 				}
 

@@ -119,11 +119,6 @@ namespace Interpreter.Native
 			methods.Add(new NativeMethod(new Native_long_getTime_Impl()) { ClassName = "Date", Name = new NameSourceInterval("getTime"), ReturnType = LongType.Type, IsGlobal = false });
 			methods.Add(new NativeMethod(new Native_void_setTime_long_Impl()) { ClassName = "Date", Name = new NameSourceInterval("setTime"), IsGlobal = false }
 				.AddNamelessFormalParameter(LongType.Type));
-			// add and sub are bound to the same implementation as setTime.
-			methods.Add(new NativeMethod(new Native_void_setTime_long_Impl()) { ClassName = "Date", Name = new NameSourceInterval("add"), IsGlobal = false }
-				.AddNamelessFormalParameter(new UnresolvedNativeClassParameter("Date")));
-			methods.Add(new NativeMethod(new Native_void_setTime_long_Impl()) { ClassName = "Date", Name = new NameSourceInterval("sub"), IsGlobal = false }
-				.AddNamelessFormalParameter(new UnresolvedNativeClassParameter("Date")));
 
 			// ticks //
 			methods.Add(new NativeMethod(new Native_void_tickStart_Impl()) { Name = new NameSourceInterval("tickStart") });

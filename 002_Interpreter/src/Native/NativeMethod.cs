@@ -43,6 +43,14 @@ namespace Interpreter.Native
 
         internal virtual IValue InvokeImmediately(EContext context, List<IValue> parameters)
         {
+            // The implementations unbox their arguments, so each takes its declared primitive type.
+            for (int i = 0; i < parameters.Count; i++)
+            {
+                if (formalParameters[i].Type is PrimitiveType)
+                {
+                    parameters[i] = TypeUtils.CastValue(formalParameters[i].Type, parameters[i]);
+                }
+            }
             return implementation.InvokeImmediately(context, parameters);
         }
 

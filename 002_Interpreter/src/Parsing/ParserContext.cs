@@ -62,9 +62,9 @@ namespace Interpreter.Parsing
             // . super
             if (this.DotSuper)
             {
-                // TriState.True with super set looks only at instance members of the superclass of
+                // TriState.False with super set looks only at instance members of the superclass of
                 // the current class.
-                resolvedMethod = scopes.CurrentClass.ResolveMethod(this, name, parameters, TriState.True, true);
+                resolvedMethod = scopes.CurrentClass.ResolveMethod(this, name, parameters, TriState.False, true);
 
                 this.DotSuper = false;
                 return resolvedMethod;
@@ -76,7 +76,7 @@ namespace Interpreter.Parsing
                 Class theClass = this.DotInstanceClass;
 
                 this.DotInstanceClass = null;
-                return theClass.ResolveMethod(this, name, parameters, TriState.True, false);
+                return theClass.ResolveMethod(this, name, parameters, TriState.False, false);
             }
 
             // . static-expression
@@ -84,8 +84,8 @@ namespace Interpreter.Parsing
             {
                 Class theClass = this.DotStaticClass;
                 this.DotStaticClass = null;
-                // TriState.False allows only static members after a class name.
-                return theClass.ResolveMethod(this, name, parameters, TriState.False, false);
+                // TriState.True allows only static members after a class name.
+                return theClass.ResolveMethod(this, name, parameters, TriState.True, false);
             }
 
             // Not a dot-expression
@@ -109,7 +109,7 @@ namespace Interpreter.Parsing
             // . super
             if (this.DotSuper)
             {
-                VariableInfo result = scopes.CurrentClass.GetVariableInfo(this, name, TriState.True, true);
+                VariableInfo result = scopes.CurrentClass.GetVariableInfo(this, name, TriState.False, true);
 
                 this.DotSuper = false;
                 return result;
@@ -120,7 +120,7 @@ namespace Interpreter.Parsing
             {
                 Class theClass = this.DotInstanceClass;
                 this.DotInstanceClass = null;
-                return theClass.GetVariableInfo(this, name, TriState.True, false);
+                return theClass.GetVariableInfo(this, name, TriState.False, false);
             }
 
             // . static-expression
@@ -128,7 +128,7 @@ namespace Interpreter.Parsing
             {
                 Class theClass = this.DotStaticClass;
                 this.DotStaticClass = null;
-                return theClass.GetVariableInfo(this, name, TriState.False, false);
+                return theClass.GetVariableInfo(this, name, TriState.True, false);
             }
             return scopes.GetVariableInfo(this, name);
         }

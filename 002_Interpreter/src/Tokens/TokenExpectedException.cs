@@ -8,19 +8,23 @@ namespace Interpreter.Tokens {
     /// </summary>
     public class TokenExpectedException : Exception {
         private TextFileInterval location;
+        private string value;
 
         public TokenExpectedException(string value, TextFileInterval location)
             : base(value) {
             this.location = location;
+            this.value = value;
         }
 
         /// <summary>
-        /// Passes a null message to the base exception.
+        /// No expected value: the input ran out.
         /// </summary>
         public TokenExpectedException(TextFileInterval location)
             : this(null, location) {
         }
 
         public TextFileInterval Location { get { return location; } }
+
+        public string Value { get { return value; } }
     }
 }

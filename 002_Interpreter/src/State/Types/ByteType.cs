@@ -17,8 +17,7 @@ namespace Interpreter.State.Types {
 
 		internal override Object DefaultBackingValue {
 			get {
-				// Boxed as byte while BackingType and ParseToPrimitive use SByte.
-				return (byte)0;
+				return (sbyte)0;
 			}
 		}
 

@@ -388,12 +388,12 @@ namespace Interpreter.State.Types
             else
             if (value.Type is DoubleType)
             {
-                return PrimitiveValue.Create(FloatType.Type, (double)((long)((double)value.Value)));
+                return PrimitiveValue.Create(DoubleType.Type, (double)((long)((double)value.Value)));
             }
             else
             if (value.Type is DecimalType)
             {
-                return PrimitiveValue.Create(FloatType.Type, (decimal)((long)((decimal)value.Value)));
+                return PrimitiveValue.Create(DecimalType.Type, (decimal)((long)((decimal)value.Value)));
             }
             return value;
         }
