@@ -26,13 +26,12 @@ namespace Interpreter.UnitTests
         public TestRunner()
         {
             // The files run in this order and their totals add up into one summary. Paths are
-            // relative to the working directory, so the runner must start three levels below the
-            // repository root.
+            // relative to the working directory, where the build copies the UnitTests folder.
             paths       = new List<string>();
             tb          = new TextBuilder();
             compiler    = new CompilationService();
 
-            string path = "../../../Interpreter/UnitTests/";
+            string path = "UnitTests/";
 
             paths.Add(path + "Execution - Current.xml");
             paths.Add(path + "Execution - Collections.xml");
