@@ -51,7 +51,8 @@ namespace CSharpProxy
 		{
 			try
 			{
-				string frameworkMainPath = "C:\\WINDOWS\\Microsoft.NET\\Framework";
+				// The setting CSHARP_FRAMEWORK_PATH points the service at another framework folder.
+				string frameworkMainPath = Environment.GetEnvironmentVariable( "CSHARP_FRAMEWORK_PATH" ) ?? "C:\\WINDOWS\\Microsoft.NET\\Framework";
 
 				if ( Directory.Exists( frameworkMainPath ) )
 				{
@@ -97,8 +98,8 @@ namespace CSharpProxy
 
 			string currDir = Path.GetDirectoryName( Assembly.GetExecutingAssembly().Location );
 
-			string projectPath = currDir + "\\Data\\CSharp";
-			string sourcesPath = projectPath + "\\src\\g";
+			string projectPath = Path.Combine( currDir, "Data", "CSharp" );
+			string sourcesPath = Path.Combine( projectPath, "src", "g" );
 			if (!Directory.Exists(sourcesPath))
 				Directory.CreateDirectory(sourcesPath);
 
@@ -116,7 +117,7 @@ namespace CSharpProxy
 				Process compiler = new Process();
 				compiler.StartInfo.WorkingDirectory = this.frameworkHome;
 				compiler.StartInfo.FileName = this.msBuildPath;
-				compiler.StartInfo.Arguments = "\"" + projectPath + "\\project.csproj\"" + " /p:AssemblyName=\"" + safeProgramName + "\" /p:Configuration=Release ";
+				compiler.StartInfo.Arguments = "\"" + Path.Combine( projectPath, "project.csproj" ) + "\"" + " /p:AssemblyName=\"" + safeProgramName + "\" /p:Configuration=Release ";
 				compiler.StartInfo.CreateNoWindow = true;
 				compiler.StartInfo.UseShellExecute = false;
 				compiler.StartInfo.RedirectStandardOutput = true;
@@ -128,7 +129,7 @@ namespace CSharpProxy
 				// Standard error is drained so MSBuild cannot block on a full pipe; its text is
 				// discarded.
 				compiler.StandardError.ReadToEnd();
-				File.WriteAllLines( projectPath + "\\msbuild.log", log );
+				File.WriteAllLines( Path.Combine( projectPath, "msbuild.log" ), log );
 				compiler.WaitForExit();
 
 				bool succeeded = true;

@@ -22,9 +22,23 @@ namespace Interpreter.Tests {
         private readonly StringBuilder output = new StringBuilder();
 
         static Programs() {
-            // The standard library is read from the working directory.
-            Directory.SetCurrentDirectory(AppContext.BaseDirectory);
+            Prepare();
             ExecutionConsole.I.AddListener(console);
+        }
+
+        /// <summary>
+        /// The standard library and the test suites are read from the working directory, and the
+        /// C# service is pointed at the stand-in build tool of this repository.
+        /// </summary>
+        internal static void Prepare() {
+            Directory.SetCurrentDirectory(AppContext.BaseDirectory);
+            if (Environment.GetEnvironmentVariable("CSHARP_FRAMEWORK_PATH") == null) {
+                string directory = AppContext.BaseDirectory;
+                while (!Directory.Exists(Path.Combine(directory, "stubs"))) {
+                    directory = Path.GetDirectoryName(directory);
+                }
+                Environment.SetEnvironmentVariable("CSHARP_FRAMEWORK_PATH", Path.Combine(directory, "stubs", "Framework"));
+            }
         }
 
         internal static CContext Compile(string text, out Process process) {

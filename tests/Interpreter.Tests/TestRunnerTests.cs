@@ -12,18 +12,20 @@ namespace Interpreter.Tests {
             return int.Parse(Regex.Match(summary, name + @"\s*: (\d+)").Groups[1].Value);
         }
 
-        [Fact]
-        public void TheNineSuitesPassInTheInterpreter() {
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void TheNineSuitesPassInTheInterpreterAndAsCSharp(bool csharp) {
             int cases = 0;
             foreach (string file in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "UnitTests"), "*.xml")) {
-                cases += Regex.Matches(File.ReadAllText(file), @"<(Test|Compile) name=""[^""]").Count;
+                cases += Regex.Matches(File.ReadAllText(file), csharp ? @"<Test name=""[^""]" : @"<(Test|Compile) name=""[^""]").Count;
             }
-            Directory.SetCurrentDirectory(AppContext.BaseDirectory);
+            Programs.Prepare();
             TextWriter console = Console.Out;
             var output = new StringWriter();
             Console.SetOut(output);
             try {
-                new TestRunner().Run(false);
+                new TestRunner().Run(csharp);
             } finally {
                 Console.SetOut(console);
             }

@@ -189,14 +189,15 @@ namespace Interpreter.CSharp
 
 		internal void WriteMethodCallName( ResolvedMethod resolvedMethod )
 		{
-			// Calls to "super" become base and constructor chaining becomes this.
+			// Calls to "super" become base and constructor chaining becomes this; super(...)
+			// resolves to a constructor of the superclass.
 			if( resolvedMethod.Method.Name.Text == "super" )
 			{
 				Write( "base" );
 			}
 			else if( resolvedMethod.Method is Constructor )
 			{
-				Write( "this" );
+				Write( resolvedMethod.Method.Class == Scopes.CurrentClass ? "this" : "base" );
 			}
 			else
 			{

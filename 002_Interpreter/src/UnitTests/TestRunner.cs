@@ -384,9 +384,9 @@ namespace Interpreter.UnitTests
                             {
                                 try
                                 {
-                                    if (Directory.Exists(@"Data\CSharp\bin")) { Directory.Delete(@"Data\CSharp\bin", true); }
-                                    if (Directory.Exists(@"Data\CSharp\obj")) { Directory.Delete(@"Data\CSharp\obj", true); }
-                                    if (Directory.Exists(@"Data\CSharp\src\g")) { Directory.Delete(@"Data\CSharp\src\g", true); }
+                                    if (Directory.Exists("Data/CSharp/bin")) { Directory.Delete("Data/CSharp/bin", true); }
+                                    if (Directory.Exists("Data/CSharp/obj")) { Directory.Delete("Data/CSharp/obj", true); }
+                                    if (Directory.Exists("Data/CSharp/src/g")) { Directory.Delete("Data/CSharp/src/g", true); }
                                     break;
                                 }
                                 catch
@@ -419,7 +419,7 @@ namespace Interpreter.UnitTests
                                 // The executable path matches the bin folder deleted above.
                                 // Passing this object as the listener routes the program's output
                                 // into tb like the interpreter path does.
-                                csService.Execute(@"Data\CSharp\bin\Release", "Program.exe", null, this);
+                                csService.Execute("Data/CSharp/bin/Release", "Program.exe", null, this);
                                 // Execute returns before the run ends. Busy-waiting until Idle
                                 // makes sure tb holds the full output before it is compared.
                                 while (csService.State != CSharpExecuteState.Stopped)

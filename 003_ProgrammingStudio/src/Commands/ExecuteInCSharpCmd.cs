@@ -57,7 +57,7 @@ namespace ProgrammingStudio.Commands
 
 				ExecutionConsole.I.Reset();
 				ServiceLocator.I.Get<CSharpProxy.CSharpService>().Execute(
-					"Data\\CSharp\\bin\\Release", "Program.exe",
+					"Data/CSharp/bin/Release", "Program.exe",
 					System.IO.Path.GetDirectoryName(mediator.Get<Source>().Path),
 					window);
 
