@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Text;
 using System.Xml;
 
 namespace Common {
@@ -83,6 +84,31 @@ namespace Common {
         public static bool GetAttributeBoolean(this XmlReader reader, string name, bool defaultValue) {
             string value = reader.GetAttribute(name);
             return value == null ? defaultValue : bool.Parse(value);
+        }
+
+        public static bool EqualsAnyOf<T>(this T obj, params T[] values) {
+            return Array.IndexOf(values, obj) >= 0;
+        }
+
+        public static bool EqualsIgnoreCase(this string s, string other) {
+            return string.Equals(s, other, StringComparison.OrdinalIgnoreCase);
+        }
+
+        /// <summary>
+        /// How often what occurs in s, without overlaps.
+        /// </summary>
+        public static int InstancesOf(this string s, string what) {
+            return Text.CountInstances(s, what);
+        }
+
+        /// <summary>
+        /// Appends n spaces; nothing for n of zero or less.
+        /// </summary>
+        public static StringBuilder AppendSpaces(this StringBuilder sb, int n) {
+            if (n > 0) {
+                sb.Append(' ', n);
+            }
+            return sb;
         }
 
     }

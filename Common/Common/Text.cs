@@ -1,3 +1,4 @@
+using System;
 using System.Text;
 
 namespace Common {
@@ -17,6 +18,20 @@ namespace Common {
 
         public static string CreateSpaces(int count) {
             return CreateSequence(" ", count);
+        }
+
+        /// <summary>
+        /// How often what occurs in text, without overlaps; 0 for an empty what.
+        /// </summary>
+        public static int CountInstances(string text, string what) {
+            int count = 0;
+            if (what.Length == 0) {
+                return 0;
+            }
+            for (int i = text.IndexOf(what, StringComparison.Ordinal); i >= 0; i = text.IndexOf(what, i + what.Length, StringComparison.Ordinal)) {
+                count++;
+            }
+            return count;
         }
 
     }

@@ -1,7 +1,7 @@
 namespace Common {
 
     /// <summary>
-    /// A boolean that may also be unknown. Yes/No/Undefined are the same values under other names.
+    /// A boolean that may also be unknown. Yes/No/Undefined/Default are the same values under other names.
     /// </summary>
     public enum TriState {
         False,
@@ -9,7 +9,8 @@ namespace Common {
         Unknown,
         No = False,
         Yes = True,
-        Undefined = Unknown
+        Undefined = Unknown,
+        Default = Unknown
     }
 
 }

@@ -22,8 +22,26 @@ namespace Common.Languages {
             get { return instance; }
         }
 
+        private static string LanguagesDirectory {
+            get { return Path.Combine(AppContext.BaseDirectory, "Data", "Languages"); }
+        }
+
+        /// <summary>
+        /// The names of the languages there are files for, sorted.
+        /// </summary>
+        public List<string> Languages {
+            get {
+                var languages = new List<string>();
+                foreach (string file in Directory.GetFiles(LanguagesDirectory, "*.txt")) {
+                    languages.Add(Path.GetFileNameWithoutExtension(file));
+                }
+                languages.Sort();
+                return languages;
+            }
+        }
+
         public void Load(string language) {
-            string path = Path.Combine(AppContext.BaseDirectory, "Data", "Languages", language + ".txt");
+            string path = Path.Combine(LanguagesDirectory, language + ".txt");
             lock (texts) {
                 texts.Clear();
                 foreach (string line in File.ReadAllLines(path)) {

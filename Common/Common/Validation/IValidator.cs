@@ -1,0 +1,9 @@
+namespace Common.Validation {
+
+    public interface IValidator<T> {
+
+        bool Validate(T value);
+
+    }
+
+}
