@@ -4,4 +4,6 @@ namespace Common {
 
     public delegate void SenderEventHandler(object sender);
 
+    public delegate void PathChangedEventHandler(string oldPath, string newPath);
+
 }

@@ -17,6 +17,10 @@ namespace Common.Documents {
 
         public TextLocation End { get; set; }
 
+        public bool IsEmpty {
+            get { return Start == null || End == null; }
+        }
+
         public override string ToString() {
             return Start + "-" + End;
         }

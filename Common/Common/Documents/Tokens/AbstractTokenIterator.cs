@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using Common.Documents;
@@ -140,8 +141,41 @@ namespace Common.Documents.Tokens {
             get { return tokens.Count - position; }
         }
 
+        public Token First() {
+            return tokens.Count > 0 ? tokens[0] : null;
+        }
+
         public Token Last() {
             return tokens.Count > 0 ? tokens[tokens.Count - 1] : null;
+        }
+
+        /// <summary>
+        /// Whether any of the tokens, wherever the iterator stands, is of the type and value.
+        /// </summary>
+        public bool Contains(TokenType type, string value) {
+            foreach (Token token in tokens) {
+                if (token.Is(type, value)) {
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// The columns and lines covered by the tokens from first to last: from the leftmost
+        /// start to the rightmost end, from the line of first to the line of last.
+        /// </summary>
+        public IntegerRectangle Bounds(Token first, Token last) {
+            int from = tokens.IndexOf(first);
+            int to = Math.Max(from, tokens.IndexOf(last));
+            int left = int.MaxValue, right = 0;
+            for (int i = from; i <= to; i++) {
+                left = Math.Min(left, tokens[i].SourceInterval.Start.Column);
+                right = Math.Max(right, tokens[i].SourceInterval.End.Column);
+            }
+            int top = first.SourceInterval.Start.Line;
+            int bottom = tokens[to].SourceInterval.End.Line;
+            return new IntegerRectangle(left, top, right - left + 1, bottom - top + 1);
         }
 
         public TokenCursor GetCursor() {
