@@ -1,10 +1,7 @@
 using System.Collections.Generic;
 using Common.Documents.Annotations;
 using Common.Documents;
-using Common.Documents.Tokenizing;
 using Common.Documents.Tokens;
-using Interpreter.Annotations;
-using Interpreter.Formatting;
 
 namespace ProgrammingStudio.Annotations {
   /// <summary>

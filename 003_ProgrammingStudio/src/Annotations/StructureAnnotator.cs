@@ -1,16 +1,11 @@
 using System;
 using System.Collections.Generic;
-using ProgrammingStudio.Commands.SelectionCommands;
 using Common;
-using Common.Annotations;
 using Common.Documents.Annotations;
-using Common.Documents.Tokenizing;
 using Common.Documents;
 using Common.Documents.Tokens;
-using Common.Gui.Annotations;
 using Common.Services;
 using Common.Settings;
-using Interpreter.Annotations;
 using Interpreter.Tokens;
 
 namespace ProgrammingStudio.Annotations {

@@ -9,14 +9,8 @@ using Common.Gui.Documents;
 using Common.Languages;
 using Interpreter.Sources;
 using ProgrammingStudio.Gui.V3Panels;
-using Interpreter.Data.Types;
-using Interpreter.Data;
-using Common.Gui.Trees;
-using Interpreter.Variables;
-using Interpreter.Sources.Compilers;
 using Interpreter.Compilation;
 using Common.Gui;
-using Common.Collections;
 using Common.Services;
 using ProgrammingStudio.Sources;
 using ProgrammingStudio.Gui.Sources;
@@ -44,8 +38,8 @@ namespace ProgrammingStudio.Commands
 			ReferenceMediator med = ServiceLocator.I.Get<ApplicationWindow>().FindSourceViewMediator(
 				ServiceLocator.I.Get<OpenedSourceFileService>().LastFocusedSource);
 			return med != null && med.Has<Source>() && 
-				ServiceLocator.I.Get<ExecutionService>().State == Interpreter.Execution.ExecuteState.STOPPED &&
-				ServiceLocator.I.Get<CSharpProxy.CSharpService>().State == CSharpProxy.CSharpExecuteState.STOPPED;
+				ServiceLocator.I.Get<ExecutionService>().State == Interpreter.Execution.ExecuteState.Stopped &&
+				ServiceLocator.I.Get<CSharpProxy.CSharpService>().State == CSharpProxy.CSharpExecuteState.Stopped;
 		}
 
 		protected Process Compile()
@@ -106,7 +100,7 @@ namespace ProgrammingStudio.Commands
 				if (med.Get<TextDocumentPane>().HasBracketProblem)
 				{
 					Interpreter.Compilation.Events.Error error = new Interpreter.Compilation.Events.Error(
-						Interpreter.Compilation.Events.ErrorId.FILE_HAS_BRACKET_PROBLEM, 
+						Interpreter.Compilation.Events.ErrorId.BracketProblem, 
 						new TextFileInterval(context.CurrentSourcePath, null));
 					error.AddDetail(System.IO.Path.GetFileName(context.CurrentSourcePath));
 					context.AddEvent(error);
@@ -156,7 +150,7 @@ namespace ProgrammingStudio.Commands
 						if (med.Get<TextDocumentPane>().HasBracketProblem)
 						{
 							Interpreter.Compilation.Events.Error error = new Interpreter.Compilation.Events.Error(
-								Interpreter.Compilation.Events.ErrorId.FILE_HAS_BRACKET_PROBLEM, 
+								Interpreter.Compilation.Events.ErrorId.BracketProblem, 
 								new TextFileInterval(context.CurrentSourcePath, null));
 							error.AddDetail(System.IO.Path.GetFileName(context.CurrentSourcePath));
 							context.AddEvent(error);

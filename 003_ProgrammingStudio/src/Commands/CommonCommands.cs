@@ -5,14 +5,11 @@ using Common.Documents.Tokens;
 using Common.Gui;
 using Common.Languages;
 using Common.Services;
-using Common.Undoing;
-using Interpreter.Errors;
 using Interpreter.Execution;
 using Interpreter.Sources;
 using Interpreter.Tokens;
 using Microsoft.Win32;
 using ProgrammingStudio.Gui;
-using ProgrammingStudio.Gui.Dialogs;
 using ProgrammingStudio.Gui.V3Panels;
 using ProgrammingStudio.Sources;
 
@@ -30,17 +27,17 @@ namespace ProgrammingStudio.Commands
 
         /// <summary>
         /// Enabled while either the interpreter or the C# runner is in a state other than
-        /// NotRunning.
+        /// Stopped.
         /// </summary>
         protected override bool CanExecuteHook()
         {
-            return ServiceLocator.I.Get<ExecutionService>().State != ExecuteState.NotRunning
-                || ServiceLocator.I.Get<CSharpProxy.CSharpService>().State != CSharpProxy.CSharpExecuteState.NotRunning;
+            return ServiceLocator.I.Get<ExecutionService>().State != ExecuteState.Stopped
+                || ServiceLocator.I.Get<CSharpProxy.CSharpService>().State != CSharpProxy.CSharpExecuteState.Stopped;
         }
 
         protected override void ExecuteHook()
         {
-            if (ServiceLocator.I.Get<ExecutionService>().State != ExecuteState.NotRunning)
+            if (ServiceLocator.I.Get<ExecutionService>().State != ExecuteState.Stopped)
             {
                 ServiceLocator.I.Get<ExecutionService>().Stop();
                 // The pause toggle is cleared so it does not stay checked after the program has

@@ -3,7 +3,6 @@ using Common.Services;
 using Common.Documents;
 using Interpreter.Compilation.Events;
 using Common.Languages;
-using Interpreter.Syntax.UmlClassDiagram;
 
 namespace ProgrammingStudio.Commands {
     internal class CompileProgramCmd : AbstractCompilingCmd{

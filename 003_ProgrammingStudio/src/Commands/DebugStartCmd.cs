@@ -8,14 +8,8 @@ using Interpreter;
 using Interpreter.Sources;
 using ProgrammingStudio.Gui.V3Panels;
 using Interpreter.Execution;
-using Interpreter.Data.Types;
-using Interpreter.Data;
-using Common.Gui.Trees;
-using Interpreter.Variables;
-using Interpreter.Sources.Compilers;
 using Interpreter.Compilation;
 using Common.Gui;
-using Common.Collections;
 using Common.Services;
 using ProgrammingStudio.Sources;
 using ProgrammingStudio.Gui.Sources;
@@ -60,9 +54,8 @@ namespace ProgrammingStudio.Commands
 			Debugger dbg = new Debugger(process);
 			dbg.Init();
 
-			// The new debugger is not stored in the mediator; the call only removes any previous
-			// one.
-			med.Remove<Debugger>();
+			// The debugger is kept in the mediator, where Debug Step and Stop find it.
+			med.Set(dbg);
 		}
 	}
 }

@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using Common.Commands;
-using ProgrammingStudio.Session.Cmds;
 using Common.Services;
 using Microsoft.Win32;
 using ProgrammingStudio.Sources;

@@ -14,8 +14,8 @@ namespace ProgrammingStudio.Commands
 
         protected override bool CanExecuteHook()
         {
-            // The pause command is enabled in every state other than Waiting.
-            return ServiceLocator.I.Get<ExecutionService>().State != ExecuteState.Waiting;
+            // The pause command is enabled in every state other than Stopped.
+            return ServiceLocator.I.Get<ExecutionService>().State != ExecuteState.Stopped;
         }
         protected override void ExecuteHook()
         {

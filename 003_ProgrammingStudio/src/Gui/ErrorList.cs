@@ -104,7 +104,7 @@ namespace ProgrammingStudio.Gui {
                     Error err = (Error) ev;
                     // Errors with the Unknown id are dropped, except when the error is the only
                     // event, so a lone unknown error still shows up.
-                    if (err.Id != ErrorId.Unknown || events.Count == 1) {
+                    if (err.Id != ErrorId.NotSpecified || events.Count == 1) {
                         errors.Add(err);
                     }
                 }

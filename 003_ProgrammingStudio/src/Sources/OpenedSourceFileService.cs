@@ -2,22 +2,16 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using Common;
-using Common.Commands.Tabs;
 using Common.Documents;
-using Common.Documents.Tabs;
-using Common.Documents.Tokenizing;
 using Common.Documents.Tokens;
 using Common.Gui.Tabs;
 using Common.IO;
 using Common.Services;
 using Common.Settings;
-using Interpreter.Annotations;
-using Interpreter.Exceptions;
 using Interpreter.Sources;
 using OpenTK;
 using ProgrammingStudio.Gui;
 using ProgrammingStudio.Gui.Sources;
-using ProgrammingStudio.Gui.Warnings;
 
 
 namespace ProgrammingStudio.Sources {

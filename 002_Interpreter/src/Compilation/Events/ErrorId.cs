@@ -189,5 +189,10 @@ namespace Interpreter.Compilation.Events
 		/// Used when the parser runs out of input while a token is still expected.
 		/// </summary>
 		UnexpectedEndOfFile,
+
+		/// <summary>
+		/// A bracket without its partner, marked on the navigation bar of the source.
+		/// </summary>
+		MissingSpecifiedBracket,
 	}
 }

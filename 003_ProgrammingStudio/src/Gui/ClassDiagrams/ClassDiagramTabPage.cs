@@ -1,6 +1,5 @@
 using Common;
 using System.Windows.Controls;
-using Common.Gui.Trees;
 using ProgrammingStudio.Sources;
 using ProgrammingStudio.Gui.Diagrams;
 using ProgrammingStudio.Gui.Sources;

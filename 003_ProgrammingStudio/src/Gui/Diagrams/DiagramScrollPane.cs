@@ -6,11 +6,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using Common;
 using Common.Documents;
-using Interpreter.Syntax.UmlClassDiagram;
-using Common.Changing;
-using ProgrammingStudio.SearchExpressions;
 using Common.Languages;
-using Common.Expressions;
 
 namespace ProgrammingStudio.Gui.Diagrams {
     /// <summary>

@@ -1,6 +1,5 @@
 namespace ProgrammingStudio.Gui.PixelPanels
 {
-    using Common.Gui.Docking;
 
     /// <summary>
     /// Reports a key by its character rather than a key code.

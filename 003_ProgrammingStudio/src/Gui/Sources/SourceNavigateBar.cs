@@ -15,6 +15,13 @@ namespace ProgrammingStudio.Gui.Sources
 	internal partial class SourceNavigateBar : CanvasMixin
 	{
 		/// <summary>
+		/// A kind of mark, handed out by CreateNavigateTag and given back to AddPoint and ClearTag.
+		/// </summary>
+		internal interface INavigateTag
+		{
+		}
+
+		/// <summary>
 		/// Kinds of marks on the bar; each kind has its own colours, and ClearType removes marks by
 		/// kind.
 		/// </summary>

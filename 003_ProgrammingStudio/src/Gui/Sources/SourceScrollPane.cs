@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Common;
 using Common.Gui.Documents;
-using ProgrammingStudio.Gui.Alerts;
 
 namespace ProgrammingStudio.Gui.Sources
 {

@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Common;
 using Common.Commands;
-using Common.ExtensionMethods;
 using Common.Gui.Documents;
 using Common.Languages;
 using Common.Services;

@@ -44,7 +44,7 @@ namespace ProgrammingStudio.Sources.Projects
 
             // ".txt" is removed only so the bare name can be checked; the suffix is added back
             // later if it is missing.
-            if (res.EndsWith(".txt")) res = Path.GetFileNameWithoutExtension(res);
+            if (res.EndsWith(".txt")) res = System.IO.Path.GetFileNameWithoutExtension(res);
 
             if (res.Length == 0) return null;
             var first = res[0];
@@ -74,8 +74,8 @@ namespace ProgrammingStudio.Sources.Projects
         {
             base.OnTextChangedHook(oldValue, newValue);
 
-            var oldName = Path.GetFileNameWithoutExtension(oldValue);
-            var newName = Path.GetFileNameWithoutExtension(newValue);
+            var oldName = System.IO.Path.GetFileNameWithoutExtension(oldValue);
+            var newName = System.IO.Path.GetFileNameWithoutExtension(newValue);
             if (oldName != newName)
             {
                 // Opening the file makes sure a mediator with both the Source and a SourcePane

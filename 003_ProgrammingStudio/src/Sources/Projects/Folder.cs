@@ -5,7 +5,6 @@ using System.Windows.Input;
 using Common;
 using Common.DataStructures;
 using Common.DragAndDrop;
-using Common.ExtensionMethods;
 using Common.Languages;
 using Common.Services;
 using ProgrammingStudio.Sources.Projects.Commands;

@@ -1,7 +1,6 @@
 using System.Windows;
 using Common.Commands;
 using Common.Services;
-using Common.WPF;
 using Microsoft.Win32;
 
 

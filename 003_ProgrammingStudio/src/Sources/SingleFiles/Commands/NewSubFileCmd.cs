@@ -1,6 +1,5 @@
 using Common.Commands;
 using Common.Services;
-using ProgrammingStudio.Gui.Dialogs;
 
 namespace ProgrammingStudio.Sources.SingleFiles.Commands
 {

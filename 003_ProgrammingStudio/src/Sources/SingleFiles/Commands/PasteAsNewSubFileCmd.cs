@@ -2,7 +2,6 @@ using Common;
 using System.Windows;
 using Common.Services;
 using ProgrammingStudio.Sources.TreeViews.Commands;
-using Common.Gui.Trees;
 
 namespace ProgrammingStudio.Sources.SingleFiles.Commands
 {

@@ -1,11 +1,9 @@
 using Common;
-using Common.Compiling;
 using Common.Documents;
 using ProgrammingStudio.Sources.TreeViews.DragAndDrop;
 using System.Windows;
 using ProgrammingStudio.Sources.TreeViews;
 using Common.Services;
-using Common.Xml;
 
 namespace ProgrammingStudio.Sources.SingleFiles.DragAndDrop
 {
