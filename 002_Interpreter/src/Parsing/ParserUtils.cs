@@ -107,12 +107,17 @@ namespace Interpreter.Parsing
         private static Statement StatementFromTokens(CContext context, SourceTokenIterator iterator, ProgramElement programElement, QualifierCollection qualifiers, bool noSemiColon = false)
         {
             Statement statement = null;
+            // A pending label belongs to this statement, not to the statements nested in it, so
+            // it is taken before they are parsed.
+            string statementLabel = label;
+            label = null;
 
             switch (programElement)
             {
                 // Invariants return right away, so they never pick up a pending label or the
                 // debug-skip setting.
                 case ProgramElement.Invariant:
+                    label = statementLabel;
                     statement = new InvariantStatement();
                     statement.FromTokens(iterator, context);
                     return statement;
@@ -225,12 +230,10 @@ namespace Interpreter.Parsing
                     break;
             }
 
-            // A label stored by an earlier call is moved onto this statement and then cleared, so
-            // it applies to one statement only.
-            if (label != null)
+            // A label stored by an earlier call applies to this statement only.
+            if (statementLabel != null)
             {
-                statement.Label = label;
-                label = null;
+                statement.Label = statementLabel;
             }
 
             statement.SkipInDebug = context.Settings.SkipInDebug;
