@@ -60,7 +60,7 @@ namespace ProgrammingStudio.Commands
 			}
 
 			// Special knowledge: userlib.txt is in the base directory of service
-			string userLibPath = ServiceLocator.I.Get<Sources.SingleFiles.SingleFileService>().BaseDirectory + "\\userlib.txt";
+			string userLibPath = System.IO.Path.Combine(ServiceLocator.I.Get<Sources.SingleFiles.SingleFileService>().BaseDirectory, "userlib.txt");
 			// The user library is compiled before the program, with globals and classes accepted,
 			// so the program can use its declarations.
 			if (System.IO.File.Exists(userLibPath))

@@ -30,6 +30,16 @@ namespace Common.Services {
             }
         }
 
+        /// <summary>
+        /// Makes service the instance that Get&lt;T&gt; hands out, for a service that is not made
+        /// by the locator (such as a window).
+        /// </summary>
+        public void Register<T>(T service) where T : IService {
+            lock (services) {
+                services[typeof(T)] = service;
+            }
+        }
+
     }
 
 }

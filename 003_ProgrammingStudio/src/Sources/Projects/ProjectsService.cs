@@ -35,7 +35,7 @@ namespace ProgrammingStudio.Sources.Projects
 			BaseDirectory = ServiceLocator.I.Get<SettingsService>().Get<string>("ProjectsHome");
 			try {
 				if (BaseDirectory == string.Empty) {
-					BaseDirectory = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\ProgrammingStudio\\Projects";
+					BaseDirectory = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "ProgrammingStudio", "Projects");
 					ServiceLocator.I.Get<SettingsService>().Set("ProjectsHome", BaseDirectory);
 				}
 			} catch (Exception) {

@@ -34,7 +34,7 @@ namespace ProgrammingStudio.Sources.SingleFiles
                 // documents and save it so later starts find it.
                 if (this.BaseDirectory == string.Empty)
                 {
-                    this.BaseDirectory = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\ProgrammingStudio\\Single Files";
+                    this.BaseDirectory = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "ProgrammingStudio", "Single Files");
                     ServiceLocator.I.Get<SettingsService>().Set("SingleFilesHome", this.BaseDirectory);
                 }
             }
