@@ -22,20 +22,16 @@ namespace Interpreter.Native {
         private class FileReaderFinalizeMethod : INativeFinalizeMethod {
             public void Finalize(Instance instance) {
 
-                // Expects the reader to have been stored under "reader" in the instance's native
-                // state; a missing key throws.
-                StreamReader reader = (StreamReader)instance.NativeState["reader"];
-                reader.Close();
+                // A constructor that failed before storing the reader leaves nothing to close.
+                (instance.NativeState.GetValueOrDefault("reader") as StreamReader)?.Close();
             }
         }
 
         private class FileWriterFinalizeMethod : INativeFinalizeMethod {
             public void Finalize(Instance instance) {
                 
-                // Expects the writer to have been stored under "writer" in the instance's native
-                // state.
-                StreamWriter writer = (StreamWriter)instance.NativeState["writer"];
-                writer.Close();
+                // A constructor that failed before storing the writer leaves nothing to close.
+                (instance.NativeState.GetValueOrDefault("writer") as StreamWriter)?.Close();
             }
         }
 

@@ -290,8 +290,8 @@ namespace Interpreter.Parsing
         /// Collects the tokens of one expression until a terminator appears at the top nesting
         /// level. Bracket pairs and "?" ... ":" are collected by recursion with only their closing
         /// token as terminator. That way a "," or ":" inside them does not end the outer
-        /// expression. String literals are taken before the terminator check, so a literal whose
-        /// text equals a terminator never ends the expression.
+        /// expression. String and character literals are taken before the terminator check, so a
+        /// literal whose text equals a terminator never ends the expression.
         /// </summary>
         private static List<Token> GetExpressionTokens(CContext context, SourceTokenIterator iterator, params string[] terminators)
         {
@@ -302,7 +302,7 @@ namespace Interpreter.Parsing
                 List<Token> tokens = new List<Token>();
                 while (true)
                 {
-                    if (iterator.IsCurrent(SourceTokenType.StringLiteral))
+                    if (iterator.IsCurrent(SourceTokenType.StringLiteral) || iterator.IsCurrent(SourceTokenType.CharacterLiteral))
                     {
                         tokens.Add(iterator.Current);
                         iterator.Next();

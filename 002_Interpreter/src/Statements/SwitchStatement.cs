@@ -148,7 +148,7 @@ namespace Interpreter.Statements
             // then all point to it.
             List<CaseEntry> lastCaseEntries = new List<CaseEntry>();
             Statement lastStatement = null;
-            while (!iterator.IsCurrent("}"))
+            while (iterator.HasCurrent() && !iterator.IsCurrent("}"))
             {
                 if (iterator.IsCurrent("case") || iterator.IsCurrent("default"))
                 {
