@@ -22,13 +22,25 @@ namespace Interpreter.Expressions {
 				object infixObject = infixElement.Attached;
 
 				if (infixObject is Operator) {
-					// When the second part of a ternary arrives while the ternary sits on top, the
-					// second part is dropped, leaving one ternary node that takes three operands.
+					// When the second part of a ternary arrives while the ternary sits on top, it is
+					// pushed above it as a marker that the ternary has its ":". Its precedence is
+					// the lowest, so a "?" in the else part is pushed above it, which makes ?:
+					// right-associative. The tree builder skips the ":", leaving one ternary node
+					// that takes three operands.
 					if (!(operators.Empty()) &&
 						operators.Peek().Attached is TernaryOperator &&
-						infix.Peek().Attached is TernarySecondOperator) // This cheap ass row is luckely because ternary operator has a very low precedens due to the assignment operator.
-						infix.Dequeue();
-					else if (operators.Empty() || operators.Peek().Attached is LeftBracket)
+						infix.Peek().Attached is TernarySecondOperator)
+						operators.Push(infix.Dequeue());
+					// A ":" that meets the ":" of a nested ternary ends that ternary, as in
+					// "a ? b ? c : d : e", so the marker and its "?" are popped together.
+					else if (!(operators.Empty()) &&
+						operators.Peek().Attached is TernarySecondOperator &&
+						infix.Peek().Attached is TernarySecondOperator) {
+						result.Enqueue(operators.Pop());
+						result.Enqueue(operators.Pop());
+					}
+					// Until its ":" arrives, a "?" on top acts as a left bracket for the middle part.
+					else if (operators.Empty() || operators.Peek().Attached is LeftBracket || operators.Peek().Attached is TernaryOperator)
 						operators.Push(infix.Dequeue());
 					else if (operators.Peek().Attached is UnaryOperator && infix.Peek().Attached is UnaryOperator) {
 						// Stacked unary operators stay on the stack so that the innermost one is

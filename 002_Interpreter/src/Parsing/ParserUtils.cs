@@ -507,9 +507,10 @@ namespace Interpreter.Parsing
                         error.AddDetail(operatorToken.Value);
                         context.AddEvent(error);
                     }
-                    // After any operator, even an unrecognised one, the next "+" or "-" is read as
-                    // unary.
-                    afterOperand = false;
+                    // A postfix "++" or "--" ends an operand, so a following "+" or "-" is binary,
+                    // as in "j++ + 1". After any other operator, even an unrecognised one, the next
+                    // "+" or "-" is read as unary.
+                    afterOperand = op is PostIncDecOperator;
                 }
                 else if (iterator.IsCurrent(TokenType.Delimiter, "("))
                 {

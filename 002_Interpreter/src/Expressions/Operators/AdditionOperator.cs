@@ -114,9 +114,25 @@ namespace Interpreter.Expressions.Operators
             {
                 return (decimal)leftValue + (decimal)rightValue;
             }
+            else if (type is UByteType)
+            {
+                return (byte)leftValue + (byte)rightValue;
+            }
+            else if (type is UShortType)
+            {
+                return (ushort)leftValue + (ushort)rightValue;
+            }
+            else if (type is UIntegerType)
+            {
+                return (uint)leftValue + (uint)rightValue;
+            }
+            else if (type is ULongType)
+            {
+                return (ulong)leftValue + (ulong)rightValue;
+            }
             else
             {
-                throw new System.Exception("Could not perform % on operands");
+                throw new System.Exception("Could not perform + on operands");
             }
         }
 

@@ -3,12 +3,15 @@ using Interpreter.Execution;
 using Interpreter.State.Types;
 using Interpreter.State.Values;
 using Interpreter.CSharp;
+using Interpreter.Compilation.Events;
+using Interpreter.Compilation.TypeChecking;
+using Common.Documents;
 
 namespace Interpreter.Expressions.Operators
 {
     /// <summary>
-    /// A prefix cast "(T)x"; the result type is T whatever the operand type, and the conversion
-    /// happens at run time.
+    /// A prefix cast "(T)x"; the result type is T. A cast between boolean and any other type is
+    /// refused; other conversions happen at run time.
     /// </summary>
     internal class CastingOperator : UnaryOperator
     {
@@ -28,6 +31,15 @@ namespace Interpreter.Expressions.Operators
 
         internal override IType TypeCheck(CContext context, IExpression operand)
         {
+            // The same rule as in TypeUtils.CanCastToType.
+            if ((type is BooleanType) ^ (operand.Type is BooleanType))
+            {
+                Error error = new Error(ErrorId.CastFailed, new TextFileInterval(this.SourceInterval, operand.SourceInterval));
+                error.AddDetail(operand.Type.Text);
+                error.AddDetail(type.Text);
+                context.AddEvent(error);
+                return ErrorPseudoType.Type;
+            }
             return type;
         }
 

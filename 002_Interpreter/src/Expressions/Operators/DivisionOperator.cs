@@ -58,6 +58,22 @@ namespace Interpreter.Expressions.Operators
             {
                 return (decimal)leftValue / (decimal)rightValue;
             }
+            else if (type is UByteType)
+            {
+                return (byte)leftValue / (byte)rightValue;
+            }
+            else if (type is UShortType)
+            {
+                return (ushort)leftValue / (ushort)rightValue;
+            }
+            else if (type is UIntegerType)
+            {
+                return (uint)leftValue / (uint)rightValue;
+            }
+            else if (type is ULongType)
+            {
+                return (ulong)leftValue / (ulong)rightValue;
+            }
             else
             {
                 // Any numerical type not listed above ends here and throws.

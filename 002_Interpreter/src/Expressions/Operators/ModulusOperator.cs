@@ -54,6 +54,22 @@ namespace Interpreter.Expressions.Operators
 			{
 				return (decimal)leftValue % (decimal)rightValue;
 			}
+			if (type is UByteType)
+			{
+				return (byte)leftValue % (byte)rightValue;
+			}
+			if (type is UShortType)
+			{
+				return (ushort)leftValue % (ushort)rightValue;
+			}
+			if (type is UIntegerType)
+			{
+				return (uint)leftValue % (uint)rightValue;
+			}
+			if (type is ULongType)
+			{
+				return (ulong)leftValue % (ulong)rightValue;
+			}
 			throw new Exception("Could not perform % on operands");
 		}
 

@@ -39,6 +39,18 @@ namespace Interpreter.Expressions.Operators {
             else if (type is DecimalType) {
                 return (decimal)leftValue * (decimal)rightValue;
             }
+            else if (type is UByteType) {
+                return (byte)leftValue * (byte)rightValue;
+            }
+            else if (type is UShortType) {
+                return (ushort)leftValue * (ushort)rightValue;
+            }
+            else if (type is UIntegerType) {
+                return (uint)leftValue * (uint)rightValue;
+            }
+            else if (type is ULongType) {
+                return (ulong)leftValue * (ulong)rightValue;
+            }
             // Reached for numeric types not listed above.
             throw new Exception("Could not perform * on operands");
         }

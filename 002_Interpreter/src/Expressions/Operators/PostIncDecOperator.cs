@@ -23,15 +23,13 @@ namespace Interpreter.Expressions.Operators
             Variable variable = (Variable)variableReferenceValue.Value;
 
             IValue value = null;
-            // This branch is not joined to the else-if chain below, but the int, long, double and
-            // char cases exclude one another, so at most one branch runs.
             if (variable.Type is IntegerType)
             {
                 int value1 = (int)variable.GetValue(context).Value;
                 value = variable.GetValue(context);
                 variable.SetValue(context, PrimitiveValue.Create(IntegerType.Type, CalculateInteger(value1)));
             }
-            if (variable.Type is LongType)
+            else if (variable.Type is LongType)
             {
                 long value1 = (long)variable.GetValue(context).Value;
                 value = variable.GetValue(context);
@@ -49,7 +47,11 @@ namespace Interpreter.Expressions.Operators
                 value = variable.GetValue(context);
                 variable.SetValue(context, PrimitiveValue.Create(CharacterType.Type, CalculateCharacter(value1)));
             }
-            // For any other variable type nothing changes and null is returned.
+            else if (variable.Type is NumericalType)
+            {
+                value = variable.GetValue(context);
+                variable.SetValue(context, PrimitiveValue.Create((PrimitiveType)variable.Type, CalculateOther((PrimitiveType)variable.Type, value.Value)));
+            }
             return value;
         }
     }

@@ -21,15 +21,23 @@ namespace Interpreter.Expressions.Operators
 		}
 
 		/// <summary>
-		/// Unary plus returns the operand unchanged for any type. Minus handles int, long and
-		/// double and returns null for anything else. In an unchecked context, negating
-		/// int.MinValue gives int.MinValue.
+		/// Unary plus returns the operand unchanged for any type. Minus handles the signed types
+		/// that TypeCheck lets through and returns null for anything else. In an unchecked context,
+		/// negating int.MinValue gives int.MinValue.
 		/// </summary>
 		internal override IValue Operate(EContext context, IValue operand)
 		{
 			if (!this.positiveSign)
 			{
-				if (operand.Type is IntegerType)
+				if (operand.Type is ByteType)
+				{
+					return PrimitiveValue.Create(ByteType.Type, (sbyte)-(sbyte)operand.Value);
+				}
+				else if (operand.Type is ShortType)
+				{
+					return PrimitiveValue.Create(ShortType.Type, (short)-(short)operand.Value);
+				}
+				else if (operand.Type is IntegerType)
 				{
 					return PrimitiveValue.Create(IntegerType.Type, -(int)operand.Value);
 				}
@@ -37,9 +45,17 @@ namespace Interpreter.Expressions.Operators
 				{
 					return PrimitiveValue.Create(LongType.Type, -(long)operand.Value);
 				}
+				else if (operand.Type is FloatType)
+				{
+					return PrimitiveValue.Create(FloatType.Type, -(float)operand.Value);
+				}
 				else if (operand.Type is DoubleType)
 				{
 					return PrimitiveValue.Create(DoubleType.Type, -(double)operand.Value);
+				}
+				else if (operand.Type is DecimalType)
+				{
+					return PrimitiveValue.Create(DecimalType.Type, -(decimal)operand.Value);
 				}
 				else
 				{

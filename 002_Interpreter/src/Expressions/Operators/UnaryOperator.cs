@@ -38,6 +38,18 @@ namespace Interpreter.Expressions.Operators {
 
 		protected abstract char CalculateCharacter(char value);
 
+		/// <summary>
+		/// Steps the numerical types that have no Calculate method of their own; CalculateInteger(0)
+		/// gives the step, 1 or -1. Float is stepped as float. The other types go through decimal,
+		/// which holds all their values exactly, and back, which throws on overflow, as the
+		/// narrowing in NumericalBinaryOperator does.
+		/// </summary>
+		protected object CalculateOther(PrimitiveType type, object value) {
+			if (type is FloatType)
+				return (float)value + CalculateInteger(0);
+			return Convert.ChangeType(Convert.ToDecimal(value) + CalculateInteger(0), type.BackingType);
+		}
+
 		internal override IType TypeCheck(CContext context, IExpression operand) {
 			// The error range runs from the operand's start to the operator's end.
 			TextFileInterval textLocation = new TextFileInterval(SourceInterval.Path, operand.SourceInterval.Start, SourceInterval.End);
@@ -76,8 +88,7 @@ namespace Interpreter.Expressions.Operators {
 
 		/// <summary>
 		/// The operand arrives as a reference to the variable. The variable is updated first and
-		/// then re-read, so the result is the new value. A type outside the four handled ones
-		/// returns null.
+		/// then re-read, so the result is the new value.
 		/// </summary>
 		internal override IValue Operate(EContext context, IValue operand) {
 			VariableReferenceValue referenceValue = (VariableReferenceValue)operand;
@@ -101,6 +112,11 @@ namespace Interpreter.Expressions.Operators {
 			else if (variable.Type is CharacterType) {
 				char value = (char)variable.GetValue(context).Value;
 				variable.SetValue(context, PrimitiveValue.Create(CharacterType.Type, CalculateCharacter(value)));
+				result = variable.GetValue(context);
+			}
+			else if (variable.Type is NumericalType) {
+				object value = variable.GetValue(context).Value;
+				variable.SetValue(context, PrimitiveValue.Create((PrimitiveType)variable.Type, CalculateOther((PrimitiveType)variable.Type, value)));
 				result = variable.GetValue(context);
 			}
 			return result;
