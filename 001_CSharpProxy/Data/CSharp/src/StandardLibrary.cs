@@ -47,6 +47,22 @@ namespace TheNameSpace {
       return new _ps_cl_String( UtilityMethods.ObjectReferenceToString( a ).chars + UtilityMethods.ObjectReferenceToString( b ).chars );
     }
 
+    public static bool operator ==( _ps_cl_String a, _ps_cl_String b ) {
+      return UtilityMethods.ObjectReferenceEqual( a, b );
+    }
+
+    public static bool operator !=( _ps_cl_String a, _ps_cl_String b ) {
+      return !UtilityMethods.ObjectReferenceEqual( a, b );
+    }
+
+    public override bool Equals( object other ) {
+      return UtilityMethods.ObjectReferenceEqual( this, other );
+    }
+
+    public override int GetHashCode() {
+      return chars.GetHashCode();
+    }
+
     public static bool operator <( _ps_cl_String a, _ps_cl_String b ) {
       return string.CompareOrdinal( a.chars, b.chars ) < 0;
     }
