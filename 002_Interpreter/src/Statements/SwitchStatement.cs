@@ -214,7 +214,7 @@ namespace Interpreter.Statements
                         using (context.CreateIndenter())
                         {
                             context.WriteLine(globalCaseFallThroughCheck + " = true;");
-                            caseEntry.ToSourceStatements(context);
+                            caseEntry.ToSourceStatements(context, caseEntries.GetRange(c + 1, caseEntries.Count - c - 1));
                         }
                         context.WriteLine("}");
                         context.WriteLine();
@@ -393,11 +393,11 @@ namespace Interpreter.Statements
                 }
             }
 
-            internal void ToSourceStatements(CSContext context)
+            internal void ToSourceStatements(CSContext context, List<CaseEntry> laterEntries)
             {
-                // A break ends this case's emitted statements. Without one, the following cases'
-                // statements are copied too, because the chain continues.
-                for (Statement stm = entryStatement; stm != null; stm = stm.Next)
+                // A break or a later case's first statement ends this case's emitted statements;
+                // the flag runs the later cases' ifs for fall-through.
+                for (Statement stm = entryStatement; stm != null && !laterEntries.Exists(e => e.entryStatement == stm); stm = stm.Next)
                 {
                     stm.ToSource(context);
                     if (stm is BreakStatement)
