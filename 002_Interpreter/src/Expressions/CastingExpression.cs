@@ -12,10 +12,13 @@ namespace Interpreter.Expressions
 
         public override void ToSource(CSContext context)
         {
+            // Bracketed whole, so that a member access or .ToString() after it applies to the cast.
+            context.Write("( ");
             theOperator.ToSource(context);
             // A space separates the cast operator's text from the operand's text in the output.
             context.Write(" ");
             operand.ToSource(context);
+            context.Write(" )");
         }
     }
 }

@@ -111,16 +111,17 @@ namespace Interpreter.Methods
                 }
 
                 // Virtual
-                if (this is InstanceMethod)
+                if (this is InstanceMethod && access != AccessType.Private)
                 {
                     // InstanceMethod is written as override when the superclass has a method with
-                    // the same name and parameters, otherwise as virtual. This assumes theClass
-                    // and its SuperClass are non-null.
+                    // the same name and parameters, otherwise as virtual (which C# forbids on
+                    // private members and implies on abstract ones). This assumes theClass and
+                    // its SuperClass are non-null.
                     if (theClass.SuperClass.HasInstanceMethod(name, formalParameters))
                     {
                         context.Write("override ");
                     }
-                    else
+                    else if (!IsAbstract)
                     {
                         context.Write("virtual ");
                     }
