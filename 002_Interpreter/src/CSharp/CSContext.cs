@@ -179,7 +179,7 @@ namespace Interpreter.CSharp
 				Write( "Globals." );
 			}
 
-			Write( name.Text );
+			Write( CSUtils.Identifier( name.Text ) );
 		}
 
 		internal void WriteMethodName( NameSourceInterval name )

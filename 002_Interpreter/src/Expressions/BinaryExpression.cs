@@ -122,7 +122,9 @@ namespace Interpreter.Expressions
             // Concatenation converts each non-string side explicitly.
             bool toStringCastNeeded = (theOperator is AdditionOperator || theOperator is AssignmentAdditionOperator) && (TypeUtils.IsStringType(leftOperand.Type) || TypeUtils.IsStringType(rightOperand.Type));
 
-            context.Write("( ");
+            // Arithmetic on two literals is folded by C#, which refuses an overflow there unless
+            // unchecked, while the interpreter wraps it like any other.
+            context.Write(leftOperand is LiteralExpression && rightOperand is LiteralExpression && Type is NumericalType ? "unchecked( " : "( ");
             if (toStringCastNeeded)
             {
                 // Booleans go through a helper, since C# would write them as "True" and "False".
@@ -149,7 +151,7 @@ namespace Interpreter.Expressions
             }
             else
             {
-                leftOperand.ToSource(context);
+                OperandToSource(context, leftOperand);
             }
             context.Write(" ");
 		    theOperator.ToSource(context);
@@ -180,10 +182,25 @@ namespace Interpreter.Expressions
             }
             else
             {
-                rightOperand.ToSource(context);
+                OperandToSource(context, rightOperand);
             }
 		    context.Write(" )");
 		}
+
+        /// <summary>
+        /// Where the interpreter widens an unsigned operand to a signed type, as uint - int to
+        /// long, the operand is cast to it, since C# would keep such arithmetic unsigned.
+        /// </summary>
+        private void OperandToSource(CSContext context, IExpression operand)
+        {
+            if (theOperator is NumericalBinaryOperator && operand.Type is ASymmetricalType && Type is SymmetricalType)
+            {
+                context.Write("(");
+                Type.ToSource(context);
+                context.Write(") ");
+            }
+            operand.ToSource(context);
+        }
 
         private void WrapInMethodCall(CSContext context, string methodName, params IExpression[] expressions)
         {

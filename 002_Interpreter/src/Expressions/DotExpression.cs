@@ -227,14 +227,15 @@ namespace Interpreter.Expressions
             }
             else if (leftOperand.Type is ArrayType)
             {
-                // Array members map onto .NET names: length becomes Length, and getLength(n)
-                // becomes GetLength(n).
+                // Array members map onto .NET names: length becomes Length (GetLength(0) for a
+                // multi-dimensional array, whose length is its first dimension's), and
+                // getLength(n) becomes GetLength(n).
                 if (rightOperand is VariableExpression)
                 {
                     VariableExpression v = (VariableExpression)rightOperand;
                     if (v.Name.Text == "length")
                     {
-                        context.Write("Length");
+                        context.Write(((ArrayType)leftOperand.Type).Dimensions > 1 ? "GetLength( 0 )" : "Length");
                         return;
                     }
                 }

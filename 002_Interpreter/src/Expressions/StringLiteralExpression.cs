@@ -26,11 +26,11 @@ namespace Interpreter.Expressions {
         }
 
         /// <summary>
-        /// Escapes control characters and quotes so the text is a valid C# literal. Backslashes are
-        /// not escaped, so a source backslash passes through unchanged.
+        /// Escapes backslashes, control characters and quotes so the text is a valid C# literal.
         /// </summary>
         public override void ToSource(CSContext context) {
             StringBuilder builder = new StringBuilder(value);
+            builder.Replace("\\", "\\\\");
             builder.Replace("\0", "\\0");
             builder.Replace("\t", "\\t");
             builder.Replace("\r", "\\r");

@@ -86,7 +86,7 @@ class FormalParameter
     internal void ToSource( CSContext context )
       {
         type.ToSource( context );
-        context.Write( " " + name.Text );
+        context.Write( " " + CSUtils.Identifier( name.Text ) );
       }
   }
 }

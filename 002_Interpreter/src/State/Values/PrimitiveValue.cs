@@ -60,7 +60,8 @@ namespace Interpreter.State.Values
         {
             // Emits a C# literal, adding a suffix so the emitted literal keeps the interpreter
             // type, e.g. 5 of LongType becomes "5L". Booleans are lower-cased because CLR prints
-            // "True". Chars are wrapped in single quotes with no escaping.
+            // "True". Chars are wrapped in single quotes, control characters, quotes and
+            // backslashes as \u escapes.
             if (type == LongType.Type)
                 context.Write(value.ToString() + "L");
             else if (type == ULongType.Type)
@@ -74,7 +75,7 @@ namespace Interpreter.State.Values
             else if (type == BooleanType.Type)
                 context.Write(value.ToString().ToLower());
             else if (type == CharacterType.Type)
-                context.Write("'" + value + "'");
+                context.Write(char.IsControl((char)value) || (char)value == '\'' || (char)value == '\\' ? "'\\u" + ((int)(char)value).ToString("x4") + "'" : "'" + value + "'");
             else
                 context.Write(value.ToString());
         }

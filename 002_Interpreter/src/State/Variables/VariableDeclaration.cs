@@ -87,7 +87,7 @@ namespace Interpreter.State.Variables {
         }
 
         internal void ToSourceDeclaration (CSContext context) {
-            context.Write(this.name.Text);
+            context.Write(CSUtils.Identifier(this.name.Text));
         }
 
         /// <summary>
@@ -104,7 +104,7 @@ namespace Interpreter.State.Variables {
             if (global) {
                 context.WriteVariableName(this.name);
             } else {
-                context.Write(this.name.Text);
+                context.Write(CSUtils.Identifier(this.name.Text));
             }
             if (this.expression != null) {
                 if (extraSpaces) {
@@ -112,9 +112,10 @@ namespace Interpreter.State.Variables {
                 } else {
                     context.Write("=");
                 }
-                // C# has no implicit conversion from double to float or decimal, so these targets
-                // get an explicit cast, as in f = (float) ( 1.5 ).
-                if (targetType == FloatType.Type || targetType == DecimalType.Type) {
+                // C# has no implicit conversion from double to float, decimal or an integer type
+                // (a literal too large for int or long is a double), so these targets get an
+                // explicit cast, as in f = (float) ( 1.5 ).
+                if (targetType == FloatType.Type || targetType == DecimalType.Type || (this.expression.Type is DoubleType && !(targetType is DoubleType))) {
                     context.Write("(");
                     targetType.ToSource(context);
                     context.Write(") ( ");
