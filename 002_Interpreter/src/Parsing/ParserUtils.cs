@@ -890,7 +890,7 @@ namespace Interpreter.Parsing
                 iterator.Skip(start);
                 // An empty list such as "()" skips the loop unless the delimiter sequence itself
                 // starts right after start, as it does for "[]" when the delimiters are "]", "[".
-                if (!iterator.IsCurrent(end) || ParserUtils.DelimiterDetected(iterator, delimiters))
+                if (!iterator.IsCurrent(TokenType.Delimiter, end) || ParserUtils.DelimiterDetected(iterator, delimiters))
                 {
                     while (iterator.HasCurrent())
                     {
