@@ -132,6 +132,12 @@ namespace Interpreter.Expressions
                 {
                     WrapInMethodCall(context, "UtilityMethods.BooleanToString", leftOperand);
                 }
+                // Floating point numbers go through a helper, since the .NET Framework writes
+                // fewer digits than the interpreter.
+                else if (leftOperand.Type == FloatType.Type || leftOperand.Type == DoubleType.Type)
+                {
+                    WrapInMethodCall(context, "UtilityMethods.NumberToString", leftOperand);
+                }
                 else if (theOperator is AdditionOperator && (leftOperand.Type == NullReferenceType.Type || (leftOperand.Type is Class && !TypeUtils.IsStringType(leftOperand.Type))))
                 {
                     WrapInMethodCall(context, "UtilityMethods.ObjectReferenceToString", leftOperand);
@@ -161,6 +167,10 @@ namespace Interpreter.Expressions
                 if (rightOperand.Type == BooleanType.Type)
                 {
                     WrapInMethodCall(context, "UtilityMethods.BooleanToString", rightOperand);
+                }
+                else if (rightOperand.Type == FloatType.Type || rightOperand.Type == DoubleType.Type)
+                {
+                    WrapInMethodCall(context, "UtilityMethods.NumberToString", rightOperand);
                 }
                 else if (rightOperand.Type == NullReferenceType.Type || (rightOperand.Type is Class && !TypeUtils.IsStringType(rightOperand.Type)))
                 {

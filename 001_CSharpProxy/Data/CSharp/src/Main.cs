@@ -96,6 +96,26 @@ namespace TheNameSpace {
       return new _ps_cl_String( value ? "true" : "false" );
     }
 
+    /// <summary>
+    /// The fewest digits that read back as the same value, as the interpreter writes a number;
+    /// the .NET Framework's ToString() writes at most 15 (double) or 7 (float).
+    /// </summary>
+    internal static _ps_cl_String NumberToString( double value ) {
+      string text = value.ToString( "G15" );
+      for ( int digits = 16; digits <= 17 && double.Parse( text ) != value; digits++ ) {
+        text = value.ToString( "G" + digits );
+      }
+      return new _ps_cl_String( text );
+    }
+
+    internal static _ps_cl_String NumberToString( float value ) {
+      string text = value.ToString( "G7" );
+      for ( int digits = 8; digits <= 9 && float.Parse( text ) != value; digits++ ) {
+        text = value.ToString( "G" + digits );
+      }
+      return new _ps_cl_String( text );
+    }
+
     internal static _ps_cl_String ObjectReferenceToString( object value ) {
       return value == null ? new _ps_cl_String( "null" ) : ( ( _ps_cl_Object )value )._ps_mt_toString();
     }

@@ -1,10 +1,12 @@
 /*
  * The standard library (Data/Standard Library/stdlib.txt of the interpreter) in C#, under the
- * masked names that the generated code uses. The generated program has no window, so PixelPanel,
- * PixelImage and V3Panel are stand-ins that keep their fields and draw nothing.
+ * masked names that the generated code uses. PixelPanel and V3Panel show their windows with
+ * Windows Forms (Windows.cs).
  */
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
+using System.Drawing;
 using System.IO;
 using System.Reflection;
 using System.Threading;
@@ -129,8 +131,8 @@ namespace TheNameSpace {
 
     internal static void _ps_mt_print( long value ) { _ps_Console.Write( value.ToString() ); }
     internal static void _ps_mt_print( ulong value ) { _ps_Console.Write( value.ToString() ); }
-    internal static void _ps_mt_print( float value ) { _ps_Console.Write( value.ToString() ); }
-    internal static void _ps_mt_print( double value ) { _ps_Console.Write( value.ToString() ); }
+    internal static void _ps_mt_print( float value ) { _ps_Console.Write( UtilityMethods.NumberToString( value ).ToString() ); }
+    internal static void _ps_mt_print( double value ) { _ps_Console.Write( UtilityMethods.NumberToString( value ).ToString() ); }
     internal static void _ps_mt_print( decimal value ) { _ps_Console.Write( value.ToString() ); }
     internal static void _ps_mt_print( bool value ) { _ps_Console.Write( value ? "true" : "false" ); }
     internal static void _ps_mt_print( char value ) { _ps_Console.Write( value.ToString() ); }
@@ -140,7 +142,7 @@ namespace TheNameSpace {
 
     internal static void _ps_mt_terminate() { Environment.Exit( 0 ); }
     internal static double _ps_mt_runtime() { return started.Elapsed.TotalSeconds; }
-    internal static long _ps_mt_currentTimeMillis() { return DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(); }
+    internal static long _ps_mt_currentTimeMillis() { return ( long )( DateTime.UtcNow - new DateTime( 1970, 1, 1 ) ).TotalMilliseconds; }
 
     internal static void _ps_mt_throwRuntimeError( _ps_cl_String errorId ) { throw new Exception( errorId.ToString() ); }
     internal static void _ps_mt_throwRuntimeError( _ps_cl_String errorId, _ps_cl_String detail ) { throw new Exception( errorId + ": " + detail ); }
@@ -151,7 +153,7 @@ namespace TheNameSpace {
     /// keep the program running.
     /// </summary>
     internal static void _ps_mt_tickStart() {
-      MethodInfo handleTick = typeof( Globals ).GetMethod( "_ps_mt_handleTick", BindingFlags.Static | BindingFlags.NonPublic, Type.EmptyTypes );
+      MethodInfo handleTick = typeof( Globals ).GetMethod( "_ps_mt_handleTick", BindingFlags.Static | BindingFlags.NonPublic, null, Type.EmptyTypes, null );
       Thread thread = null;
       thread = new Thread( () => {
         while ( ticks == thread ) {
@@ -380,35 +382,178 @@ namespace TheNameSpace {
 
   internal class _ps_cl_PixelImage : _ps_cl_Object {
 
-    public _ps_cl_Color[][] pixels = new _ps_cl_Color[ 0 ][];
+    public _ps_cl_Color[][] pixels;
 
+    /// <summary>
+    /// A path that is not rooted is relative to the -basepath folder; fully transparent pixels
+    /// stay null.
+    /// </summary>
     public _ps_cl_PixelImage( _ps_cl_String path ) {
+      string file = path.ToString().Replace( '\\', Path.DirectorySeparatorChar );
+      if ( Globals.BasePath != null ) {
+        file = Path.Combine( Globals.BasePath, file );
+      }
+      if ( !File.Exists( file ) ) {
+        throw new FileNotFoundException( "FileNotFoundException", file );
+      }
+      using ( Bitmap bitmap = new Bitmap( file ) ) {
+        pixels = new _ps_cl_Color[ bitmap.Width ][];
+        for ( int x = 0; x < bitmap.Width; x++ ) {
+          pixels[ x ] = new _ps_cl_Color[ bitmap.Height ];
+          for ( int y = 0; y < bitmap.Height; y++ ) {
+            Color color = bitmap.GetPixel( x, y );
+            if ( color.A > 0 ) {
+              pixels[ x ][ y ] = new _ps_cl_Color( color.R, color.G, color.B );
+            }
+          }
+        }
+      }
     }
   }
 
+  /// <summary>
+  /// Draws into a buffer of width * height pixels (0xAARRGGBB, index x + y * width) that
+  /// updatePixels shows in its window.
+  /// </summary>
   internal class _ps_cl_PixelPanel : _ps_cl_Object {
 
     public int width;
     public int height;
     public bool yIsDown = true;
 
+    private readonly int[] buffer;
+    private readonly _ps_PixelWindow window;
+    private readonly List<char> pressed = new List<char>();
+
     public _ps_cl_PixelPanel( int width, int height ) {
+      if ( width <= 0 || height <= 0 ) {
+        throw new ArgumentOutOfRangeException( width <= 0 ? "width" : "height", "ParameterOutOfBounds" );
+      }
       this.width = width;
       this.height = height;
+      buffer = new int[ width * height ];
+      window = _ps_Window.Open( () => new _ps_PixelWindow( this ) );
     }
 
-    public virtual void _ps_mt_setTitle( _ps_cl_String title ) { }
+    public virtual void _ps_mt_setTitle( _ps_cl_String title ) { window.SetTitle( UtilityMethods.ObjectReferenceToString( title ).ToString() ); }
     public virtual void _ps_mt_flipY() { yIsDown = !yIsDown; }
-    public virtual void _ps_mt_drawPixel( int x, int y, _ps_cl_Color color ) { }
-    public virtual void _ps_mt_drawLine( int x1, int y1, int x2, int y2, _ps_cl_Color color ) { }
-    public virtual void _ps_mt_drawRectangle( int x, int y, int width, int height, _ps_cl_Color color ) { }
-    public virtual void _ps_mt_fillRectangle( int x, int y, int width, int height, _ps_cl_Color color ) { }
-    public virtual void _ps_mt_drawImage( int x, int y, _ps_cl_PixelImage image ) { }
-    public virtual void _ps_mt_clear( _ps_cl_Color color ) { }
-    public virtual void _ps_mt_updatePixels() { }
+    public virtual void _ps_mt_updatePixels() { window.Show( buffer ); }
+
+    public virtual void _ps_mt_clear( _ps_cl_Color color ) {
+      _ps_mt_fillRectangle( 0, 0, width, height, color );
+    }
+
+    /// <summary>
+    /// An index outside the buffer is ignored; an x outside 0..width-1 wraps to a neighbouring row,
+    /// as in the IDE's window.
+    /// </summary>
+    public virtual void _ps_mt_drawPixel( int x, int y, _ps_cl_Color color ) {
+      int i = x + y * width;
+      if ( 0 <= i && i < buffer.Length ) {
+        buffer[ i ] = ToArgb( color );
+      }
+    }
+
+    /// <summary>
+    /// Bresenham's algorithm; the minor axis steps when twice the error is positive, and both end
+    /// points are drawn.
+    /// </summary>
+    public virtual void _ps_mt_drawLine( int x1, int y1, int x2, int y2, _ps_cl_Color color ) {
+      int dx = Math.Abs( x2 - x1 ), sx = x2 < x1 ? -1 : 1;
+      int dy = Math.Abs( y2 - y1 ), sy = y2 < y1 ? -1 : 1;
+      bool steep = dy > dx;
+      int major = steep ? dy : dx;
+      int minor = steep ? dx : dy;
+      int delta = 2 * minor - major;
+      _ps_mt_drawPixel( x1, y1, color );
+      for ( int i = 0; i < major; i++ ) {
+        if ( delta > 0 ) {
+          if ( steep ) { x1 += sx; } else { y1 += sy; }
+          delta -= 2 * major;
+        }
+        delta += 2 * minor;
+        if ( steep ) { y1 += sy; } else { x1 += sx; }
+        _ps_mt_drawPixel( x1, y1, color );
+      }
+    }
+
+    public virtual void _ps_mt_drawRectangle( int x, int y, int width, int height, _ps_cl_Color color ) {
+      _ps_mt_fillRectangle( x, y, width, 1, color );
+      _ps_mt_fillRectangle( x, y + height - 1, width, 1, color );
+      _ps_mt_fillRectangle( x, y + 1, 1, height - 2, color );
+      _ps_mt_fillRectangle( x + width - 1, y + 1, 1, height - 2, color );
+    }
+
+    /// <summary>
+    /// The rectangle is clipped to the buffer.
+    /// </summary>
+    public virtual void _ps_mt_fillRectangle( int x, int y, int width, int height, _ps_cl_Color color ) {
+      int argb = ToArgb( color );
+      for ( int py = Math.Max( 0, y ); py < Math.Min( y + height, this.height ); py++ ) {
+        for ( int px = Math.Max( 0, x ); px < Math.Min( x + width, this.width ); px++ ) {
+          buffer[ px + py * this.width ] = argb;
+        }
+      }
+    }
+
+    /// <summary>
+    /// Null pixels are transparent. With y pointing up, row dy is drawn at y - dy, so the picture
+    /// still appears upright.
+    /// </summary>
+    public virtual void _ps_mt_drawImage( int x, int y, _ps_cl_PixelImage image ) {
+      for ( int dx = 0; dx < image.pixels.Length; dx++ ) {
+        for ( int dy = 0; dy < image.pixels[ dx ].Length; dy++ ) {
+          if ( image.pixels[ dx ][ dy ] != null ) {
+            _ps_mt_drawPixel( x + dx, yIsDown ? y + dy : y - dy, image.pixels[ dx ][ dy ] );
+          }
+        }
+      }
+    }
+
     public virtual void _ps_mt_fireMouseClicked( int x, int y ) { }
     public virtual void _ps_mt_fireKeyDown( char c ) { }
     public virtual void _ps_mt_fireKeyUp( char c ) { }
+
+    /// <summary>
+    /// The program's handleMouseClick(int, int) runs when it is declared, and fireMouseClicked
+    /// always; each on a thread of its own.
+    /// </summary>
+    internal void OnMouseClicked( int x, int y ) {
+      Dispatch( "_ps_mt_handleMouseClick", new object[] { x, y } );
+      new Thread( () => _ps_mt_fireMouseClicked( x, y ) ).Start();
+    }
+
+    /// <summary>
+    /// A key that is already down (a repeat) is not passed on again.
+    /// </summary>
+    internal void OnKeyDown( char c ) {
+      if ( !pressed.Contains( c ) ) {
+        pressed.Add( c );
+        Dispatch( "_ps_mt_handleKeyDown", new object[] { c } );
+        new Thread( () => _ps_mt_fireKeyDown( c ) ).Start();
+      }
+    }
+
+    internal void OnKeyUp( char c ) {
+      if ( pressed.Remove( c ) ) {
+        Dispatch( "_ps_mt_handleKeyUp", new object[] { c } );
+        new Thread( () => _ps_mt_fireKeyUp( c ) ).Start();
+      }
+    }
+
+    private static void Dispatch( string name, object[] arguments ) {
+      MethodInfo method = typeof( Globals ).GetMethod( name, BindingFlags.Static | BindingFlags.NonPublic, null, Type.GetTypeArray( arguments ), null );
+      if ( method != null ) {
+        new Thread( () => method.Invoke( null, arguments ) ).Start();
+      }
+    }
+
+    /// <summary>
+    /// Keeps the low byte of each component, with alpha fixed at 0xFF.
+    /// </summary>
+    private static int ToArgb( _ps_cl_Color color ) {
+      return unchecked( ( int )0xFF000000 ) | ( color.r & 0xFF ) << 16 | ( color.g & 0xFF ) << 8 | ( color.b & 0xFF );
+    }
   }
 
   internal class _ps_cl_V3Panel : _ps_cl_Object {
@@ -416,11 +561,17 @@ namespace TheNameSpace {
     public int width;
     public int height;
 
+    private readonly _ps_V3Window window;
+
     public _ps_cl_V3Panel( int width, int height ) {
+      if ( width <= 0 || height <= 0 ) {
+        throw new ArgumentOutOfRangeException( width <= 0 ? "width" : "height", "ParameterOutOfBounds" );
+      }
       this.width = width;
       this.height = height;
+      window = _ps_Window.Open( () => new _ps_V3Window( width, height ) );
     }
 
-    public virtual void _ps_mt_setTitle( _ps_cl_String title ) { }
+    public virtual void _ps_mt_setTitle( _ps_cl_String title ) { window.SetTitle( UtilityMethods.ObjectReferenceToString( title ).ToString() ); }
   }
 }
