@@ -324,7 +324,8 @@ namespace ProgrammingStudio
     /// <summary>
     /// Builds the view of a newly opened source. The bracket checker must annotate before the
     /// bracket problems are shown, and the bracket-pair visitor needs the pane's caret, so it
-    /// comes after the tab.
+    /// comes after the tab. The focus stays where it is, so that a new file's name stays editable
+    /// in the tree; the callers that open a file for editing focus the pane themselves.
     /// </summary>
     internal ReferenceMediator SetupSourceView(Source source)
     {
@@ -354,7 +355,6 @@ namespace ProgrammingStudio
       mediators.Add(mediator);
       sourceTabs.Items.Add(tab);
       tab.Select();
-      new DelayedFocusSetter(mediator.Get<SourcePane>());
       ServiceLocator.I.Get<ErrorMediatorService>().UpdateSourceView(source.Path);
       return mediator;
     }

@@ -67,7 +67,7 @@ namespace ProgrammingStudio.Commands
 
         protected override void ExecuteHook()
         {
-            ServiceLocator.I.Get<OpenedSourceFileService>().OpenSourceFile(filename);
+            ServiceLocator.I.Get<ApplicationWindow>().NavigateTo(filename);
         }
     }
 }

@@ -26,8 +26,7 @@ namespace ProgrammingStudio.Commands
 			// ShowDialog returns a nullable bool, so cancel and a null result both skip opening.
 			if (result == true)
 			{
-				OpenedSourceFileService openedSourceFileSvc = ServiceLocator.I.Get<OpenedSourceFileService>();
-				openedSourceFileSvc.OpenSourceFile(dlg.FileName);
+				ServiceLocator.I.Get<ApplicationWindow>().NavigateTo(dlg.FileName);
 			}
 		}
 	}

@@ -149,13 +149,13 @@ namespace ProgrammingStudio.Gui {
                 get { return error.GetMessage(); }
             }
             /// <summary>
-            /// Shows "-" when there is no interval or it is empty, matching the case where
-            /// double-click cannot jump to a line.
+            /// Counted from one, as the editor's line numbers. Shows "-" when there is no interval
+            /// or it is empty, matching the case where double-click cannot jump to a line.
             /// </summary>
             public string Line{
                 get {
                     if (error.TextInterval != null && !error.TextInterval.IsEmpty){
-                        return error.TextInterval.Start.Line.ToString();
+                        return (error.TextInterval.Start.Line + 1).ToString();
                     }else{
                         return "-";
                     }

@@ -36,6 +36,7 @@ namespace ProgrammingStudio.Gui.PixelPanels {
             // Nearest-neighbour scaling keeps each logical pixel a sharp square when the image is
             // enlarged.
             image.SetValue(RenderOptions.BitmapScalingModeProperty, BitmapScalingMode.NearestNeighbor);
+            image.RenderTransformOrigin = new Point(0.5, 0.5);
             this.Children.Add(image);
             this.SizeChanged += OnSizeChanged;
             this.MouseDown += OnMouseDown;
@@ -65,8 +66,8 @@ namespace ProgrammingStudio.Gui.PixelPanels {
             if (y < 0 || height <= y) {
                 return;
             }
-            // With flipY on, row 0 is reported at the bottom, so clicks match a y-up coordinate
-            // system.
+            // With flipY on, row 0 is shown and reported at the bottom, so clicks match a y-up
+            // coordinate system.
             if (this.flipY) {
                 y = this.height - 1 - y;
             }
@@ -75,8 +76,12 @@ namespace ProgrammingStudio.Gui.PixelPanels {
             }
         }
 
+        /// <summary>
+        /// The picture turns upside down with the y axis, so that clicks and drawing agree.
+        /// </summary>
         internal void FlipY() {
             this.flipY = !this.flipY;
+            image.RenderTransform = new ScaleTransform(1, this.flipY ? -1 : 1);
         }
 
         /// <summary>

@@ -11,6 +11,8 @@ using Common.Documents;
 using Common.Documents.Annotations;
 using Common.Gui.Documents.TextCompletion;
 using Common.Gui.Documents.TextDocumentDecorations;
+using Common.Services;
+using Common.Settings;
 
 namespace Common.Gui.Documents {
 
@@ -23,7 +25,17 @@ namespace Common.Gui.Documents {
     public class TextDocumentPane : Canvas {
 
         public const int TEXT_BASE_Z = 10;
-        internal const double FONT_SIZE = 13;
+
+        /// <summary>
+        /// The settings that the pane and its line numbers are drawn with.
+        /// </summary>
+        private static readonly string[] SETTINGS = {
+            "TextDocumentFontSize", "TextDocumentFontFamilyName", "TextDocumentFontWeight", "TextDocumentColorTheme",
+            "TextDocumentBackgroundColor", "TextDocumentBackgroundRectangles", "TextDocumentBackgroundRectangleColor",
+            "TextDocumentLeftMargin", "TextDocumentTopMargin", "ShowNewLines", "AutoCodeCompletion",
+            "LineNumberFontFamilyName", "LineNumberBackgroundColor", "LineNumberBackgroundRectangleColor",
+            "LineNumberLeftMargin", "LineNumberRightMargin"
+        };
 
         protected ReferenceMediator mediator;
         protected TextCaret caret;
@@ -39,6 +51,8 @@ namespace Common.Gui.Documents {
         private readonly Popup completionPopup;
         private readonly ListBox completionList;
         private TextLocation anchor;
+        private Brush rectangleBrush;
+        private bool autoCodeCompletion;
 
         public TextDocumentPane(ReferenceMediator mediator) {
             this.mediator = mediator;
@@ -47,16 +61,10 @@ namespace Common.Gui.Documents {
             caret = new TextCaret(document);
             markedArea = new MarkedArea();
 
-            Typeface = new Typeface("Consolas");
-            var sample = new FormattedText("M", CultureInfo.InvariantCulture, FlowDirection.LeftToRight, Typeface, FONT_SIZE, Brushes.Black, 1.0);
-            CharWidth = sample.WidthIncludingTrailingWhitespace;
-            LineHeight = Math.Ceiling(Typeface.FontFamily.LineSpacing * FONT_SIZE);
-
             Focusable = true;
             FocusVisualStyle = null;
-            Background = Brushes.White;
             Cursor = Cursors.IBeam;
-            caretView = new Rectangle { Width = 1.5, Height = LineHeight, Fill = Brushes.Black, Visibility = Visibility.Hidden };
+            caretView = new Rectangle { Width = 1.5, Fill = Brushes.Black, Visibility = Visibility.Hidden };
             SetZIndex(caretView, TEXT_BASE_Z + 1);
             Children.Add(caretView);
 
@@ -72,10 +80,13 @@ namespace Common.Gui.Documents {
             GotFocus += OnGotFocus;
             IsKeyboardFocusedChanged += OnKeyboardFocusChanged;
             Loaded += OnLoaded;
-            SyncLineViews();
-            ShowAnnotation();
-            Refresh();
+            ApplySettings();
         }
+
+        /// <summary>
+        /// Raised when the pane has read the settings again, for the line numbers and the layout.
+        /// </summary>
+        public event SenderlessEventHandler SettingsApplied;
 
         public TextDocument Document {
             get { return document; }
@@ -104,6 +115,17 @@ namespace Common.Gui.Documents {
 
         internal Typeface Typeface { get; private set; }
 
+        internal double FontSize { get; private set; }
+
+        /// <summary>
+        /// The room left of and above the text.
+        /// </summary>
+        internal double LeftMargin { get; private set; }
+
+        internal double TopMargin { get; private set; }
+
+        internal bool ShowNewLines { get; private set; }
+
         internal double CharWidth { get; private set; }
 
         internal double LineHeight { get; private set; }
@@ -114,15 +136,77 @@ namespace Common.Gui.Documents {
                 for (int i = 0; i < document.Count; i++) {
                     longest = Math.Max(longest, document[i].LengthWithoutNewLine);
                 }
-                return (longest + 2) * CharWidth;
+                return LeftMargin + (longest + 2) * CharWidth;
             }
         }
 
         internal double ExtentHeight {
-            get { return (document.Count + 1) * LineHeight; }
+            get { return TopMargin + (document.Count + 1) * LineHeight; }
         }
 
         public virtual void OnSettingsChanged(string key, object value) {
+            if (Array.IndexOf(SETTINGS, key) >= 0) {
+                ApplySettings();
+                if (SettingsApplied != null) {
+                    SettingsApplied();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Reads the font, the colours, the margins (in characters and lines), the alternating line
+        /// backgrounds, the newline marks and automatic completion, and draws the lines anew.
+        /// </summary>
+        private void ApplySettings() {
+            SettingsService settings = ServiceLocator.I.Get<SettingsService>();
+            FontSize = settings.Get("TextDocumentFontSize", 13.0);
+            Typeface = new Typeface(new FontFamily(settings.Get("TextDocumentFontFamilyName", "Consolas")), FontStyles.Normal,
+                settings.Get("TextDocumentFontWeight", FontWeights.Normal), FontStretches.Normal);
+            var sample = new FormattedText("M", CultureInfo.InvariantCulture, FlowDirection.LeftToRight, Typeface, FontSize, Brushes.Black, 1.0);
+            CharWidth = sample.WidthIncludingTrailingWhitespace;
+            LineHeight = Math.Ceiling(Typeface.FontFamily.LineSpacing * FontSize);
+            LeftMargin = settings.Get("TextDocumentLeftMargin", 0.0) * CharWidth;
+            TopMargin = settings.Get("TextDocumentTopMargin", 0.0) * LineHeight;
+            Background = new SolidColorBrush(ThemeColor(settings.Get("TextDocumentBackgroundColor", Colors.White)));
+            rectangleBrush = settings.Get("TextDocumentBackgroundRectangles", false)
+                ? new SolidColorBrush(ThemeColor(settings.Get("TextDocumentBackgroundRectangleColor", Colors.WhiteSmoke))) : null;
+            ShowNewLines = settings.Get("ShowNewLines", false);
+            autoCodeCompletion = settings.Get("AutoCodeCompletion", true);
+            caretView.Height = LineHeight;
+            foreach (TextLineView view in lineViews) {
+                Children.Remove(view);
+            }
+            lineViews.Clear();
+            SyncLineViews();
+            ShowAnnotation();
+            Refresh();
+        }
+
+        /// <summary>
+        /// The colour settings hold the colours of the blue theme; the white theme takes their
+        /// lightness in grey, and the green theme swaps their green and blue.
+        /// </summary>
+        internal static Color ThemeColor(Color color) {
+            switch (ServiceLocator.I.Get<SettingsService>().Get("TextDocumentColorTheme", "blue")) {
+                case "white":
+                    byte grey = (byte)((color.R + color.G + color.B) / 3);
+                    return Color.FromArgb(color.A, grey, grey, grey);
+                case "green":
+                    return Color.FromArgb(color.A, color.R, color.B, color.G);
+            }
+            return color;
+        }
+
+        /// <summary>
+        /// Every other line is drawn on the rectangle colour, when the settings ask for it.
+        /// </summary>
+        protected override void OnRender(DrawingContext drawingContext) {
+            base.OnRender(drawingContext);
+            if (rectangleBrush != null) {
+                for (int line = 1; line < document.Count; line += 2) {
+                    drawingContext.DrawRectangle(rectangleBrush, null, new Rect(0, TopMargin + line * LineHeight, ActualWidth, LineHeight));
+                }
+            }
         }
 
         protected virtual void OnGotFocus(object sender, RoutedEventArgs e) {
@@ -338,13 +422,15 @@ namespace Common.Gui.Documents {
                     SetZIndex(view, TEXT_BASE_Z);
                     Children.Add(view);
                 }
-                SetTop(view, i * LineHeight);
+                SetLeft(view, LeftMargin);
+                SetTop(view, TopMargin + i * LineHeight);
                 views.Add(view);
             }
             foreach (TextLineView view in oldViews.Values) {
                 Children.Remove(view);
             }
             lineViews = views;
+            InvalidateVisual();
         }
 
         private void ShowAnnotation() {
@@ -361,6 +447,8 @@ namespace Common.Gui.Documents {
                     TextDocumentViewDecoration decoration = CreateDecoration(annotation);
                     if (decoration != null) {
                         UIElement element = decoration.CreateElement(CharWidth, LineHeight);
+                        SetLeft(element, LeftMargin + GetLeft(element));
+                        SetTop(element, TopMargin + GetTop(element));
                         SetZIndex(element, decoration.Z);
                         Children.Add(element);
                         decorations.Add(element);
@@ -373,8 +461,8 @@ namespace Common.Gui.Documents {
         /// Draws the caret and the marked area where they are now.
         /// </summary>
         private void Refresh() {
-            SetLeft(caretView, caret.Location.Column * CharWidth);
-            SetTop(caretView, caret.Location.Line * LineHeight);
+            SetLeft(caretView, LeftMargin + caret.Location.Column * CharWidth);
+            SetTop(caretView, TopMargin + caret.Location.Line * LineHeight);
             foreach (UIElement marking in markings) {
                 Children.Remove(marking);
             }
@@ -395,8 +483,8 @@ namespace Common.Gui.Documents {
                 int from = line == start.Line ? start.Column : 0;
                 int to = line == end.Line ? end.Column : document[line].LengthWithoutNewLine + 1;
                 var marking = new Rectangle { Width = (to - from) * CharWidth, Height = LineHeight, Fill = Brushes.LightSkyBlue };
-                SetLeft(marking, from * CharWidth);
-                SetTop(marking, line * LineHeight);
+                SetLeft(marking, LeftMargin + from * CharWidth);
+                SetTop(marking, TopMargin + line * LineHeight);
                 SetZIndex(marking, TEXT_BASE_Z - 1);
                 Children.Add(marking);
                 markings.Add(marking);
@@ -452,7 +540,7 @@ namespace Common.Gui.Documents {
         }
 
         private TextLocation LocationAt(Point point) {
-            return document.Clamp(new TextLocation((int)Math.Round(point.X / CharWidth), (int)Math.Max(0, point.Y / LineHeight)));
+            return document.Clamp(new TextLocation((int)Math.Round((point.X - LeftMargin) / CharWidth), (int)Math.Max(0, (point.Y - TopMargin) / LineHeight)));
         }
 
         protected override void OnTextInput(TextCompositionEventArgs e) {
@@ -654,11 +742,12 @@ namespace Common.Gui.Documents {
 
         /// <summary>
         /// Opens, refreshes or closes the completion list for the word before the caret. Forced, it
-        /// opens even without a word, with the first entry chosen.
+        /// opens even without a word, with the first entry chosen; else it opens only with
+        /// automatic completion on.
         /// </summary>
         private void UpdateCompletion(bool forced) {
             string prefix = PrefixBeforeCaret();
-            if (!forced && (prefix.Length == 0 || !ActivateTextCompletionHook(prefix))) {
+            if (!forced && (prefix.Length == 0 || !(autoCodeCompletion || completionPopup.IsOpen) || !ActivateTextCompletionHook(prefix))) {
                 CloseCompletion();
                 return;
             }
@@ -669,8 +758,8 @@ namespace Common.Gui.Documents {
             }
             completionList.ItemsSource = entries;
             completionList.SelectedIndex = forced ? 0 : -1;
-            completionPopup.HorizontalOffset = (caret.Location.Column - prefix.Length) * CharWidth;
-            completionPopup.VerticalOffset = (caret.Location.Line + 1) * LineHeight;
+            completionPopup.HorizontalOffset = LeftMargin + (caret.Location.Column - prefix.Length) * CharWidth;
+            completionPopup.VerticalOffset = TopMargin + (caret.Location.Line + 1) * LineHeight;
             completionPopup.IsOpen = true;
         }
 

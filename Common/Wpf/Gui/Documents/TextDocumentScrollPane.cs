@@ -38,6 +38,12 @@ namespace Common.Gui.Documents {
             SizeChanged += delegate { DoLayout(); };
             pane.Document.Changed += delegate { DoLayout(); };
             pane.Caret.Moved += ShowCaret;
+            pane.SettingsApplied += delegate {
+                if (lineNumberPanel != null) {
+                    lineNumberPanel.ApplySettings();
+                }
+                DoLayout();
+            };
         }
 
         /// <summary>
@@ -119,8 +125,8 @@ namespace Common.Gui.Documents {
         }
 
         private void ShowCaret() {
-            double x = pane.Caret.Location.Column * pane.CharWidth;
-            double y = pane.Caret.Location.Line * pane.LineHeight;
+            double x = pane.LeftMargin + pane.Caret.Location.Column * pane.CharWidth;
+            double y = pane.TopMargin + pane.Caret.Location.Line * pane.LineHeight;
             double height = viewport.Height;
             if (y < vScrollBar.Value) {
                 vScrollBar.Value = y;

@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Documents;
+using System.Windows.Media;
 using Common.Documents;
 using Common.Documents.Annotations;
 using Common.Gui.Documents.TextLineViewDecorations;
@@ -27,7 +29,8 @@ namespace Common.Gui.Documents {
             Height = pane.LineHeight;
             textBlock = new TextBlock {
                 FontFamily = pane.Typeface.FontFamily,
-                FontSize = TextDocumentPane.FONT_SIZE,
+                FontWeight = pane.Typeface.Weight,
+                FontSize = pane.FontSize,
                 LineHeight = pane.LineHeight,
                 LineStackingStrategy = LineStackingStrategy.BlockLineHeight
             };
@@ -65,6 +68,9 @@ namespace Common.Gui.Documents {
                     textBlock.Inlines.Add(piece);
                     start = column;
                 }
+            }
+            if (pane.ShowNewLines && line.EndsWithNewline) {
+                textBlock.Inlines.Add(new Run("\u00B6") { Foreground = Brushes.Gray });
             }
             UpdateVisualAnnotation(annotation);
         }
