@@ -67,7 +67,7 @@ namespace Interpreter.CSharp
 
 		/// <summary>
 		/// Strips one "( " at the cursor and the closing " )" at the end, two characters each, as
-		/// written by the emitters.
+		/// written by the emitters, when the one closes the other.
 		/// </summary>
 		public void RemovePossibleParanteses( Cursor start )
 		{
@@ -79,13 +79,55 @@ namespace Interpreter.CSharp
 				var endLine = lines.Last();
 
 				if( startLine.Text[ start.Index ] == '(' &&
-					endLine.Text[ endLine.Text.Length - 1 ] == ')' )
+					ClosingBracket( start ) == endLine.Text.Length - 1 )
 				{
 					endLine.Text = endLine.Text.RemoveTail( 2 );
 					startLine.Text = startLine.Text.Remove( start.Index, 2 );
 				}
 			}
 			catch { }
+		}
+
+		/// <summary>
+		/// The index, in the last line, of the bracket that closes the one at the cursor; -1 when
+		/// it closes before the last line. Brackets in string and character literals don't count.
+		/// </summary>
+		private int ClosingBracket( Cursor start )
+		{
+			int depth = 0;
+			char quote = '\0';
+			for( int line = start.Line; line < lines.Count; line++ )
+			{
+				string text = lines[ line ].Text;
+				for( int i = line == start.Line ? start.Index : 0; i < text.Length; i++ )
+				{
+					char c = text[ i ];
+					if( quote != '\0' )
+					{
+						if( c == '\\' )
+						{
+							i++;
+						}
+						else if( c == quote )
+						{
+							quote = '\0';
+						}
+					}
+					else if( c == '"' || c == '\'' )
+					{
+						quote = c;
+					}
+					else if( c == '(' )
+					{
+						depth++;
+					}
+					else if( c == ')' && --depth == 0 )
+					{
+						return line == lines.Count - 1 ? i : -1;
+					}
+				}
+			}
+			return -1;
 		}
 
 		public void WriteLine()
