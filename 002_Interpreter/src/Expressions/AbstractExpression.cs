@@ -117,6 +117,20 @@ namespace Interpreter.Expressions {
 
 		public abstract void ToSource(CSContext context);
 
+		/// <summary>
+		/// C# computes arithmetic on char, byte, ubyte, short and ushort as int, where the
+		/// interpreter keeps the narrow type. For such a type this writes "( (type) " and returns
+		/// true, and the caller closes it with " )".
+		/// </summary>
+		protected bool NarrowingCastToSource(CSContext context) {
+			if (!(Type is NumericalType) || ((NumericalType)Type).ValueRangeIndex >= ValueRangeIndex.Integer)
+				return false;
+			context.Write("( (");
+			Type.ToSource(context);
+			context.Write(") ");
+			return true;
+		}
+
 
 		#region Miscellaneous
 

@@ -122,6 +122,7 @@ namespace Interpreter.Expressions
             // Concatenation converts each non-string side explicitly.
             bool toStringCastNeeded = (theOperator is AdditionOperator || theOperator is AssignmentAdditionOperator) && (TypeUtils.IsStringType(leftOperand.Type) || TypeUtils.IsStringType(rightOperand.Type));
 
+            bool narrowed = theOperator is NumericalBinaryOperator && NarrowingCastToSource(context);
             // Arithmetic on two literals is folded by C#, which refuses an overflow there unless
             // unchecked, while the interpreter wraps it like any other.
             context.Write(leftOperand is LiteralExpression && rightOperand is LiteralExpression && Type is NumericalType ? "unchecked( " : "( ");
@@ -194,7 +195,7 @@ namespace Interpreter.Expressions
             {
                 OperandToSource(context, rightOperand);
             }
-		    context.Write(" )");
+		    context.Write(narrowed ? " ) )" : " )");
 		}
 
         /// <summary>

@@ -12,7 +12,10 @@ namespace Interpreter.Expressions
         {
             // Leading space keeps nested signs apart, so "- -x" never becomes "--x".
             context.Write(" ");
+            bool narrowed = NarrowingCastToSource(context);
             base.ToSource(context);
+            if (narrowed)
+                context.Write(" )");
         }
     }
 }
