@@ -52,17 +52,24 @@ namespace Interpreter.Tests {
 
         /// <summary>
         /// Runs under an X server (xvfb-run); xdotool finds the window by its title and clicks the
-        /// middle of its middle pixel.
+        /// middle of its middle pixel. The image is read beside the program, as the IDE passes it.
         /// </summary>
         [Fact]
         public void APixelProgramRunAsCSharpOpensItsWindowAndAnswersAClick() {
             CSharpService service = Build(
                 "void handleMouseClick(int x, int y) { print(\"clicked \" + x + \" \" + y); println(); }\n" +
+                "PixelImage img = new PixelImage(\"img.png\");\n" +
+                "print(img.pixels.length + \" \" + img.pixels[0][0].r); println();\n" +
                 "PixelPanel panel = new PixelPanel(11, 11);\n" +
                 "panel.setTitle(\"Clicks\");\n" +
                 "panel.drawLine(0, 0, 10, 10, new Color(255, 255, 0));\n" +
+                "panel.drawImage(0, 0, img);\n" +
                 "panel.updatePixels();\n");
-            Assert.True(service.Execute("Data/CSharp/bin/Release", "Program.exe", null, this));
+            using (var image = new System.Drawing.Bitmap(3, 2)) {
+                image.SetPixel(0, 0, System.Drawing.Color.FromArgb(200, 10, 20));
+                image.Save(Path.Combine(AppContext.BaseDirectory, "img.png"));
+            }
+            Assert.True(service.Execute("Data/CSharp/bin/Release", "Program.exe", AppContext.BaseDirectory, this));
             try {
                 string window = "";
                 WaitUntil(() => (window = Xdotool("search --onlyvisible --name ^Clicks$")) != "");
@@ -70,8 +77,8 @@ namespace Interpreter.Tests {
                 window = window.Split('\n')[0];
                 Match size = Regex.Match(Xdotool("getwindowgeometry " + window), @"(\d+)x(\d+)");
                 Xdotool("mousemove --window " + window + " " + int.Parse(size.Groups[1].Value) / 2 + " " + int.Parse(size.Groups[2].Value) / 2 + " click 1");
-                WaitUntil(() => output.Text.Contains("\n"));
-                Assert.Equal("clicked 5 5", output.Text.Trim());
+                WaitUntil(() => output.Text.Contains("clicked"));
+                Assert.Equal("3 200\nclicked 5 5", output.Text.Trim());
             } finally {
                 service.StopExecution();
                 WaitUntil(() => service.State == CSharpExecuteState.Stopped);

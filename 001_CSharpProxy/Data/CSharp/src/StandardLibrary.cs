@@ -382,11 +382,11 @@ namespace TheNameSpace {
 
   internal class _ps_cl_PixelImage : _ps_cl_Object {
 
-    public _ps_cl_Color[][] pixels;
+    public _ps_cl_Color[,] pixels;
 
     /// <summary>
     /// A path that is not rooted is relative to the -basepath folder; fully transparent pixels
-    /// stay null.
+    /// stay null. Pixels are [x, y], a rectangular array as the generator writes every 2-D array.
     /// </summary>
     public _ps_cl_PixelImage( _ps_cl_String path ) {
       string file = path.ToString().Replace( '\\', Path.DirectorySeparatorChar );
@@ -397,13 +397,12 @@ namespace TheNameSpace {
         throw new FileNotFoundException( "FileNotFoundException", file );
       }
       using ( Bitmap bitmap = new Bitmap( file ) ) {
-        pixels = new _ps_cl_Color[ bitmap.Width ][];
+        pixels = new _ps_cl_Color[ bitmap.Width, bitmap.Height ];
         for ( int x = 0; x < bitmap.Width; x++ ) {
-          pixels[ x ] = new _ps_cl_Color[ bitmap.Height ];
           for ( int y = 0; y < bitmap.Height; y++ ) {
             Color color = bitmap.GetPixel( x, y );
             if ( color.A > 0 ) {
-              pixels[ x ][ y ] = new _ps_cl_Color( color.R, color.G, color.B );
+              pixels[ x, y ] = new _ps_cl_Color( color.R, color.G, color.B );
             }
           }
         }
@@ -501,10 +500,10 @@ namespace TheNameSpace {
     /// still appears upright.
     /// </summary>
     public virtual void _ps_mt_drawImage( int x, int y, _ps_cl_PixelImage image ) {
-      for ( int dx = 0; dx < image.pixels.Length; dx++ ) {
-        for ( int dy = 0; dy < image.pixels[ dx ].Length; dy++ ) {
-          if ( image.pixels[ dx ][ dy ] != null ) {
-            _ps_mt_drawPixel( x + dx, yIsDown ? y + dy : y - dy, image.pixels[ dx ][ dy ] );
+      for ( int dx = 0; dx < image.pixels.GetLength( 0 ); dx++ ) {
+        for ( int dy = 0; dy < image.pixels.GetLength( 1 ); dy++ ) {
+          if ( image.pixels[ dx, dy ] != null ) {
+            _ps_mt_drawPixel( x + dx, yIsDown ? y + dy : y - dy, image.pixels[ dx, dy ] );
           }
         }
       }
