@@ -589,11 +589,15 @@ namespace Interpreter.Execution
                 }
                 else
                 {
+                    // A label gives no statement; it goes to the statement after it.
                     Statement statement =
                         ParserUtils.ParseAndAddStatement(
                             context, iterator, element, qualifiers, statements, false
                         );
-                    statement.IsGlobal = true;
+                    if (statement != null)
+                    {
+                        statement.IsGlobal = true;
+                    }
                 }
 
                 preConditions.Clear();

@@ -65,9 +65,10 @@ namespace Interpreter.Statements
 
         internal override void ToSource(CSContext context)
         {
+            // A labelled break goes past the end of its loop (see Statement.LabelBlockEndToSource).
             if (label != null)
             {
-                return;
+                context.WriteLine("goto _ps_break_" + label + ";");
             }
             else
             {

@@ -41,11 +41,11 @@ namespace Interpreter.Statements {
         }
 
         /// <summary>
-        /// A labelled continue writes nothing to the C# output; only the unlabelled form is
-        /// emitted.
+        /// A labelled continue goes to the end of its loop's body (see Statement.LoopBodyToSource).
         /// </summary>
         internal override void ToSource(CSContext context) {
             if (label != null) {
+                context.WriteLine("goto _ps_continue_" + label + ";");
                 return;
             }
             context.WriteLine("continue;");

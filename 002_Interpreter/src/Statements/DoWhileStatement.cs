@@ -116,6 +116,7 @@ namespace Interpreter.Statements
         internal override void ToSource(CSContext context)
         {
             // do
+            LabelBlockStartToSource(context);
             context.Write("do");
             // A compound body is written as it stands. Any other body is wrapped in braces, so the
             // output is always a block.
@@ -124,7 +125,7 @@ namespace Interpreter.Statements
                 context.WriteLine();
                 using (context.CreateIndenter())
                 {
-                    statement.ToSource(context);
+                    LoopBodyToSource(context, statement);
                 }
             }
             else
@@ -132,7 +133,7 @@ namespace Interpreter.Statements
                 context.WriteLine(" {");
                 using (context.CreateIndenter())
                 {
-                    statement.ToSource(context);
+                    LoopBodyToSource(context, statement);
                 }
                 context.WriteLine("}");
             }
@@ -142,6 +143,7 @@ namespace Interpreter.Statements
             context.Write(" while ( ");
             expression.ToSource(context);
             context.WriteLine(" );");
+            LabelBlockEndToSource(context);
         }
     }
 }

@@ -194,6 +194,7 @@ namespace Interpreter.Statements
         internal override void ToSource(Interpreter.CSharp.CSContext context)
         {
             context.Scopes.EnterLocalScope();
+            LabelBlockStartToSource(context);
             context.Write("for ( ");
             if (declaration != null) 
             {
@@ -226,8 +227,9 @@ namespace Interpreter.Statements
 
             using (context.CreateIndenter())
             {
-                statement.ToSource(context);
+                LoopBodyToSource(context, statement);
             }
+            LabelBlockEndToSource(context);
             context.Scopes.ExitLocalScope();
         }
 	}

@@ -128,6 +128,7 @@ namespace Interpreter.Statements
             String loopCountIdentifier = context.newIdentifier();
             String iterationIdentifier = context.newIdentifier();
 
+            LabelBlockStartToSource(context);
             context.WriteLine("// loop-emulation");
             // The count is stored in a temporary first, so the expression is evaluated only once,
             // as in interpretation.
@@ -145,8 +146,9 @@ namespace Interpreter.Statements
             context.WriteLine(" " + iterationIdentifier + " = 0; " + iterationIdentifier + " < " + loopCountIdentifier + "; " + iterationIdentifier + "++ )");
             using (context.CreateIndenter())
             {
-                this.statement.ToSource(context);
+                LoopBodyToSource(context, this.statement);
             }
+            LabelBlockEndToSource(context);
         }
     }
 }

@@ -173,6 +173,39 @@ namespace Interpreter.Statements
         }
 
         /// <summary>
+        /// C# has no labelled break or continue, so a labelled loop is written in a block of its
+        /// own, begun here and ended by LabelBlockEndToSource with "_ps_break_label: ;", and its
+        /// body ends with "_ps_continue_label: ;"; BreakStatement and ContinueStatement go to them.
+        /// </summary>
+        protected void LabelBlockStartToSource(CSContext context)
+        {
+            if (label != null)
+                context.WriteLine("{");
+        }
+
+        protected void LabelBlockEndToSource(CSContext context)
+        {
+            if (label != null)
+            {
+                context.WriteLine("_ps_break_" + label + ": ;");
+                context.WriteLine("}");
+            }
+        }
+
+        protected void LoopBodyToSource(CSContext context, Statement body)
+        {
+            if (label == null)
+            {
+                body.ToSource(context);
+                return;
+            }
+            context.WriteLine("{");
+            body.ToSource(context);
+            context.WriteLine("_ps_continue_" + label + ": ;");
+            context.WriteLine("}");
+        }
+
+        /// <summary>
         /// Records the cursor before writing so that only the parentheses added by this expression
         /// are stripped.
         /// </summary>

@@ -123,13 +123,15 @@ namespace Interpreter.Statements
 
         internal override void ToSource(CSContext context)
         {
+            LabelBlockStartToSource(context);
             context.Write("while ( ");
             this.expression.ToSource(context);
             context.WriteLine(" )");
             using (context.CreateIndenter())
             {
-                this.statement.ToSource(context);
+                LoopBodyToSource(context, this.statement);
             }
+            LabelBlockEndToSource(context);
         }
 
         #endregion
