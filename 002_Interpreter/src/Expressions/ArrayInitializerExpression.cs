@@ -67,7 +67,8 @@ namespace Interpreter.Expressions {
 					arrayRef = new ArrayReferenceValue(context, arrayType, initializerExpressions.Count);
 				}
 				for (int i = 0; i < initializerExpressions.Count; i++) {
-					((Variable)arrayRef.Lookup(i).Value).SetValue(context, (IValue)state[i]);
+					Variable variable = (Variable)arrayRef.Lookup(i).Value;
+					variable.SetValue(context, TypeUtils.CastValue(variable.Type, (IValue)state[i], initializerExpressions[i].SourceInterval));
 				}
 				ReturnValueToExpression(context, arrayRef);
 			}
@@ -119,9 +120,12 @@ namespace Interpreter.Expressions {
 						}
 					}
 				}
-				// The result type comes from the first element alone: if it is a nested
-				// initializer of dimension 2, this one has dimension 3.
-				if (initializerExpressions.First() is ArrayInitializerExpression) {
+				// With a declared type the result is the declared array type. Otherwise it comes
+				// from the first element alone: if it is a nested initializer of dimension 2, this
+				// one has dimension 3.
+				if (expectedElementType != null) {
+					return new ArrayType(expectedElementType);
+				} else if (initializerExpressions.First() is ArrayInitializerExpression) {
 					ArrayType type = (ArrayType)initializerExpressions.First().Type;
 					return new ArrayType(type.ElementType, type.Dimensions + 1);
 				} else {
@@ -152,6 +156,14 @@ namespace Interpreter.Expressions {
 			for (int i = 0; i < initializerExpressions.Count; i++) {
 				if (initializerExpressions[i] is ArrayInitializerExpression) {
 					((ArrayInitializerExpression)initializerExpressions[i]).ToSourceSubInitailizer(context);
+				} else if (expectedElementType != null && (expectedElementType == FloatType.Type || expectedElementType == DecimalType.Type || (initializerExpressions[i].Type is DoubleType && !(expectedElementType is DoubleType)))) {
+					// C# converts no double to float, decimal or an integer type by itself, so
+					// these elements get the cast that a declaration's value gets.
+					context.Write("(");
+					expectedElementType.ToSource(context);
+					context.Write(") ( ");
+					initializerExpressions[i].ToSource(context);
+					context.Write(" )");
 				} else {
 					initializerExpressions[i].ToSource(context);
 				}
