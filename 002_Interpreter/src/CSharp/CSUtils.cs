@@ -1,4 +1,6 @@
 using Interpreter.Objects;
+using Interpreter.Expressions;
+using Interpreter.State.Types;
 
 namespace Interpreter.CSharp
 {
@@ -27,6 +29,28 @@ static class CSUtils
         internal static string Identifier ( string name )
         {
             return keywords.Contains( " " + name + " " ) ? "@" + name : name;
+        }
+
+        /// <summary>
+        /// A value stored in a variable or element of the target type. C# has no implicit
+        /// conversion from double to float, decimal or an integer type (a literal too large for
+        /// int or long is a double), so these targets get an explicit cast, as in
+        /// f = (float) ( 1.5 ).
+        /// </summary>
+        internal static void ValueToSource ( CSContext context, IType targetType, IExpression value )
+        {
+            if ( targetType == FloatType.Type || targetType == DecimalType.Type || ( value.Type is DoubleType && !( targetType is DoubleType ) ) )
+            {
+                context.Write( "(" );
+                targetType.ToSource( context );
+                context.Write( ") ( " );
+                value.ToSource( context );
+                context.Write( " )" );
+            }
+            else
+            {
+                value.ToSource( context );
+            }
         }
     }
 }

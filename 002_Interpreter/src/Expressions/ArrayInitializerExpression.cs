@@ -156,14 +156,8 @@ namespace Interpreter.Expressions {
 			for (int i = 0; i < initializerExpressions.Count; i++) {
 				if (initializerExpressions[i] is ArrayInitializerExpression) {
 					((ArrayInitializerExpression)initializerExpressions[i]).ToSourceSubInitailizer(context);
-				} else if (expectedElementType != null && (expectedElementType == FloatType.Type || expectedElementType == DecimalType.Type || (initializerExpressions[i].Type is DoubleType && !(expectedElementType is DoubleType)))) {
-					// C# converts no double to float, decimal or an integer type by itself, so
-					// these elements get the cast that a declaration's value gets.
-					context.Write("(");
-					expectedElementType.ToSource(context);
-					context.Write(") ( ");
-					initializerExpressions[i].ToSource(context);
-					context.Write(" )");
+				} else if (expectedElementType != null) {
+					CSUtils.ValueToSource(context, expectedElementType, initializerExpressions[i]);
 				} else {
 					initializerExpressions[i].ToSource(context);
 				}

@@ -112,19 +112,7 @@ namespace Interpreter.State.Variables {
                 } else {
                     context.Write("=");
                 }
-                // C# has no implicit conversion from double to float, decimal or an integer type
-                // (a literal too large for int or long is a double), so these targets get an
-                // explicit cast, as in f = (float) ( 1.5 ).
-                if (targetType == FloatType.Type || targetType == DecimalType.Type || (this.expression.Type is DoubleType && !(targetType is DoubleType))) {
-                    context.Write("(");
-                    targetType.ToSource(context);
-                    context.Write(") ( ");
-                    this.expression.ToSource(context);
-                    context.Write(" )");
-                }
-                else {
-                    this.expression.ToSource(context);
-                }
+                CSUtils.ValueToSource(context, targetType, this.expression);
             }
         }
 
