@@ -32,7 +32,7 @@ static class CSUtils
         }
 
         /// <summary>
-        /// A value stored in a variable or element of the target type. C# has no implicit
+        /// A value stored in a variable of the target type. C# has no implicit
         /// conversion from double to float, decimal or an integer type (a literal too large for
         /// int or long is a double), so these targets get an explicit cast, as in
         /// f = (float) ( 1.5 ).

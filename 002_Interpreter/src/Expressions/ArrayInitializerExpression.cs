@@ -156,8 +156,12 @@ namespace Interpreter.Expressions {
 			for (int i = 0; i < initializerExpressions.Count; i++) {
 				if (initializerExpressions[i] is ArrayInitializerExpression) {
 					((ArrayInitializerExpression)initializerExpressions[i]).ToSourceSubInitailizer(context);
-				} else if (expectedElementType != null) {
-					CSUtils.ValueToSource(context, expectedElementType, initializerExpressions[i]);
+				} else if (expectedElementType != null && !expectedElementType.Equals(initializerExpressions[i].Type)) {
+					context.Write("(");
+					expectedElementType.ToSource(context);
+					context.Write(") ( ");
+					initializerExpressions[i].ToSource(context);
+					context.Write(" )");
 				} else {
 					initializerExpressions[i].ToSource(context);
 				}
