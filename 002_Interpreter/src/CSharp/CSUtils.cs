@@ -41,16 +41,24 @@ static class CSUtils
         {
             if ( targetType == FloatType.Type || targetType == DecimalType.Type || ( value.Type is DoubleType && !( targetType is DoubleType ) ) )
             {
-                context.Write( "(" );
-                targetType.ToSource( context );
-                context.Write( ") ( " );
-                value.ToSource( context );
-                context.Write( " )" );
+                CastToSource( context, targetType, value );
             }
             else
             {
                 value.ToSource( context );
             }
+        }
+
+        /// <summary>
+        /// The value with an explicit cast to the target type: (T) ( value ).
+        /// </summary>
+        internal static void CastToSource ( CSContext context, IType targetType, IExpression value )
+        {
+            context.Write( "(" );
+            targetType.ToSource( context );
+            context.Write( ") ( " );
+            value.ToSource( context );
+            context.Write( " )" );
         }
     }
 }

@@ -157,11 +157,7 @@ namespace Interpreter.Expressions {
 				if (initializerExpressions[i] is ArrayInitializerExpression) {
 					((ArrayInitializerExpression)initializerExpressions[i]).ToSourceSubInitailizer(context);
 				} else if (expectedElementType != null && !expectedElementType.Equals(initializerExpressions[i].Type)) {
-					context.Write("(");
-					expectedElementType.ToSource(context);
-					context.Write(") ( ");
-					initializerExpressions[i].ToSource(context);
-					context.Write(" )");
+					CSUtils.CastToSource(context, expectedElementType, initializerExpressions[i]);
 				} else {
 					initializerExpressions[i].ToSource(context);
 				}
