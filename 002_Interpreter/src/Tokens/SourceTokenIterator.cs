@@ -221,9 +221,10 @@ namespace Interpreter.Tokens {
                     token.Type = SourceTokenType.CharacterLiteral;
                 } else if (Char.IsDigit(c)) {
                     var numeric = ParseNumericLiteral(iterator);
-                    // "123L" becomes a LongLiteral with value "123". Without the suffix, text that
-                    // fits Int32 is an IntegerLiteral, and anything else, such as "3000000000" or
-                    // "1.5f", is a DoubleLiteral.
+                    // "123L" becomes a LongLiteral with value "123", and "1.5f", "0.1m" and "2.5d" a
+                    // FloatLiteral, DecimalLiteral and DoubleLiteral without their suffix. Without a
+                    // suffix, text that fits Int32 is an IntegerLiteral, and anything else, such as
+                    // "3000000000", is a DoubleLiteral.
                     if (numeric.EndsWith("L")) {
                         numeric = numeric.RemoveTail(1);
                         long l;
@@ -231,6 +232,10 @@ namespace Interpreter.Tokens {
                             token.Value = numeric;
                             token.Type = SourceTokenType.LongLiteral;
                         }
+                    } else if ("FfMmDd".Contains(numeric[numeric.Length - 1])) {
+                        char suffix = Char.ToUpper(numeric[numeric.Length - 1]);
+                        token.Value = numeric.RemoveTail(1);
+                        token.Type = suffix == 'F' ? SourceTokenType.FloatLiteral : suffix == 'M' ? SourceTokenType.DecimalLiteral : SourceTokenType.DoubleLiteral;
                     } else {
                         int i;
                         if (Int32.TryParse(numeric, out i)) {
