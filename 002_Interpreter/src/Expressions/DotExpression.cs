@@ -5,6 +5,7 @@ using Interpreter.CSharp;
 using Common;
 using Interpreter.Execution;
 using Interpreter.Expressions.Operators;
+using Interpreter.Methods;
 using Interpreter.Objects;
 using Interpreter.State.Types;
 using Interpreter.State.Values;
@@ -207,7 +208,24 @@ namespace Interpreter.Expressions
 
         public override void ToSource(CSContext context)
         {
-            leftOperand.ToSource(context);
+            // An interface is written as a C# interface, which has none of Object's methods, so a
+            // call that resolves to a method of a class is made on the value cast to the
+            // interface's superclass, Object.
+            Class leftInterface = leftOperand.Type as Class;
+            MethodCallExpression call = rightOperand as MethodCallExpression;
+            ResolvedMethod resolved = leftInterface != null && leftInterface.IsInterface && call != null ? leftInterface.ResolveMethod(call.Name, call.ActualParameters, false) : null;
+            if (resolved != null && !resolved.Method.Class.IsInterface)
+            {
+                context.Write("( (");
+                context.WriteClassName(leftInterface.SuperClass.Name);
+                context.Write(") ( ");
+                leftOperand.ToSource(context);
+                context.Write(" ) )");
+            }
+            else
+            {
+                leftOperand.ToSource(context);
+            }
             theOperator.ToSource(context);
             if (leftOperand is SuperQualifier)
             {
