@@ -32,24 +32,6 @@ static class CSUtils
         }
 
         /// <summary>
-        /// A value stored in a variable of the target type. C# has no implicit
-        /// conversion from double to float, decimal or an integer type (a literal too large for
-        /// int or long is a double), so these targets get an explicit cast, as in
-        /// f = (float) ( 1.5 ).
-        /// </summary>
-        internal static void ValueToSource ( CSContext context, IType targetType, IExpression value )
-        {
-            if ( targetType == FloatType.Type || targetType == DecimalType.Type || ( value.Type is DoubleType && !( targetType is DoubleType ) ) )
-            {
-                CastToSource( context, targetType, value );
-            }
-            else
-            {
-                value.ToSource( context );
-            }
-        }
-
-        /// <summary>
         /// The value with an explicit cast to the target type: (T) ( value ).
         /// </summary>
         internal static void CastToSource ( CSContext context, IType targetType, IExpression value )

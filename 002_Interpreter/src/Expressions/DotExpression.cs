@@ -216,11 +216,9 @@ namespace Interpreter.Expressions
             ResolvedMethod resolved = leftInterface != null && leftInterface.IsInterface && call != null ? leftInterface.ResolveMethod(call.Name, call.ActualParameters, false) : null;
             if (resolved != null && !resolved.Method.Class.IsInterface)
             {
-                context.Write("( (");
-                context.WriteClassName(leftInterface.SuperClass.Name);
-                context.Write(") ( ");
-                leftOperand.ToSource(context);
-                context.Write(" ) )");
+                context.Write("( ");
+                CSUtils.CastToSource(context, leftInterface.SuperClass, leftOperand);
+                context.Write(" )");
             }
             else
             {

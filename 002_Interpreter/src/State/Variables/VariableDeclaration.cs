@@ -112,7 +112,15 @@ namespace Interpreter.State.Variables {
                 } else {
                     context.Write("=");
                 }
-                CSUtils.ValueToSource(context, targetType, this.expression);
+                // C# has no implicit conversion from double to float, decimal or an integer type
+                // (a literal too large for int or long is a double), so these targets get an
+                // explicit cast, as in f = (float) ( 1.5 ).
+                if (targetType == FloatType.Type || targetType == DecimalType.Type || (this.expression.Type is DoubleType && !(targetType is DoubleType))) {
+                    CSUtils.CastToSource(context, targetType, this.expression);
+                }
+                else {
+                    this.expression.ToSource(context);
+                }
             }
         }
 
