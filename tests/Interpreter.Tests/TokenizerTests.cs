@@ -28,15 +28,17 @@ namespace Interpreter.Tests {
 
         [Fact]
         public void LiteralsGetTheirTypes() {
-            var tokens = Tokenize("12L 3000000000 1.5 \"a\\tb\" 'c' true ifx");
+            var tokens = Tokenize("12L 3000000000 1.5 \"a\\tb\\\"\" 'c' true ifx int_2 '\\''");
             Assert.Same(SourceTokenType.LongLiteral, tokens[0].Type);
             Assert.Equal("12", tokens[0].Value);
             Assert.Same(SourceTokenType.DoubleLiteral, tokens[1].Type);
             Assert.Same(SourceTokenType.DoubleLiteral, tokens[2].Type);
-            Assert.Equal("a\tb", tokens[3].Value);
+            Assert.Equal("a\tb\"", tokens[3].Value);
             Assert.Same(SourceTokenType.CharacterLiteral, tokens[4].Type);
             Assert.Same(SourceTokenType.BooleanLiteral, tokens[5].Type);
             Assert.Same(SourceTokenType.Identifier, tokens[6].Type);
+            Assert.Same(SourceTokenType.Identifier, tokens[7].Type);
+            Assert.Equal("'", tokens[8].Value);
         }
 
         [Fact]

@@ -224,13 +224,17 @@ namespace Interpreter.Tokens {
                     // "123L" becomes a LongLiteral with value "123", and "1.5f", "0.1m" and "2.5d" a
                     // FloatLiteral, DecimalLiteral and DoubleLiteral without their suffix. Without a
                     // suffix, text that fits Int32 is an IntegerLiteral, and anything else, such as
-                    // "3000000000", is a DoubleLiteral.
+                    // "3000000000", is a DoubleLiteral. An "L" literal outside the long range is an
+                    // unknown token.
                     if (numeric.EndsWith("L")) {
                         numeric = numeric.RemoveTail(1);
                         long l;
                         if (Int64.TryParse(numeric, out l)) {
                             token.Value = numeric;
                             token.Type = SourceTokenType.LongLiteral;
+                        } else {
+                            token.Value = numeric + "L";
+                            token.Type = TokenType.Unknown;
                         }
                     } else if ("FfMmDd".Contains(numeric[numeric.Length - 1])) {
                         char suffix = Char.ToUpper(numeric[numeric.Length - 1]);
@@ -280,14 +284,14 @@ namespace Interpreter.Tokens {
         }
 
         /// <summary>
-        /// With noLetterAfter, a word followed by a letter is skipped, so "ifx" or "isValid" become
-        /// identifiers rather than "if" or "is".
+        /// With noLetterAfter, a word followed by a letter, digit or underscore is skipped, so "ifx",
+        /// "isValid" or "int_2" become identifiers rather than "if", "is" or "int".
         /// </summary>
         private bool CheckForToken(CharacterIterator iterator, string[] tokens, TokenType type, ref Token token, bool noLetterAfter) {
             foreach (var delimiter in tokens) {
                 if (iterator.StartsWith(delimiter)) {
                     // Peeks only when a character exists after the match.
-                    if (noLetterAfter && iterator.Remaining > delimiter.Length && Char.IsLetter(iterator.PeekAhead(delimiter.Length))) {
+                    if (noLetterAfter && iterator.Remaining > delimiter.Length && (Char.IsLetterOrDigit(iterator.PeekAhead(delimiter.Length)) || iterator.PeekAhead(delimiter.Length) == '_')) {
                         // this.reservedWord*s* -> * is identified as reserved word -> error
                         continue;
                     }
@@ -322,6 +326,7 @@ namespace Interpreter.Tokens {
                         case 't': sb.Append('\t'); break;
                         case 'r': sb.Append('\r'); break;
                         case 'n': sb.Append('\n'); break;
+                        case '"': sb.Append('"'); break;
                     }
                 } else {
                     sb.Append(iterator.Current);
@@ -350,6 +355,7 @@ namespace Interpreter.Tokens {
                         case 'r': result = '\r'; break;
                         case 'n': result = '\n'; break;
                         case '0': result = '\0'; break;
+                        case '\'': result = '\''; break;
                     }
                 } else {
                     result = iterator.Current;
