@@ -116,7 +116,7 @@ namespace Interpreter.Objects
 					return resolvedVariable;
 				}
 			}
-			return null;
+			return this.SuperClass != null ? this.SuperClass.ResolveVariable (name) : null;
 		}
 
 		/// <summary>
@@ -281,6 +281,13 @@ namespace Interpreter.Objects
 		/// </summary>
 		internal bool Load (EContext context)
 		{
+			// The superclass is loaded first, so its statics exist for this class's code.
+			if (this.SuperClass != null && !this.SuperClass.IsLoaded) {
+				if (context.GetState (this.SuperClass) == null)
+					this.SuperClass.Initialize (context);
+				this.SuperClass.Load (context);
+				return false;
+			}
 			ExpressionState expressionState = (ExpressionState)context.GetState (this);
 			if (expressionState.EvaluatingExpressionNumber < this.classVariableDeclarations.Count) {
 
@@ -513,7 +520,7 @@ namespace Interpreter.Objects
 			}
 
 			if (this.SuperClass != null) {
-				return this.SuperClass.GetVariableInfo (context, name, TriState.False, false);
+				return this.SuperClass.GetVariableInfo (context, name, mustBeStatic, false);
 			}
 			return null;
 		}
