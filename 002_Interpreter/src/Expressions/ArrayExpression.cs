@@ -218,13 +218,17 @@ namespace Interpreter.Expressions
 				}
 
 				// With a 3-dimensional array, 3 indexes give the element type and 1 index gives a
-				// 2-dimensional array of the same element type.
+				// 2-dimensional array of the same element type. More indexes than dimensions index
+				// something that is not an array.
 				if (arrayType.Dimensions == indexExpressions.Count)
 				{
 					return arrayType.ElementType;
 				}
 
-				return new ArrayType(arrayType.ElementType, arrayType.Dimensions - indexExpressions.Count);
+				if (arrayType.Dimensions > indexExpressions.Count)
+				{
+					return new ArrayType(arrayType.ElementType, arrayType.Dimensions - indexExpressions.Count);
+				}
 
 			}
 

@@ -98,6 +98,7 @@ namespace Interpreter.Expressions {
 				}
 				// With a declared type, each element only has to be castable to it; otherwise the
 				// element types must share a common base type.
+				IType firstType = initializerExpressions.First().Type;
 				if (expectedElementType != null) {
 					foreach (IExpression initializerExpression in initializerExpressions) {
 						if (!TypeUtils.CanCastToType(expectedElementType, initializerExpression.Type)) {
@@ -108,7 +109,6 @@ namespace Interpreter.Expressions {
 						}
 					}
 				} else {
-					IType firstType = initializerExpressions.First().Type;
 					for (int i = 1; i < initializerExpressions.Count; i++) {
 						// The common type widens step by step: for int, long, int it becomes long
 						// after the second element.
@@ -121,15 +121,15 @@ namespace Interpreter.Expressions {
 					}
 				}
 				// With a declared type the result is the declared array type. Otherwise it comes
-				// from the first element alone: if it is a nested initializer of dimension 2, this
-				// one has dimension 3.
+				// from the first element, if it is a nested initializer of dimension 2 this one
+				// has dimension 3, or else from the elements' common type.
 				if (expectedElementType != null) {
 					return new ArrayType(expectedElementType);
 				} else if (initializerExpressions.First() is ArrayInitializerExpression) {
 					ArrayType type = (ArrayType)initializerExpressions.First().Type;
 					return new ArrayType(type.ElementType, type.Dimensions + 1);
 				} else {
-					return new ArrayType(initializerExpressions.First().Type);
+					return new ArrayType(firstType);
 				}
 			}
 			return new ArrayType(expectedElementType);

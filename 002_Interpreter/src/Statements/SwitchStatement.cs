@@ -45,11 +45,13 @@ namespace Interpreter.Statements
         }
 
         /// <summary>
-        /// The switch ends in a return only if every entry's chain does. An empty list of entries
-        /// counts as true.
+        /// The switch ends in a return only if it has a default and every entry's chain ends in a
+        /// return, so a switch with no default, or with no entries, does not.
         /// </summary>
         protected override Boolean EndWithReturnHook()
         {
+            if (!caseEntries.Exists(e => e.IsDefault))
+                return false;
             foreach (var entry in caseEntries)
             {
                 if (!entry.EntryStatement.EndWithReturn())
@@ -92,7 +94,13 @@ namespace Interpreter.Statements
                     // before the first condition.
                     state.CaseSubNumber = -1;
                     state.Value = StatementState.State.Iterating;
-                    // Jumps straight to testing the first case in the same step.
+                    // Jumps straight to testing the first case in the same step; with no cases,
+                    // control moves past the switch.
+                    if (caseEntries.Count == 0)
+                    {
+                        SetStatementToNext(context);
+                        break;
+                    }
                     goto case StatementState.State.Iterating;
                 case StatementState.State.Iterating:
                     // Undefined means a condition is still waiting for an expression, so the step
@@ -160,8 +168,7 @@ namespace Interpreter.Statements
                 else
                 {
                     Statement statement = ParserUtils.ParseStatement(context, iterator, false);
-                    // Labels only ever attach to the statement immediately after them. A label
-                    // before the closing brace keeps a null entry statement.
+                    // Labels only ever attach to the statement immediately after them.
                     if (!lastCaseEntries.Empty())
                     {
                         foreach (var entry in lastCaseEntries)
@@ -175,6 +182,9 @@ namespace Interpreter.Statements
                     lastStatement = statement;
                 }
             }
+            // Labels before the closing brace lead to an empty statement.
+            foreach (var entry in lastCaseEntries)
+                entry.EntryStatement = new EmptyStatement();
             iterator.Skip("}");
         }
 

@@ -175,11 +175,11 @@ namespace Interpreter.Expressions.Operators {
 
 		/// <summary>
 		/// When the left side is a String, any right side is accepted and the result type is
-		/// String, with no further checks.
+		/// String; only the left side is checked, as the target of an assignment of a String.
 		/// </summary>
 		internal override IType TypeCheck(CContext context, IExpression leftExpression, IExpression rightExpression) {
 			if (TypeUtils.IsStringType(leftExpression.Type)) {
-				return context.GetClass("String");
+				return base.TypeCheck(context, leftExpression, leftExpression);
 			}
 			else {
 				return base.TypeCheck(context, leftExpression, rightExpression);
