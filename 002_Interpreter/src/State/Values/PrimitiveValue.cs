@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using Common;
 using Interpreter.State.Types;
 using Interpreter.CSharp;
@@ -59,7 +60,8 @@ namespace Interpreter.State.Values
         public void ToSource(CSContext context)
         {
             // Emits a C# literal, adding a suffix so the emitted literal keeps the interpreter
-            // type, e.g. 5 of LongType becomes "5L". Booleans are lower-cased because CLR prints
+            // type, e.g. 5 of LongType becomes "5L"; fractions are written with a point, whatever
+            // the culture. Booleans are lower-cased because CLR prints
             // "True". Chars are wrapped in single quotes, control characters, quotes and
             // backslashes as \u escapes.
             if (type == LongType.Type)
@@ -67,11 +69,11 @@ namespace Interpreter.State.Values
             else if (type == ULongType.Type)
                 context.Write(value.ToString() + "UL");
             else if (type == DecimalType.Type)
-                context.Write(value.ToString() + "M");
+                context.Write(Convert.ToString(value, CultureInfo.InvariantCulture) + "M");
             else if (type == FloatType.Type)
-                context.Write(value.ToString() + "F");
+                context.Write(Convert.ToString(value, CultureInfo.InvariantCulture) + "F");
             else if (type == DoubleType.Type)
-                context.Write(value.ToString() + "D");
+                context.Write(Convert.ToString(value, CultureInfo.InvariantCulture) + "D");
             else if (type == BooleanType.Type)
                 context.Write(value.ToString().ToLower());
             else if (type == CharacterType.Type)

@@ -27,9 +27,8 @@ namespace Interpreter.State.Values
 
         public void ToSource(CSContext context)
         {
-            context.Write("new ");
-            context.WriteClassName(new NameSourceInterval("String"));
-            context.Write("( \"" + value + "\" )");
+            // The same constructor call as a string literal's, with the text escaped.
+            new Interpreter.Expressions.StringLiteralExpression(value).ToSource(context);
         }
     }
 }
