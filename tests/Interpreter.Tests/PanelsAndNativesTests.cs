@@ -99,10 +99,10 @@ namespace Interpreter.Tests {
         [Fact]
         public void NativesComputeReadAndWrite() {
             string path = Path.Combine(Path.GetTempPath(), "natives-test.txt");
-            Assert.Equal("4 3 1024 0.5\ntrue 1,234.50\n1970 86400000\nhello|c\ntruetruefalse\nHI 2\nthread\n", Programs.Run(
+            Assert.Equal("4 3 1024 0.5\ntrue 001,234.50\n1970 86400000\nhello|c\ntruetruefalse\nHI 2\nthread\n", Programs.Run(
                 "print(sqrt(16)); print(' '); print(round(2.6)); print(' '); print(pow(2, 10)); print(' '); print(atan2(1, 1) * 4 / 6.283185307179586); println();\n" +
                 "seed(42); int a = random(1000); double x = random(); seed(42); print(a == random(1000) && x == random()); print(' ');\n" +
-                "print(format(1234.5, 1, 2, true)); println();\n" +
+                "print(format(1234.5, 6, 2, true)); println();\n" +
                 "Date d = new Date(); d.setTime(86400000); Date e = new Date(0); e.add(d);\n" +
                 "print(d.year); print(' '); print(e.getTime()); println();\n" +
                 "FileWriter w = new FileWriter(\"" + path + "\"); w.writeLine(\"hello\"); w.write('c'); w.close();\n" +

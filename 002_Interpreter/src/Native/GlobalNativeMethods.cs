@@ -853,7 +853,7 @@ namespace Interpreter.Native
 				StringBuilder format = new StringBuilder();
 				format.Append("{0:");
 				if (thousands)
-					format.Append("0,");
+					format.Append("#,");
 				// With pre 0 the integer part is optional, so 0.5 with post 2 is formatted by
 				// "{0:#.00}" as ".50".
 				if (pre == 0)

@@ -209,7 +209,7 @@ namespace TheNameSpace {
       if ( pre < 0 ) {
         Fail( "pre", pre );
       }
-      string format = "{0:" + ( thousands ? "0," : "" ) + ( pre == 0 ? "#" : new string( '0', pre ) );
+      string format = "{0:" + ( thousands ? "#," : "" ) + ( pre == 0 ? "#" : new string( '0', pre ) );
       if ( post != 0 ) {
         format += "." + new string( post > 0 ? '0' : '#', Math.Abs( post ) );
       }

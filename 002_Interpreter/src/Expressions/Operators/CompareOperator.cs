@@ -99,11 +99,10 @@ namespace Interpreter.Expressions.Operators
 			}
 			else if (TypeUtils.IsStringValue(context, leftOperand) && TypeUtils.IsStringValue(context, rightOperand))
 			{
-				// Strings are compared through the language's toString call, using ordinal rules
-				// under the invariant culture set at load time.
+				// Strings are compared through the language's toString call, using ordinal rules.
 				string left = ClassUtils.CallToString(context, leftOperand);
 				string right = ClassUtils.CallToString(context, rightOperand);
-				return (left.CompareTo(right) == 0);
+				return (string.CompareOrdinal(left, right) == 0);
 			}
 			else if (leftOperand is IObjectReferenceValue && rightOperand is IObjectReferenceValue)
 			{
@@ -133,7 +132,7 @@ namespace Interpreter.Expressions.Operators
 			{
 				string left = ClassUtils.CallToString(context, leftOperand);
 				string right = ClassUtils.CallToString(context, rightOperand);
-				return left.CompareTo(right) < 0;
+				return string.CompareOrdinal(left, right) < 0;
 			}
 			else
 			{
@@ -157,7 +156,7 @@ namespace Interpreter.Expressions.Operators
 			{
 				string left = ClassUtils.CallToString(context, leftOperand);
 				string right = ClassUtils.CallToString(context, rightOperand);
-				return left.CompareTo(right) > 0;
+				return string.CompareOrdinal(left, right) > 0;
 			}
 			else
 			{

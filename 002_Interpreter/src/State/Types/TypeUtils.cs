@@ -383,12 +383,12 @@ namespace Interpreter.State.Types
         {
             if (value.Type is FloatType)
             {
-                return PrimitiveValue.Create(FloatType.Type, (float)((long)((float)value.Value)));
+                return PrimitiveValue.Create(FloatType.Type, (float)checked((long)((float)value.Value)));
             }
             else
             if (value.Type is DoubleType)
             {
-                return PrimitiveValue.Create(DoubleType.Type, (double)((long)((double)value.Value)));
+                return PrimitiveValue.Create(DoubleType.Type, (double)checked((long)((double)value.Value)));
             }
             else
             if (value.Type is DecimalType)
