@@ -186,10 +186,13 @@ namespace CSharpProxy
 				executer.BeginOutputReadLine();
 
 				// Waits on a separate thread so Execute returns at once; Terminated is raised on
-				// this thread, not the caller's.
+				// this thread, not the caller's, and only while no later run has started.
+				Process started = executer;
 				new Thread( () =>
 				{
-					executer.WaitForExit();
+					started.WaitForExit();
+					if ( this.executer != started )
+						return;
 					this.state = CSharpExecuteState.Stopped;
 					if ( this.Terminated != null )
 						this.Terminated();

@@ -149,7 +149,7 @@ namespace Interpreter.Execution
 
             if (Current.Instance != null)
             {
-                rv = Current.Instance.ResolveVariable(name, super, Current.Method.Class);
+                rv = Current.Instance.ResolveVariable(name, super, Current.Method != null ? Current.Method.Class : Current.Instance.Class);
                 if (rv != null)
                 {
                     return rv;

@@ -114,6 +114,12 @@ namespace Interpreter.UnitTests
                 path = name;
             }
 
+            // An empty group, <TestGroup/>, has no children and no end tag.
+            if (reader.IsEmptyElement)
+            {
+                reader.Skip();
+                return;
+            }
             reader.ReadStartElement("TestGroup");
             // Any child element other than TestGroup, Test or Compile is never consumed, so the
             // loop would not advance past it. Test files must hold only those three.
@@ -197,10 +203,9 @@ namespace Interpreter.UnitTests
             }
             if (reader.IsStartElement("Warnings"))
             {
-                string[] warns = reader.ReadElementContentAsString().Trim().Split((char[])null);
-                // Warning names are added without validation. Unlike the Errors list, empty
-                // entries are not skipped, so an empty Warnings element adds "Warning." with no
-                // id.
+                string[] warns = reader.ReadElementContentAsString().Trim().Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+                // Warning names are added without validation; as in the Errors list, empty
+                // entries are skipped, so an empty Warnings element expects no warning.
                 for (int i = 0; i < warns.Length; i++)
                 {
                     expectedEvents.Add("Warning." + warns[i]);
@@ -313,8 +318,8 @@ namespace Interpreter.UnitTests
         }
         /// <summary>
         /// Checks counts first, then checks that each expected entry appears somewhere in the
-        /// observed list. Order is ignored. Duplicates are not matched one-to-one, so expected [A,
-        /// A] matches observed [A, B].
+        /// observed list. Order is ignored. Each observed entry matches one expected entry only, so
+        /// expected [A, A] does not match observed [A, B].
         /// </summary>
         private  bool CompareEvents(List<string> expectedEvents, List<string> observedEvents)
         {
@@ -324,14 +329,16 @@ namespace Interpreter.UnitTests
             }
             else
             {
+                List<string> unmatched = new List<string>(observedEvents);
                 foreach (string exp in expectedEvents)
                 {
                     bool found = false;
-                    foreach (string obv in observedEvents)
+                    foreach (string obv in unmatched)
                     {
                         if (exp == obv)
                         {
                             found = true;
+                            unmatched.Remove(obv);
                             break;
                         }
                     }
@@ -490,10 +497,8 @@ namespace Interpreter.UnitTests
                             Console.WriteLine("["   + path  + "]: "
                                               + name
                                               + ": compile errors");
-                            // Every event is cast to Error here. If the compile context holds a
-                            // warning at this point, the loop throws, and the catch below reports
-                            // the case as throwing an exception.
-                            foreach (Error e in c.Events)
+                            // Only the errors are listed; a warning beside them is left out.
+                            foreach (Error e in c.Events.FindAll(ev => ev is Error))
                             {
                                  Console.WriteLine(ErrorInfo(e));
 

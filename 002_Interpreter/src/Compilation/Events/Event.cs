@@ -74,9 +74,9 @@ namespace Interpreter.Compilation.Events
 		}
 
 		/// <summary>
-		/// Events with no path sort first, then events sort by path. Within one path, events
-		/// without a location come first, then events sort by start line. Any exception, such as a
-		/// null interval, makes the pair compare equal.
+		/// Events with no interval or no path sort first, then events sort by path. Within one path,
+		/// events without a location come first, then events sort by start line. Any exception
+		/// makes the pair compare equal.
 		/// </summary>
 		public int CompareTo(object obj)
 		{
@@ -85,6 +85,10 @@ namespace Interpreter.Compilation.Events
 				if (obj is Event)
 				{
 					var that = (Event)obj;
+					if (this.textInterval == null || that.textInterval == null)
+					{
+						return (this.textInterval == null ? 0 : 1) - (that.textInterval == null ? 0 : 1);
+					}
 					if (this.textInterval.Path == null && that.textInterval.Path != null)
 					{
 						return -1;

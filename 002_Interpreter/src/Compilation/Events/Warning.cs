@@ -9,6 +9,11 @@ namespace Interpreter.Compilation.Events
 	{
 		private WarningId id;
 
+		public Warning(WarningId id)
+		{
+			this.id = id;
+		}
+
 		public WarningId Id
 		{
 			get
