@@ -98,6 +98,7 @@ namespace ProgrammingStudio.Gui.PixelPanels {
                 for (int i = 0; i < clearBuffer.Length; i++) {
                     clearBuffer[i] = color; // set all pixels to the current background color
                 }
+                lastClearColor = color;
             }
             Array.Copy(clearBuffer, this.buffer, this.buffer.Length);
         }
