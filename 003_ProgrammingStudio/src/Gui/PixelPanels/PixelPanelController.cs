@@ -118,7 +118,6 @@ namespace ProgrammingStudio.Gui.PixelPanels
 				ServiceLocator.I.Get<GuiDispatcherService>().Invoke(new Action(() => {
 					try {
 						PixelWindow window = windows[id];
-						window.Closing -= OnClosing;
 						window.CharKeyDown -= OnKeyDown;
 						window.CharKeyUp -= OnKeyUp;
 						window.PixelClicked -= OnPixelClicked;
