@@ -35,6 +35,16 @@ namespace ProgrammingStudio.Gui.PixelPanels
 			return -1;
 		}
 
+		/// <summary>
+		/// The program's thread asks this while the GUI thread adds and removes windows.
+		/// </summary>
+		private bool IsOpen(long id)
+		{
+			lock (windows) {
+				return windows.ContainsKey(id);
+			}
+		}
+
 		/*
 		 * PixelWindow's events
 		 */
@@ -96,7 +106,7 @@ namespace ProgrammingStudio.Gui.PixelPanels
 		{
 			// The window is created and recorded on the GUI thread; windows holds the id only
 			// after that call returns.
-			if (!windows.ContainsKey(id)) {
+			if (!IsOpen(id)) {
 				ServiceLocator.I.Get<GuiDispatcherService>().Invoke(new Action(() => {
 					PixelWindow window = new PixelWindow();
 					window.PixelPanel.SetSize(width, height);
@@ -114,7 +124,7 @@ namespace ProgrammingStudio.Gui.PixelPanels
 
 		public void OnClose(long id)
 		{
-			if (windows.ContainsKey(id)) {
+			if (IsOpen(id)) {
 				ServiceLocator.I.Get<GuiDispatcherService>().Invoke(new Action(() => {
 					try {
 						PixelWindow window = windows[id];
@@ -131,7 +141,7 @@ namespace ProgrammingStudio.Gui.PixelPanels
 
 		public void OnTitleChanged(long id, string title)
 		{
-			if (windows.ContainsKey(id)) {
+			if (IsOpen(id)) {
 				ServiceLocator.I.Get<GuiDispatcherService>().Invoke(new Action(() => {
 					try {
 						windows[id].Title = title;
@@ -143,7 +153,7 @@ namespace ProgrammingStudio.Gui.PixelPanels
 
 		public void OnFlipY(long id)
 		{
-			if (windows.ContainsKey(id)) {
+			if (IsOpen(id)) {
 				ServiceLocator.I.Get<GuiDispatcherService>().Invoke(new Action(() => {
 					try {
 						windows[id].PixelPanel.FlipY();
@@ -160,8 +170,10 @@ namespace ProgrammingStudio.Gui.PixelPanels
 		public void OnClear(long id, PixelColor color)
 		{
 			try {
-				if (windows.ContainsKey(id)) {
-					windows[id].PixelPanel.Clear(ToWindowsColor(color));
+				lock (windows) {
+					if (windows.ContainsKey(id)) {
+						windows[id].PixelPanel.Clear(ToWindowsColor(color));
+					}
 				}
 			} catch {
 			}
@@ -170,8 +182,10 @@ namespace ProgrammingStudio.Gui.PixelPanels
 		public void OnDrawPixel(long id, int x, int y, PixelColor color)
 		{
 			try {
-				if (windows.ContainsKey(id)) {
-					windows[id].PixelPanel.DrawPixel(x, y, ToWindowsColor(color));
+				lock (windows) {
+					if (windows.ContainsKey(id)) {
+						windows[id].PixelPanel.DrawPixel(x, y, ToWindowsColor(color));
+					}
 				}
 			} catch {
 			}
@@ -180,8 +194,10 @@ namespace ProgrammingStudio.Gui.PixelPanels
 		public void OnDrawLine(long id, int x0, int y0, int x1, int y1, PixelColor color)
 		{
 			try {
-				if (windows.ContainsKey(id)) {
-					windows[id].PixelPanel.DrawLine(x0, y0, x1, y1, ToWindowsColor(color));
+				lock (windows) {
+					if (windows.ContainsKey(id)) {
+						windows[id].PixelPanel.DrawLine(x0, y0, x1, y1, ToWindowsColor(color));
+					}
 				}
 			} catch {
 			}
@@ -190,8 +206,10 @@ namespace ProgrammingStudio.Gui.PixelPanels
 		public void OnDrawRectangle(long id, int x, int y, int width, int height, PixelColor color)
 		{
 			try {
-				if (windows.ContainsKey(id)) {
-					windows[id].PixelPanel.DrawRectangle(x, y, width, height, ToWindowsColor(color));
+				lock (windows) {
+					if (windows.ContainsKey(id)) {
+						windows[id].PixelPanel.DrawRectangle(x, y, width, height, ToWindowsColor(color));
+					}
 				}
 			} catch {
 			}
@@ -200,8 +218,10 @@ namespace ProgrammingStudio.Gui.PixelPanels
 		public void OnFillRectangle(long id, int x, int y, int width, int height, PixelColor color)
 		{
 			try {
-				if (windows.ContainsKey(id)) {
-					windows[id].PixelPanel.FillRectangle(x, y, width, height, ToWindowsColor(color));
+				lock (windows) {
+					if (windows.ContainsKey(id)) {
+						windows[id].PixelPanel.FillRectangle(x, y, width, height, ToWindowsColor(color));
+					}
 				}
 			} catch {
 			}
@@ -209,7 +229,7 @@ namespace ProgrammingStudio.Gui.PixelPanels
 
 		public void OnUpdate(long id)
 		{
-			if (windows.ContainsKey(id)) {
+			if (IsOpen(id)) {
 				ServiceLocator.I.Get<GuiDispatcherService>().Invoke(new Action(() => {
 					try {
 						windows[id].PixelPanel.Update();
