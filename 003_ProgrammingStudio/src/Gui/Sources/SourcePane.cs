@@ -165,6 +165,7 @@ namespace ProgrammingStudio.Gui.Sources
 						if (ServiceLocator.I.Get<SettingsService>().Get<bool>("AutoFormatOnCloseCurlyBracket", true))
 						{
 							InsertText(caret.Location, "}", "CloseCurlyBracket");
+							AutoFormat(caret);
 							return null;
 						}
 						break;
@@ -173,6 +174,7 @@ namespace ProgrammingStudio.Gui.Sources
 						if (ServiceLocator.I.Get<SettingsService>().Get<bool>("AutoFormatOnSemiColon", true))
 						{
 							InsertText(caret.Location, ";", "SemiColon");
+							AutoFormat(caret);
 							return null;
 						}
 						break;
