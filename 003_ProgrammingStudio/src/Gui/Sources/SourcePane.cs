@@ -229,7 +229,8 @@ namespace ProgrammingStudio.Gui.Sources
 			if (Document[location] == '}')
 				level++;
 
-			Document.BackLocation(ref location);
+			if (!Document.BackLocation(ref location))
+				return null;
 
 			do
 			{
@@ -313,7 +314,7 @@ namespace ProgrammingStudio.Gui.Sources
 					if (lineindent > 0) // Add spaces
 						text[i] = Text.CreateSpaces(lineindent) + Document[line].Text.TrimEnd('\n');
 					else if (lineindent < 0) // Remove spaces
-						text[i] = Document[line].Text.RemoveHead(-lineindent).TrimEnd('\n');
+						text[i] = Document[line].Text.RemoveHead(Math.Min(-lineindent, Document[line].IndexOfStartOfText())).TrimEnd('\n');
 
 					// The total grows even when this line was left unchanged, so later lines
 					// inherit the shift.
