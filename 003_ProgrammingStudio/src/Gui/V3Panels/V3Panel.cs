@@ -88,6 +88,7 @@ namespace ProgrammingStudio.Gui.V3Panels
 
 		private void OnClosing(object sender, CancelEventArgs e)
 		{
+			window = null;
 			ServiceLocator.I.Get<ExecutionService>().Process.DownKeepAlive();
 		}
 
