@@ -76,14 +76,15 @@ namespace ProgrammingStudio.Gui.V3Panels
 
 			// Vertical movement
 			float angle = this.pitch + verticalDelta;
-			// Pitch is clamped to [-pi/2, pi/2] so the view cannot flip over the top.
-			if (angle > (float)Math.PI / 2)
+			// Pitch is clamped just inside [-pi/2, pi/2] so the view cannot flip over the top, nor
+			// look along the up vector, where LookAt finds no sideways axis.
+			if (angle > (float)Math.PI / 2 - 0.01f)
 			{
-				angle = (float)Math.PI / 2;
+				angle = (float)Math.PI / 2 - 0.01f;
 			}
-			else if (angle < -(float)Math.PI / 2)
+			else if (angle < -(float)Math.PI / 2 + 0.01f)
 			{
-				angle = -(float)Math.PI / 2;
+				angle = -(float)Math.PI / 2 + 0.01f;
 			}
 
 			// Set tilt
