@@ -32,6 +32,7 @@ namespace ProgrammingStudio.Gui.V3Panels
 			// Up × Direction gives the sideways axis, and swapping the operands in MoveRight
 			// points it the other way.
 			Vector3 move = Vector3.Cross(camera.Up, camera.Direction);
+			move.Normalize();
 			Vector3 deltaMove = Vector3.Multiply(move, delta);
 
 			Move(deltaMove);
@@ -40,6 +41,7 @@ namespace ProgrammingStudio.Gui.V3Panels
 		public virtual void MoveRight(float delta)
 		{
 			Vector3 move = Vector3.Cross(camera.Direction, camera.Up);
+			move.Normalize();
 			Vector3 deltaMove = Vector3.Multiply(move, delta);
 
 			Move(deltaMove);
