@@ -115,6 +115,7 @@ namespace ProgrammingStudio.Gui.V3Panels
                     var i = 0;
                     while (File.Exists(ScreenGrabFilename(i))) i++;
                     bitmap.Save(ScreenGrabFilename(i));
+                    bitmap.Dispose();
                 }
                 keyboardDelay = 0.5;
             }
