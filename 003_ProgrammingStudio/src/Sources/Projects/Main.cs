@@ -50,8 +50,9 @@ namespace ProgrammingStudio.Sources.Projects
 
         public override int CompareTo(object obj)
         {
-            // Always sorts the main program before every other item.
-            return -1;
+            // Sorts the main program after folders and projects, as they sort themselves, and
+            // before every class.
+            return obj is Folder || obj is Project ? 1 : -1;
         }
         #endregion
         #endregion
