@@ -177,13 +177,16 @@ namespace ProgrammingStudio.Sources.Projects
 
 		/// <summary>
 		/// Adds a class from given text; the file is named after the first "class Identifier"
-		/// found, else a generated name is used and a rename is started.
+		/// found when the project has no file of that name yet, else a generated name is used and
+		/// a rename is started.
 		/// </summary>
 		internal bool CreateNewClass(Project node, string content)
 		{
 			try {
 				string path;
 				string className = DeriveClassName(content);
+				if (className != null && File.Exists(node.Path + Path.DirectorySeparatorChar + className + ".txt"))
+					className = null;
 				if (className != null)
 					path = node.Path + Path.DirectorySeparatorChar + className + ".txt";
 				else
