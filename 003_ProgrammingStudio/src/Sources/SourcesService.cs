@@ -235,9 +235,11 @@ namespace ProgrammingStudio.Sources
                             }
                             catch
                             {
-                                // A failed move or copy stops the whole drop; the paths after it
-                                // are left untouched.
-                                break;
+                                // A failed move or copy is told, and the drop goes on with the
+                                // paths after it.
+                                System.Windows.MessageBox.Show(string.Format(LanguageBase.I["dialog.error-could-not-move.text"], Path.GetFileName(path)),
+                                                LanguageBase.I["dialog.error-could-not-move.title"]);
+                                continue;
                             }
                         }
                         else
