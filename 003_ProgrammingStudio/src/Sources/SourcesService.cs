@@ -261,7 +261,9 @@ namespace ProgrammingStudio.Sources
                             }
                             catch
                             {
-                                break;
+                                System.Windows.MessageBox.Show(string.Format(LanguageBase.I["dialog.error-could-not-copy.text"], Path.GetFileName(path)),
+                                                LanguageBase.I["dialog.error-could-not-copy.title"]);
+                                continue;
                             }
                         }
                         else
