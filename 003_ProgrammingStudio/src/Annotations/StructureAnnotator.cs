@@ -268,7 +268,7 @@ namespace ProgrammingStudio.Annotations {
 			iterator.Next();
 
 			// Check until colon is currentRead or paranthese are closed.
-			BracketMatcher bracketMatcher = new BracketMatcher(iterator.Current, true);
+			BracketMatcher bracketMatcher = new BracketMatcher(true);
 			while (iterator.HasCurrent() && (!iterator.IsCurrent(TokenType.Delimiter, ":") || !bracketMatcher.BracketsClosed)) {
 				bracketMatcher.Register(iterator.Current);
 				iterator.Next();
