@@ -91,7 +91,8 @@ namespace ProgrammingStudio.Gui.HexPanels
 				}
 			}
 
-			// Calling this again adds a new set of shapes without removing the old ones.
+			// Calling this again replaces the old shapes with a new set.
+			Children.Clear();
 			hexagons = new Path[width, height];
 
 			for (int x = 0; x < width; x++)
