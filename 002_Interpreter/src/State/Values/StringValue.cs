@@ -1,7 +1,7 @@
 using System;
 using Interpreter.State.Types;
 using Interpreter.CSharp;
-using Interpreter.Parsing;
+using Interpreter.Expressions;
 
 namespace Interpreter.State.Values
 {
@@ -28,7 +28,7 @@ namespace Interpreter.State.Values
         public void ToSource(CSContext context)
         {
             // The same constructor call as a string literal's, with the text escaped.
-            new Interpreter.Expressions.StringLiteralExpression(value).ToSource(context);
+            new StringLiteralExpression(value).ToSource(context);
         }
     }
 }
