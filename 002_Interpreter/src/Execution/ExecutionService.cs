@@ -155,7 +155,6 @@ namespace Interpreter.Execution
                 try
                 {
                     process.Start();
-                    stop = false;
                     while (!stop && (process.IsAlive || process.KeepAlive))
                     {
                         // Sleeping 1 ms while paused or not ready keeps the loop from spinning.
@@ -225,13 +224,7 @@ namespace Interpreter.Execution
                     {
                         runtimeErrorHandler.Invoke(error);
                     }
-				
-					// The terminated handler also runs in finally, so on an error listeners are
-					// notified twice.
-					if (terminatedHandler != null)
-					{
-                        terminatedHandler.Invoke(this);
-					}
+
 					if (runtimeErrorHandler == null)
 					{
 						throw e;
