@@ -66,9 +66,9 @@ namespace CSharpProxy
 
 						foreach ( string folder in folders )
 						{
-							string folderManes = Path.GetFileName( folder );
-							if ( folderManes.Length >= 2 && folderManes[ 0 ] == 'v' && Char.IsDigit( folderManes[ 1 ] ) )
-								versionsL.Add( folderManes );
+							string folderName = Path.GetFileName( folder );
+							if ( folderName.Length >= 2 && folderName[ 0 ] == 'v' && Char.IsDigit( folderName[ 1 ] ) )
+								versionsL.Add( folderName );
 						}
 						versions = versionsL.ToArray();
 					}
