@@ -239,11 +239,11 @@ namespace CSharpProxy
 					return;
 
 				// extract instruction info
-				string content = outData.Substring( 1, outData.IndexOf( "]" ) - 1 );
+				string instruction = outData.Substring( 1, outData.IndexOf( "]" ) - 1 );
 				string arg = outData.Substring( outData.IndexOf( "]" ) + 1 );
 
 				// lexic
-				switch ( content )
+				switch ( instruction )
 				{
 					case "Console.Clear": consoleListener.OnConsoleClear(); break;
 					case "Console.Write": consoleListener.OnConsoleWrite( arg ); break;
