@@ -17,7 +17,7 @@ namespace Interpreter.Expressions.Operators
 
         public override int Precedens
         {
-            get { return 10; }
+            get { return ADDITION_PRECEDENS; }
         }
 
         /// <summary>

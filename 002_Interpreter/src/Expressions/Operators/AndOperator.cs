@@ -27,7 +27,7 @@ namespace Interpreter.Expressions.Operators
 
 		public override int Precedens
 		{
-			get { return 7; }
+			get { return SINGLE_AND_PRECEDENS; }
 		}
 
         internal override void ToSource(Interpreter.CSharp.CSContext context)

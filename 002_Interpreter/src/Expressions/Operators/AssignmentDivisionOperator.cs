@@ -17,7 +17,7 @@ namespace Interpreter.Expressions.Operators
         public override int Precedens
         {
             // Same precedence value as the other compound assignments, lowest among the operators.
-            get { return 1; }
+            get { return ASSIGNMENT_DIVISION_PRECEDENS; }
         }
 
         internal override void ToSource(CSContext context)

@@ -12,7 +12,7 @@ namespace Interpreter.Expressions.Operators {
         /// </summary>
         public override int Precedens {
             get {
-                return 1;
+                return ASSIGNMENT_MODULUS_PRECEDENS;
             }
         }
 		

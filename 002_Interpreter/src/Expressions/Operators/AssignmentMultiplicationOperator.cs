@@ -25,7 +25,7 @@ class AssignmentMultiplicationOperator : AlteringAssignmentOperator
       { get
           {
             // Precedence 1, the lowest among the operators shown here (<= is 9, | is 5).
-            return 1;
+            return ASSIGNMENT_MULTIPLICATION_PRECEDENS;
           }
       }
 //..................................................................................................

@@ -13,7 +13,7 @@ namespace Interpreter.Expressions.Operators {
 		/// </summary>
 		public override int Precedens {
 			get {
-				return 1;
+				return ASSIGNMENT_SUBSTRACTION_PRECEDENS;
 			}
 		}
 

@@ -43,7 +43,7 @@ namespace Interpreter.Expressions.Operators
             return type;
         }
 
-        public override int Precedens => 12;
+        public override int Precedens => CASTING_PRECEDENS;
 
         internal override IExpression CreateContainingExpression(IExpression operand)
         {

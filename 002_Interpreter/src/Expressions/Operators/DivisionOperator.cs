@@ -16,7 +16,7 @@ namespace Interpreter.Expressions.Operators
         public override int Precedens
         {
             // The highest precedence shown here, so it binds tighter than "-" (10).
-            get { return 11; }
+            get { return DIVISION_PRECEDENS; }
         }
 
         protected override object DoOperation(NumericalType type, object leftValue, object rightValue)

@@ -16,7 +16,7 @@ namespace Interpreter.Expressions.Operators
 
 		public override int Precedens
 		{
-			get { return 14; }
+			get { return DOT_PRECEDENS; }
 		}
 
 		/// <summary>

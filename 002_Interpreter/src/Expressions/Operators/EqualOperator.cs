@@ -28,7 +28,7 @@ namespace Interpreter.Expressions.Operators
         /// <summary>
         /// Precedence 8 is below the relational operators and above the logical ones, as in C#.
         /// </summary>
-        public override int Precedens => 8;
+        public override int Precedens => EQUAL_PRECEDENS;
 
         internal override void ToSource(CSContext context)
         {

@@ -38,7 +38,7 @@ namespace Interpreter.Expressions.Operators
 			get
 			{
 				// 9: tighter than ?: (2), looser than unary sign and not (12).
-				return 9;
+				return GREATER_THAN_PRECEDENS;
 			}
 		}
 

@@ -32,7 +32,7 @@ namespace Interpreter.Expressions.Operators
 
 		public override int Precedens
 		{
-			get { return 9; }
+			get { return GREATER_THAN_OR_EQUAL_PRECEDENS; }
 		}
 
 		#endregion

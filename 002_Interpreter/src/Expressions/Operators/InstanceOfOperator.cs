@@ -21,7 +21,7 @@ namespace Interpreter.Expressions.Operators
 
         public override int Precedens
         {
-            get { return 9; }
+            get { return INSTANCE_OF_PRECEDENS; }
         }
 
         /// <summary>

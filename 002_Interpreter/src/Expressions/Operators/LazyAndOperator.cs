@@ -19,7 +19,7 @@ namespace Interpreter.Expressions.Operators {
         /// </summary>
         public override int Precedens {
             get {
-                return 4;
+                return DOUBLE_AND_PRECEDENS;
             }
         }
 

@@ -22,7 +22,7 @@ namespace Interpreter.Expressions.Operators
         public override int Precedens
         {
             // The lowest precedence shown here, so "a < b || c < d" compares first.
-            get { return 3; }
+            get { return DOUBLE_OR_PRECEDENS; }
         }
 
         protected override IValue OperateHook(bool value)

@@ -30,7 +30,7 @@ namespace Interpreter.Expressions.Operators
         /// </summary>
         public override int Precedens 
         { 
-            get { return 9; } 
+            get { return LESS_THAN_PRECEDENS; } 
         }
 
         internal override void ToSource(CSContext context)

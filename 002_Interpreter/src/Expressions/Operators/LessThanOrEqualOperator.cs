@@ -40,7 +40,7 @@ internal class LessThanOrEqualOperator : CompareOperator
 
     public override int Precedens
     {
-        get { return 9; }
+        get { return LESS_THAN_OR_EQUAL_PRECEDENS; }
     }
 
     internal override void ToSource(CSContext context)

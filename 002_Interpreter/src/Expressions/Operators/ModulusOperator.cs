@@ -13,7 +13,7 @@ namespace Interpreter.Expressions.Operators
 	{
 		public ModulusOperator() : base("%") { }
 
-		public override int Precedens { get { return 11; } }
+		public override int Precedens { get { return MODULUS_PRECEDENS; } }
 
 		protected override object DoOperation(NumericalType type, object leftValue, object rightValue)
 		{

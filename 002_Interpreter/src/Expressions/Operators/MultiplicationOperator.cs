@@ -11,7 +11,7 @@ namespace Interpreter.Expressions.Operators {
 
         public override int Precedens {
             get {
-                return 11;
+                return MULTIPLICATION_PRECEDENS;
             }
         }
 

@@ -31,7 +31,7 @@ namespace Interpreter.Expressions.Operators
 			{
 				// Precedence is ranked against the other operators' values, and a higher or lower
 				// number changes how expressions parse.
-				return 8;
+				return NOT_EQUAL_PRECEDENS;
 			}
 		}
 

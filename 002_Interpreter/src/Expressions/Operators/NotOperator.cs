@@ -46,7 +46,7 @@ namespace Interpreter.Expressions.Operators
 		{
 			get
 			{
-				return 12;
+				return NOT_PRECEDENS;
 			}
 		}
 

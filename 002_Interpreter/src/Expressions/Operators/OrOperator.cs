@@ -27,7 +27,7 @@ internal class OrOperator : LogicalBinaryOperator
       {
         get
           {
-            return 5;
+            return SINGLE_OR_PRECEDENS;
           }
       }
 //..................................................................................................

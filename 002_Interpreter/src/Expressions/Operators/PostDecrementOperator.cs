@@ -45,7 +45,7 @@ namespace Interpreter.Expressions.Operators
         /// </summary>
         public override int Precedens
         {
-            get { return 12; }
+            get { return MINUS_MINUS_PRECEDENS; }
         }
 
         internal override void ToSource(CSContext context)

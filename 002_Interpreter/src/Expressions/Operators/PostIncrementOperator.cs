@@ -45,7 +45,7 @@ namespace Interpreter.Expressions.Operators
 
         public override int Precedens
         {
-            get { return 12; }
+            get { return PLUS_PLUS_PRECEDENS; }
         }
 
         internal override void ToSource(CSContext context)

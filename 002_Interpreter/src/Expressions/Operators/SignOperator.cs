@@ -88,7 +88,7 @@ namespace Interpreter.Expressions.Operators
 			get
 			{
 				// 12 matches the not operator, the tightest precedence shown.
-				return 12;
+				return PLUS_MINUS_SIGN_PRECEDENS;
 			}
 		}
 

@@ -21,7 +21,7 @@ namespace Interpreter.Expressions.Operators
         /// </summary>
         public override int Precedens
         {
-            get { return 10; }
+            get { return SUBSTRACTION_PRECEDENS; }
         }
 
         protected override object DoOperation(NumericalType type, object leftValue, object rightValue)

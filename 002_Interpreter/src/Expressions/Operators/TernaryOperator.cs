@@ -27,7 +27,7 @@ namespace Interpreter.Expressions.Operators
 		{
 			get
 			{
-				return 2;
+				return TERNARY_PRECEDENS;
 			}
 		}
 

@@ -27,7 +27,7 @@ namespace Interpreter.Expressions.Operators
 		{
 			get
 			{
-				return -1;
+				return TERNARY_SECOND_PRECEDENS;
 			}
 		}
 

@@ -21,7 +21,7 @@ namespace Interpreter.Expressions.Operators
 
 		public override int Precedens
 		{
-			get { return 6; }
+			get { return XOR_PRECEDENS; }
 		}
 
 		#endregion
