@@ -62,28 +62,28 @@ namespace Interpreter.Expressions.Operators {
 				leftExpression = ((DotExpression)leftExpression).RightMostOperand;
             
             
-			bool error = false;
+			bool hasErrors = false;
 			if (!OperatorUtils.IsVariableExpression(leftExpression)) {
-				Error error2 = new Error(ErrorId.LeftHandSideOfAssignmentNotVariableOrArrayEntry, leftExpression.SourceInterval);
-				error2.AddDetail(this.Text);
-				context.AddEvent(error2);
-				error = true;
+				Error error = new Error(ErrorId.LeftHandSideOfAssignmentNotVariableOrArrayEntry, leftExpression.SourceInterval);
+				error.AddDetail(this.Text);
+				context.AddEvent(error);
+				hasErrors = true;
 			}
 			if (OperatorUtils.IsConstantVariableExpression(leftExpression)) {
-				Error error5 = new Error(ErrorId.LeftHandSideOfAssignmentIsConstantVariable, leftExpression.SourceInterval);
-				error5.AddDetail(this.Text);
-				context.AddEvent(error5);
-				error = true;
+				Error error = new Error(ErrorId.LeftHandSideOfAssignmentIsConstantVariable, leftExpression.SourceInterval);
+				error.AddDetail(this.Text);
+				context.AddEvent(error);
+				hasErrors = true;
 			}
 
 			if (!TypeUtils.CanAssignToType(leftExpression.Type, rightExpression.Type)) {
-				Error error6 = new Error(ErrorId.CannotAssignOperands, new TextFileInterval(leftExpression.SourceInterval, rightExpression.SourceInterval));
-				error6.AddDetail(this.Text);
-				context.AddEvent(error6);
-				error = true;
+				Error error = new Error(ErrorId.CannotAssignOperands, new TextFileInterval(leftExpression.SourceInterval, rightExpression.SourceInterval));
+				error.AddDetail(this.Text);
+				context.AddEvent(error);
+				hasErrors = true;
 			}
 
-			if (error)
+			if (hasErrors)
 				return ErrorPseudoType.Type;
 
 			return leftExpression.Type;
@@ -152,9 +152,9 @@ namespace Interpreter.Expressions.Operators {
 					// CannotAssignOperands error, so only one message is shown for this operand
 					// pair.
 					context.RemoveLastEvent();
-					Error error2 = new Error(ErrorId.CannotAssignOperands, new TextFileInterval(leftExpression.SourceInterval, rightExpression.SourceInterval));
-					error2.AddDetail(this.Text);
-					context.AddEvent(error2);
+					Error error = new Error(ErrorId.CannotAssignOperands, new TextFileInterval(leftExpression.SourceInterval, rightExpression.SourceInterval));
+					error.AddDetail(this.Text);
+					context.AddEvent(error);
 					return ErrorPseudoType.Type;
 				}
 			}

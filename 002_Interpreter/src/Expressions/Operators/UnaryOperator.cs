@@ -53,26 +53,26 @@ namespace Interpreter.Expressions.Operators {
 		internal override IType TypeCheck(CContext context, IExpression operand) {
 			// The error range runs from the operand's start to the operator's end.
 			TextFileInterval textLocation = new TextFileInterval(SourceInterval.Path, operand.SourceInterval.Start, SourceInterval.End);
-			bool error = false;
+			bool hasErrors = false;
 			if (!OperatorUtils.IsVariableExpression(operand)) {
-				Error error5 = new Error(ErrorId.IncDecCannotOperateOnNonVariable, textLocation);
-				error5.AddDetail(this.Text);
-				context.AddEvent(error5);
-				error = true;
+				Error error = new Error(ErrorId.IncDecCannotOperateOnNonVariable, textLocation);
+				error.AddDetail(this.Text);
+				context.AddEvent(error);
+				hasErrors = true;
 			}
 			if (OperatorUtils.IsConstantVariableExpression(operand)) {
-				Error error2 = new Error(ErrorId.IncDecCannotOperateOnConstantVariable, textLocation);
-				error2.AddDetail(this.Text);
-				context.AddEvent(error2);
-				error = true;
+				Error error = new Error(ErrorId.IncDecCannotOperateOnConstantVariable, textLocation);
+				error.AddDetail(this.Text);
+				context.AddEvent(error);
+				hasErrors = true;
 			}
 			if (!(operand.Type is NumericalType)) {
-				Error error3 = new Error(ErrorId.IncDecCannotOperateOnNonNumericalVariable, textLocation);
-				error3.AddDetail(this.Text);
-				context.AddEvent(error3);
-				error = true;
+				Error error = new Error(ErrorId.IncDecCannotOperateOnNonNumericalVariable, textLocation);
+				error.AddDetail(this.Text);
+				context.AddEvent(error);
+				hasErrors = true;
 			}
-			if (error)
+			if (hasErrors)
 				return ErrorPseudoType.Type;
 			return operand.Type;
 		}
