@@ -62,11 +62,11 @@ namespace Interpreter.Expressions.Operators
                 return PrimitiveValue.Create(BooleanType.Type, false);
             }
 
-            ObjectReferenceValue lovr = (ObjectReferenceValue)leftOperand;
-            Class leftClass = (lovr.Value as Instance).Class;
+            ObjectReferenceValue leftReference = (ObjectReferenceValue)leftOperand;
+            Class leftClass = (leftReference.Value as Instance).Class;
 
-            ClassValue rovr = (ClassValue)rightOperand;
-            Class rightClass = (Class)rovr.Value;
+            ClassValue rightClassValue = (ClassValue)rightOperand;
+            Class rightClass = (Class)rightClassValue.Value;
 
             // The result depends on the object's runtime class, not on the declared type of the
             // left expression.
@@ -83,7 +83,7 @@ namespace Interpreter.Expressions.Operators
         {
             if (rightOperand is VariableExpression)
             {
-                ClassValue rovr = new ClassValue();
+                ClassValue rightClassValue = new ClassValue();
                 Class rightClass = context.GetClass((rightOperand as VariableExpression).Name.Text);
                 if (rightClass == null)
                 {
@@ -95,9 +95,9 @@ namespace Interpreter.Expressions.Operators
                 }
                 else
                 {
-                    rovr.SetClass(rightClass);
+                    rightClassValue.SetClass(rightClass);
                 }
-                rightOperand = new LiteralExpression(rovr);
+                rightOperand = new LiteralExpression(rightClassValue);
             }
             return new BinaryExpression(this, leftOperand, rightOperand);
         }
