@@ -25,27 +25,27 @@ namespace Interpreter.Expressions.Operators
             IValue value = null;
             if (variable.Type is IntegerType)
             {
-                int value1 = (int)variable.GetValue(context).Value;
+                int rawValue = (int)variable.GetValue(context).Value;
                 value = variable.GetValue(context);
-                variable.SetValue(context, PrimitiveValue.Create(IntegerType.Type, CalculateInteger(value1)));
+                variable.SetValue(context, PrimitiveValue.Create(IntegerType.Type, CalculateInteger(rawValue)));
             }
             else if (variable.Type is LongType)
             {
-                long value1 = (long)variable.GetValue(context).Value;
+                long rawValue = (long)variable.GetValue(context).Value;
                 value = variable.GetValue(context);
-                variable.SetValue(context, PrimitiveValue.Create(LongType.Type, CalculateLong(value1)));
+                variable.SetValue(context, PrimitiveValue.Create(LongType.Type, CalculateLong(rawValue)));
             }
             else if (variable.Type is DoubleType)
             {
-                double value1 = (double)variable.GetValue(context).Value;
+                double rawValue = (double)variable.GetValue(context).Value;
                 value = variable.GetValue(context);
-                variable.SetValue(context, PrimitiveValue.Create(DoubleType.Type, CalculateDouble(value1)));
+                variable.SetValue(context, PrimitiveValue.Create(DoubleType.Type, CalculateDouble(rawValue)));
             }
             else if (variable.Type is CharacterType)
             {
-                char value1 = (char)variable.GetValue(context).Value;
+                char rawValue = (char)variable.GetValue(context).Value;
                 value = variable.GetValue(context);
-                variable.SetValue(context, PrimitiveValue.Create(CharacterType.Type, CalculateCharacter(value1)));
+                variable.SetValue(context, PrimitiveValue.Create(CharacterType.Type, CalculateCharacter(rawValue)));
             }
             else if (variable.Type is NumericalType)
             {
