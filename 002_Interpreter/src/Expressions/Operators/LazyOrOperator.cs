@@ -31,7 +31,7 @@ namespace Interpreter.Expressions.Operators
             // right operand must then be evaluated.
             if (value == true)
             {
-                return PrimitiveValue.Create((PrimitiveType)(BooleanType.Type), true);
+                return PrimitiveValue.Create(BooleanType.Type, true);
             }
             return null;
         }

@@ -49,7 +49,7 @@ namespace Interpreter.Expressions.Operators
                 // ChangeType is needed because C# widens small operands, for example sbyte +
                 // sbyte, to int; the result is narrowed back to the backing type, which throws on
                 // overflow instead of wrapping.
-                return PrimitiveValue.Create((PrimitiveType)bestType, Convert.ChangeType(result, bestType.BackingType));
+                return PrimitiveValue.Create(bestType, Convert.ChangeType(result, bestType.BackingType));
             }
             else
             {
