@@ -118,7 +118,7 @@ namespace Interpreter.Expressions
 			// element's current value is returned.
 			if (this.evaluationTargetType == ExpressionTargetType.Reference)
 			{
-				ReturnValueToExpression(context, (IValue)valueRef);
+				ReturnValueToExpression(context, valueRef);
 			}
 			else
 			{

@@ -71,7 +71,7 @@ namespace Interpreter.Expressions
                     {
                         // Sizes are cast to int before use; an empty slot is treated as
                         // unspecified (-1), the same as a left-out size.
-                        sizes.Add((int)((IValue)TypeUtils.CastValue(IntegerType.Type, (IValue)state[i], null)).Value);
+                        sizes.Add((int)TypeUtils.CastValue(IntegerType.Type, (IValue)state[i], null).Value);
                     }
                     else
                     {
