@@ -1,4 +1,3 @@
-using Common.Documents;
 using Common.Services;
 using Interpreter.Compilation.Events;
 using Interpreter.Consoles;
@@ -2091,7 +2090,7 @@ namespace Interpreter.Native
 		{
 			ObjectReferenceValue reference = (ObjectReferenceValue)value;
 			Instance instance = (Instance)reference.Value;
-			return instance.ResolveVariable(new NameSourceInterval(name, (TextFileInterval)null), false, instance.Class).Variable;
+			return instance.ResolveVariable(new NameSourceInterval(name, null), false, instance.Class).Variable;
 		}
 
 		private static object GetInstanceVariableValue(EContext context, IValue value, string name)
@@ -2105,7 +2104,7 @@ namespace Interpreter.Native
 		/// </summary>
 		private static void SetVariableValue(EContext context, string name, IValue value)
 		{
-			ResolvedVariable rv = context.ResolveVariable(new NameSourceInterval(name, (TextFileInterval)null), false);
+			ResolvedVariable rv = context.ResolveVariable(new NameSourceInterval(name, null), false);
 			rv.Variable.SetValue(context, value);
 		}
 
@@ -2114,13 +2113,13 @@ namespace Interpreter.Native
 		/// </summary>
 		private static void SetVariableValue(EContext context, string name, int value)
 		{
-			ResolvedVariable rv = context.ResolveVariable(new NameSourceInterval(name, (TextFileInterval)null), false);
+			ResolvedVariable rv = context.ResolveVariable(new NameSourceInterval(name, null), false);
 			rv.Variable.SetValue(context, PrimitiveValue.Create(IntegerType.Type, value));
 		}
 
 		private static void SetVariableValue(EContext context, string name, string value)
 		{
-			ResolvedVariable rv = context.ResolveVariable(new NameSourceInterval(name, (TextFileInterval)null), false);
+			ResolvedVariable rv = context.ResolveVariable(new NameSourceInterval(name, null), false);
 			Instance strObj = ClassUtils.CreateStringObject(context, value);
 			rv.Variable.SetValue(context, PrimitiveValue.Create(IntegerType.Type, strObj));
 		}
@@ -2131,7 +2130,7 @@ namespace Interpreter.Native
 		/// </summary>
 		private static IValue GetVariableValue(EContext context, string name)
 		{
-			ResolvedVariable rv = context.ResolveVariable(new NameSourceInterval(name, (TextFileInterval)null), false);
+			ResolvedVariable rv = context.ResolveVariable(new NameSourceInterval(name, null), false);
 			return rv.Variable.GetValue(context);
 		}
 		#endregion
