@@ -946,9 +946,9 @@ namespace Interpreter.Native
 				int hours = (int)GetVariableValue(context, "hours").Value;
 				int minutes = (int)GetVariableValue(context, "minutes").Value;
 				int seconds = (int)GetVariableValue(context, "seconds").Value;
-				DateTime date2 = new DateTime(year, month, date, hours, minutes, seconds, DateTimeKind.Local);
+				DateTime dateTime = new DateTime(year, month, date, hours, minutes, seconds, DateTimeKind.Local);
 				// For example, 1970-01-01 01:00:00 local in a UTC+1 zone gives 0.
-				long millis = (long)(date2.ToUniversalTime() - Jan1st1970).TotalMilliseconds;
+				long millis = (long)(dateTime.ToUniversalTime() - Jan1st1970).TotalMilliseconds;
 				return PrimitiveValue.Create(LongType.Type, millis);
 			}
 		}
