@@ -139,7 +139,7 @@ namespace Interpreter.Expressions {
 			ToSourceSub(context, true);
 		}
 
-		private void ToSourceSubInitailizer(CSContext context) {
+		private void ToSourceSubInitializer(CSContext context) {
 			ToSourceSub(context, false);
 		}
 
@@ -155,7 +155,7 @@ namespace Interpreter.Expressions {
 			context.Write("{ ");
 			for (int i = 0; i < initializerExpressions.Count; i++) {
 				if (initializerExpressions[i] is ArrayInitializerExpression) {
-					((ArrayInitializerExpression)initializerExpressions[i]).ToSourceSubInitailizer(context);
+					((ArrayInitializerExpression)initializerExpressions[i]).ToSourceSubInitializer(context);
 				} else if (expectedElementType != null && !expectedElementType.Equals(initializerExpressions[i].Type)) {
 					CSUtils.CastToSource(context, expectedElementType, initializerExpressions[i]);
 				} else {
