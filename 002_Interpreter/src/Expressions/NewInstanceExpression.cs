@@ -44,16 +44,16 @@ namespace Interpreter.Expressions
 
         public override void Evaluate(EContext context)
         {
-            NewInstanceExpressionState sexprState = (NewInstanceExpressionState)GetState(context);
-            switch (sexprState.Value)
+            NewInstanceExpressionState state = (NewInstanceExpressionState)GetState(context);
+            switch (state.Value)
             {
                 case NewInstanceState.PreInstance:
                     // Arguments are evaluated left to right, one per pass, and their results land
-                    // in sexprState[i].
-                    if (sexprState.EvaluatingExpressionNumber < parameterExpressions.Count)
+                    // in state[i].
+                    if (state.EvaluatingExpressionNumber < parameterExpressions.Count)
                     {
                         context.ExpressionStack.Push(context,
-                            parameterExpressions[sexprState.EvaluatingExpressionNumber]);
+                            parameterExpressions[state.EvaluatingExpressionNumber]);
                     }
                     else
                     {
@@ -65,18 +65,18 @@ namespace Interpreter.Expressions
                         }
                         else
                         {
-                            sexprState.Instance = new Instance(context, theClass);
-                            sexprState.Instance.Initialize(context);
-                            sexprState.Value = NewInstanceState.InitInstance;
+                            state.Instance = new Instance(context, theClass);
+                            state.Instance.Initialize(context);
+                            state.Value = NewInstanceState.InitInstance;
                         }
                     }
                     break;
                 case NewInstanceState.InitInstance:
                     // Pre-constructor initialization can take several passes; the state advances
                     // only once it reports completion.
-                    if (sexprState.Instance.PreConstructorInitialize(context))
+                    if (state.Instance.PreConstructorInitialize(context))
                     {
-                        sexprState.Value = NewInstanceState.PreConstructor;
+                        state.Value = NewInstanceState.PreConstructor;
                     }
                     break;
                 case NewInstanceState.PreConstructor:
@@ -96,7 +96,7 @@ namespace Interpreter.Expressions
                     List<IValue> pvals = new List<IValue>();
                     for (int i = 0; i < parameterExpressions.Count; i++)
                     {
-                        pvals.Add((IValue)sexprState[i]);
+                        pvals.Add((IValue)state[i]);
                     }
 
                     // A native constructor finishes synchronously and returns the reference
@@ -104,17 +104,17 @@ namespace Interpreter.Expressions
                     // is returned in the CalledConstructor step.
                     if (resolvedMethod.Method is NativeMethod)
                     {
-                        GlobalNativeMethods.I.DispatchNativeMethod(context, sexprState.Instance, resolvedMethod.Method, pvals);
-                        ReturnValueToExpression(context, new ObjectReferenceValue(sexprState.Instance));
+                        GlobalNativeMethods.I.DispatchNativeMethod(context, state.Instance, resolvedMethod.Method, pvals);
+                        ReturnValueToExpression(context, new ObjectReferenceValue(state.Instance));
                     }
                     else
                     {
-                        resolvedMethod.Method.Invoke(context, sexprState.Instance, pvals);
+                        resolvedMethod.Method.Invoke(context, state.Instance, pvals);
                     }
-                    sexprState.Value = NewInstanceState.CalledConstructor;
+                    state.Value = NewInstanceState.CalledConstructor;
                     break;
                 case NewInstanceState.CalledConstructor:
-                    ReturnValueToExpression(context, new ObjectReferenceValue(sexprState.Instance));
+                    ReturnValueToExpression(context, new ObjectReferenceValue(state.Instance));
                     break;
             }
         }
@@ -170,14 +170,14 @@ namespace Interpreter.Expressions
         protected override IType TypeCheckHook(CContext context)
         {
             AbstractExpression.TypeCheck(context, parameterExpressions);
-            foreach (IExpression spe in parameterExpressions)
+            foreach (IExpression parameterExpression in parameterExpressions)
             {
-                if (spe is LiteralClassExpression)
+                if (parameterExpression is LiteralClassExpression)
                 {
                     Error error = new Error(
                         ErrorId.ClassNameIsNotLegalParameter,
-                        spe.SourceInterval);
-                    error.AddDetail(((LiteralClassExpression)spe).ClassName.Text);
+                        parameterExpression.SourceInterval);
+                    error.AddDetail(((LiteralClassExpression)parameterExpression).ClassName.Text);
                     context.AddEvent(error);
                 }
             }
