@@ -39,28 +39,28 @@ namespace Interpreter.Expressions {
         /// detail.
         /// </summary>
         public override void Evaluate (EContext context) {
-            var variable = ResolveVariableHook(context);
-            if (variable == null) {
+            var resolvedVariable = ResolveVariableHook(context);
+            if (resolvedVariable == null) {
                 // Variable is not yet declared.
                 var error = new Error(ErrorId.VariableNotYetDeclared, this.name.SourceInterval);
                 error.AddDetail(this.name.Text);
                 throw new RuntimeError() {
                     Error = error
                 };
-            } else if (variable.Variable.IsNative) {
+            } else if (resolvedVariable.Variable.IsNative) {
                 // Native variables are looked up again by the instance's class. The instance from
                 // the first lookup is copied onto the new result and onto its NativeVariable.
-                var instance = variable.Instance;
-                variable = GlobalNativeMethods.I.ResolveVariable(variable.Instance.Class, this.name);
-                variable.Instance = instance;
-                ((NativeVariable)variable.Variable).Instance = instance;
+                var instance = resolvedVariable.Instance;
+                resolvedVariable = GlobalNativeMethods.I.ResolveVariable(resolvedVariable.Instance.Class, this.name);
+                resolvedVariable.Instance = instance;
+                ((NativeVariable)resolvedVariable.Variable).Instance = instance;
             }
 
             // Variable is declared
             if (this.evaluationTargetType == ExpressionTargetType.Reference) {
-                ReturnValueToExpression(context, new VariableReferenceValue(variable.Variable));
+                ReturnValueToExpression(context, new VariableReferenceValue(resolvedVariable.Variable));
             } else {
-                ReturnValueToExpression(context, variable.Variable.GetValue(context));
+                ReturnValueToExpression(context, resolvedVariable.Variable.GetValue(context));
             }
         }
 
