@@ -62,7 +62,7 @@ namespace Interpreter.Expressions
 						IValue leftValue = (IValue)state[0];
 						IValue rightValue = (IValue)state[1];
 						theOperator.Context = context;
-						ReturnValueToExpression(context, theOperator.Operate(context, (IValue)state[0], (IValue)state[1]));
+						ReturnValueToExpression(context, theOperator.Operate(context, leftValue, rightValue));
 						break;
 				}
 			}
