@@ -232,9 +232,9 @@ namespace Interpreter.Expressions
 
 			}
 
-			Error taError = new Error(ErrorId.VariableNotArrayReferenceVariable, name.SourceInterval);
-			taError.AddDetail(name.Text);
-			context.AddEvent(taError);
+			Error notArrayError = new Error(ErrorId.VariableNotArrayReferenceVariable, name.SourceInterval);
+			notArrayError.AddDetail(name.Text);
+			context.AddEvent(notArrayError);
 
 			return ErrorPseudoType.Type;
 		}
