@@ -164,13 +164,13 @@ namespace Interpreter.Native
 			// them.
 			if (instance != null)
 			{
-				ObjectReferenceVariable v = new ObjectReferenceVariable(context, instance.Class);
-				v.Name = "this";
-				v.SetValue(context, new ObjectReferenceValue(instance));
+				ObjectReferenceVariable thisVariable = new ObjectReferenceVariable(context, instance.Class);
+				thisVariable.Name = "this";
+				thisVariable.SetValue(context, new ObjectReferenceValue(instance));
 				// This is marked final so that native code cannot rebind "this" during the call.
-				v.IsFinal = true;
+				thisVariable.IsFinal = true;
 
-				context.AddLocalVariable(v);
+				context.AddLocalVariable(thisVariable);
 			}
 
 			IValue result;
