@@ -54,18 +54,18 @@ namespace Interpreter.Statements
 
 		protected override void ExecuteHook(EContext context)
 		{
-			var s = this.GetState(context);
+			var state = this.GetState(context);
 			// States run in this order: Starting and the declaration, Initialized,
 			// EvaluatingExpression, the body as Iterating, the incrementation, then back to
 			// Initialized. A missing part skips straight to evaluating the condition.
-			switch (s.Value)
+			switch (state.Value)
 			{
 				// init
 				case StatementState.State.Starting:
 					if (this.declaration != null)
 					{
 						this.PushStatement(context, this.declaration);
-						s.Value = StatementState.State.Initialized;
+						state.Value = StatementState.State.Initialized;
 						return;
 					}
 					break;
@@ -73,13 +73,13 @@ namespace Interpreter.Statements
 					break;
 				// check expression
 				case StatementState.State.EvaluatingExpression:
-					this.HandleExpressionResult(context, s);
+					this.HandleExpressionResult(context, state);
 					return;
 				case StatementState.State.Iterating:
 					if (this.incrementation != null)
 					{
 						this.PushStatement(context, this.incrementation);
-						s.Value = StatementState.State.Initialized;
+						state.Value = StatementState.State.Initialized;
 						return;
 					}
 					break;
@@ -88,28 +88,28 @@ namespace Interpreter.Statements
 			}
 
 			// push
-			s.EvaluatingExpressionNumber = 0;
+			state.EvaluatingExpressionNumber = 0;
 			if (this.expression != null)
 			{
 				context.ExpressionStack.Init(context, this.expression, this.OnExpressionEvaluated);
-				s.Value = StatementState.State.EvaluatingExpression;
+				state.Value = StatementState.State.EvaluatingExpression;
 				return;
 			}
 			// With no condition the loop behaves as if it were true, so it runs until the body
 			// leaves it.
 			this.OnExpressionEvaluated(context, PrimitiveValue.Create((PrimitiveType)BooleanType.Type, true));
-			this.HandleExpressionResult(context, s);
+			this.HandleExpressionResult(context, state);
 		}
 
-		private void HandleExpressionResult(EContext context, StatementState s)
+		private void HandleExpressionResult(EContext context, StatementState state)
 		{
 			// pop
-			var result = ((IValue)s[0]).Value;
+			var result = ((IValue)state[0]).Value;
 			// The cast relies on the type check having required a boolean condition.
 			if ((bool)result)
 			{
 				this.PushStatement(context, this.statement);
-				s.Value = StatementState.State.Iterating;
+				state.Value = StatementState.State.Iterating;
 			}
 			else
 			{
