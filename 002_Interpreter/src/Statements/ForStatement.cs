@@ -97,7 +97,7 @@ namespace Interpreter.Statements
 			}
 			// With no condition the loop behaves as if it were true, so it runs until the body
 			// leaves it.
-			this.OnExpressionEvaluated(context, PrimitiveValue.Create((PrimitiveType)BooleanType.Type, true));
+			this.OnExpressionEvaluated(context, PrimitiveValue.Create(BooleanType.Type, true));
 			this.HandleExpressionResult(context, state);
 		}
 
