@@ -461,7 +461,7 @@ namespace Interpreter.Parsing
                 return new NoExpression();
             }
 
-            Queue<TextFileIntervalWrapper> postfixQueue = new Queue<TextFileIntervalWrapper>();
+            Queue<TextFileIntervalWrapper> infixQueue = new Queue<TextFileIntervalWrapper>();
             Token rootToken = iterator.Current;
 
             bool afterOperand = false;
@@ -471,25 +471,25 @@ namespace Interpreter.Parsing
                 // falls through to the method-call branch below.
                 if (iterator.IsCurrent(SourceTokenType.ReservedWord, "super") && (iterator.Remaining <= 1 || !iterator.Is(1, TokenType.Delimiter, "(")))
                 {
-                    postfixQueue.Enqueue(new TextFileIntervalWrapper(new SuperQualifier(), iterator.Current.SourceInterval));
+                    infixQueue.Enqueue(new TextFileIntervalWrapper(new SuperQualifier(), iterator.Current.SourceInterval));
                     afterOperand = true;
                     iterator.Next();
                 }
                 else if (iterator.IsCurrent(SourceTokenType.StringLiteral))
                 {
-                    postfixQueue.Enqueue(new TextFileIntervalWrapper(new StringValue(iterator.Current.Value), iterator.Current.SourceInterval));
+                    infixQueue.Enqueue(new TextFileIntervalWrapper(new StringValue(iterator.Current.Value), iterator.Current.SourceInterval));
                     afterOperand = true;
                     iterator.Next();
                 }
                 else if (iterator.IsCurrent(TokenType.Delimiter, "."))
                 {
-                    postfixQueue.Enqueue(new TextFileIntervalWrapper(new DotOperator(), iterator.Current.SourceInterval));
+                    infixQueue.Enqueue(new TextFileIntervalWrapper(new DotOperator(), iterator.Current.SourceInterval));
                     afterOperand = false;
                     iterator.Next();
                 }
                 else if (iterator.IsCurrent(SourceTokenType.Identifier, "null"))
                 {
-                    postfixQueue.Enqueue(new TextFileIntervalWrapper(new NullReferenceValue(), iterator.Current.SourceInterval));
+                    infixQueue.Enqueue(new TextFileIntervalWrapper(new NullReferenceValue(), iterator.Current.SourceInterval));
                     afterOperand = true;
                     iterator.Next();
                 }
@@ -499,7 +499,7 @@ namespace Interpreter.Parsing
                     Operator op = ParserUtils.OperatorFromToken(iterator, afterOperand);
                     if (op != null)
                     {
-                        postfixQueue.Enqueue(new TextFileIntervalWrapper(op, operatorToken.SourceInterval));
+                        infixQueue.Enqueue(new TextFileIntervalWrapper(op, operatorToken.SourceInterval));
                     }
                     else
                     {
@@ -533,7 +533,7 @@ namespace Interpreter.Parsing
                         // The cast's interval spans from "(" through ")". The three Skip and Next
                         // calls after it consume exactly those three tokens.
                         TextFileInterval sourceInterval = new TextFileInterval(iterator.Current.SourceInterval.Path, new TextInterval(iterator[0].SourceInterval.Start, iterator[2].SourceInterval.End));
-                        postfixQueue.Enqueue(new TextFileIntervalWrapper(new CastingOperator(castToType), sourceInterval));
+                        infixQueue.Enqueue(new TextFileIntervalWrapper(new CastingOperator(castToType), sourceInterval));
                         afterOperand = false;
                         iterator.Skip("(");
                         iterator.Next();
@@ -541,14 +541,14 @@ namespace Interpreter.Parsing
                     }
                     else
                     {
-                        postfixQueue.Enqueue(new TextFileIntervalWrapper(new LeftBracket(), iterator.Current.SourceInterval));
+                        infixQueue.Enqueue(new TextFileIntervalWrapper(new LeftBracket(), iterator.Current.SourceInterval));
                         afterOperand = false;
                         iterator.Next();
                     }
                 }
                 else if (iterator.IsCurrent(TokenType.Delimiter, ")"))
                 {
-                    postfixQueue.Enqueue(new TextFileIntervalWrapper(new RightBracket(), iterator.Current.SourceInterval));
+                    infixQueue.Enqueue(new TextFileIntervalWrapper(new RightBracket(), iterator.Current.SourceInterval));
                     // A closing bracket ends an operand, so a following "-" is binary, as in "(a)
                     // - b".
                     afterOperand = true;
@@ -556,7 +556,7 @@ namespace Interpreter.Parsing
                 }
                 else if (!iterator.IsCurrent(SourceTokenType.StringLiteral) && TypeUtils.IsTokenOfPrimitiveType(iterator.Current.Type))
                 {
-                    postfixQueue.Enqueue(new TextFileIntervalWrapper(PrimitiveValue.Create(TypeUtils.TokenToPrimitiveType(iterator.Current.Type), iterator.Current.Value), iterator.Current.SourceInterval));
+                    infixQueue.Enqueue(new TextFileIntervalWrapper(PrimitiveValue.Create(TypeUtils.TokenToPrimitiveType(iterator.Current.Type), iterator.Current.Value), iterator.Current.SourceInterval));
                     afterOperand = true;
                     iterator.Next();
                 }
@@ -600,7 +600,7 @@ namespace Interpreter.Parsing
                         }
                     }
 
-                    postfixQueue.Enqueue(new TextFileIntervalWrapper(methodCallExpression, new TextFileInterval(nameToken.SourceInterval, iterator.PreviousTextInterval)));
+                    infixQueue.Enqueue(new TextFileIntervalWrapper(methodCallExpression, new TextFileInterval(nameToken.SourceInterval, iterator.PreviousTextInterval)));
 
                     afterOperand = true;
                 }
@@ -644,7 +644,7 @@ namespace Interpreter.Parsing
                         arrayExpression.AddIndex(expression);
                     }
 
-                    postfixQueue.Enqueue(new TextFileIntervalWrapper(arrayExpression, new TextFileInterval(nameToken.SourceInterval, iterator.PreviousTextInterval)));
+                    infixQueue.Enqueue(new TextFileIntervalWrapper(arrayExpression, new TextFileInterval(nameToken.SourceInterval, iterator.PreviousTextInterval)));
 
                     afterOperand = true;
                 }
@@ -653,28 +653,28 @@ namespace Interpreter.Parsing
                     Token token = iterator.Current;
                     ArrayInitializerExpression arrayInitializerExpression = new ArrayInitializerExpression();
 
-                    ExpressionTokensList initialzerExpressionList = ParserUtils.ParseExpressionList(context, iterator, false, "{", "}", ",");
-                    if (initialzerExpressionList == null)
+                    ExpressionTokensList initializerExpressionList = ParserUtils.ParseExpressionList(context, iterator, false, "{", "}", ",");
+                    if (initializerExpressionList == null)
                     {
                         context.AddEventAndAbort(new Error(ErrorId.CannotParseArrayInitializer, iterator.Current.SourceInterval));
                     }
 
-                    for (int i = 0; i < initialzerExpressionList.Count; i++)
+                    for (int i = 0; i < initializerExpressionList.Count; i++)
                     {
-                        List<Token> tokens = initialzerExpressionList[i];
+                        List<Token> tokens = initializerExpressionList[i];
                         if (tokens.Count > 0)
                         {
                             SourceTokenIterator tokenIterator = new SourceTokenIterator();
                             tokenIterator.FromTokens(tokens);
                             arrayInitializerExpression.AddInitializerExpression(ParserUtils.ExpressionFromTokens(context, tokenIterator));
                         }
-                        else if (i < initialzerExpressionList.Count - 1)
+                        else if (i < initializerExpressionList.Count - 1)
                         {
-                            context.AddEvent(new Error(ErrorId.MissingArrayInitializerEntry, initialzerExpressionList.DelimiterLocations[i]));
+                            context.AddEvent(new Error(ErrorId.MissingArrayInitializerEntry, initializerExpressionList.DelimiterLocations[i]));
                         }
                     }
 
-                    postfixQueue.Enqueue(new TextFileIntervalWrapper(arrayInitializerExpression, new TextFileInterval(token.SourceInterval, iterator.PreviousTextInterval)));
+                    infixQueue.Enqueue(new TextFileIntervalWrapper(arrayInitializerExpression, new TextFileInterval(token.SourceInterval, iterator.PreviousTextInterval)));
 
                     afterOperand = true;
                 }
@@ -697,13 +697,13 @@ namespace Interpreter.Parsing
                         {
                             NewArrayExpression newArrayExpression = new NewArrayExpression();
                             newArrayExpression.FromTokens(iterator, context);
-                            postfixQueue.Enqueue(new TextFileIntervalWrapper(newArrayExpression, new TextFileInterval(token.SourceInterval, iterator.PreviousTextInterval)));
+                            infixQueue.Enqueue(new TextFileIntervalWrapper(newArrayExpression, new TextFileInterval(token.SourceInterval, iterator.PreviousTextInterval)));
                         }
                         else
                         {
                             NewInstanceExpression newInstanceExpression = new NewInstanceExpression();
                             newInstanceExpression.FromTokens(iterator, context);
-                            postfixQueue.Enqueue(new TextFileIntervalWrapper(newInstanceExpression, new TextFileInterval(token.SourceInterval, iterator.PreviousTextInterval)));
+                            infixQueue.Enqueue(new TextFileIntervalWrapper(newInstanceExpression, new TextFileInterval(token.SourceInterval, iterator.PreviousTextInterval)));
                         }
                     }
                     else
@@ -715,13 +715,13 @@ namespace Interpreter.Parsing
                 }
                 else if (iterator.IsCurrent(SourceTokenType.Identifier) || iterator.IsCurrent(SourceTokenType.ReservedWord, "this"))
                 {
-                    postfixQueue.Enqueue(new TextFileIntervalWrapper(iterator.Current.Value, iterator.Current.SourceInterval));
+                    infixQueue.Enqueue(new TextFileIntervalWrapper(iterator.Current.Value, iterator.Current.SourceInterval));
                     afterOperand = true;
                     iterator.Next();
                 }
                 else if (!iterator.IsCurrent(SourceTokenType.StringLiteral) && TypeUtils.IsPrimitiveType(iterator.Current.Value))
                 {
-                    postfixQueue.Enqueue(new TextFileIntervalWrapper(iterator.Current.Value, iterator.Current.SourceInterval));
+                    infixQueue.Enqueue(new TextFileIntervalWrapper(iterator.Current.Value, iterator.Current.SourceInterval));
                     afterOperand = true;
                     iterator.Next();
                 }
@@ -735,14 +735,14 @@ namespace Interpreter.Parsing
 
             // A null result from either postfix step is reported over the whole expression and
             // returned as null. An empty expression does not reach this point.
-            Queue<TextFileIntervalWrapper> expressionStack = PostfixUtils.FromInfixToPostfix(postfixQueue);
-            if (expressionStack == null)
+            Queue<TextFileIntervalWrapper> postfixQueue = PostfixUtils.FromInfixToPostfix(infixQueue);
+            if (postfixQueue == null)
             {
                 context.AddEvent(new Error(ErrorId.CouldNotParseExpression, new TextFileInterval(rootToken.SourceInterval, iterator.PreviousTextInterval)));
                 return null;
             }
 
-            IExpression rootExpression = PostfixUtils.PostfixToExpressionTree(expressionStack, context);
+            IExpression rootExpression = PostfixUtils.PostfixToExpressionTree(postfixQueue, context);
             if (rootExpression == null)
             {
                 context.AddEvent(new Error(ErrorId.CouldNotParseExpression, new TextFileInterval(rootToken.SourceInterval, iterator.PreviousTextInterval)));
@@ -909,14 +909,14 @@ namespace Interpreter.Parsing
                         if (ParserUtils.DelimiterDetected(iterator, delimiters))
                         {
                             string path = iterator.Current.SourceInterval.Path;
-                            TextLocation start2 = iterator.Current.SourceInterval.Start;
-                            TextLocation end2 = null;
+                            TextLocation delimiterStart = iterator.Current.SourceInterval.Start;
+                            TextLocation delimiterEnd = null;
                             foreach (string value in delimiters)
                             {
-                                end2 = iterator.Current.SourceInterval.End;
+                                delimiterEnd = iterator.Current.SourceInterval.End;
                                 iterator.Skip(value);
                             }
-                            items.DelimiterLocations.Add(new TextFileInterval(path, start2, end2));
+                            items.DelimiterLocations.Add(new TextFileInterval(path, delimiterStart, delimiterEnd));
                         }
                         else
                         {
