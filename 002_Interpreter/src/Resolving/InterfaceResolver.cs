@@ -41,9 +41,9 @@ namespace Interpreter.Resolving
                 return;
             }
 
-            Error error2 = new Error(ErrorId.CouldNotResolveInterface, interfaceName.SourceInterval);
-            error2.AddDetail(interfaceName.Value);
-            context.AddEvent(error2);
+            Error unresolvedError = new Error(ErrorId.CouldNotResolveInterface, interfaceName.SourceInterval);
+            unresolvedError.AddDetail(interfaceName.Value);
+            context.AddEvent(unresolvedError);
         }
     }
 }
