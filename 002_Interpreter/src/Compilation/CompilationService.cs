@@ -71,9 +71,9 @@ namespace Interpreter.Compilation
 				"\r\n        class ArrayAsClass {\r\n          public native final int length;\r\n\r\n          public native int getLength( int dimension );\r\n        }"
 			);
 
-			var objectAsClass = ServiceLocator.I.Get<ArrayAsClass>();
+			var arrayAsClass = ServiceLocator.I.Get<ArrayAsClass>();
 
-			objectAsClass.FromTokens( context, iterator, qualifiers );
+			arrayAsClass.FromTokens( context, iterator, qualifiers );
 		}
 
 		public void EndCompilation( CContext context, Interpreter.Execution.Process process )
