@@ -287,16 +287,16 @@ namespace Interpreter.Tokens {
         /// With noLetterAfter, a word followed by a letter, digit or underscore is skipped, so "ifx",
         /// "isValid" or "int_2" become identifiers rather than "if", "is" or "int".
         /// </summary>
-        private bool CheckForToken(CharacterIterator iterator, string[] tokens, TokenType type, ref Token token, bool noLetterAfter) {
-            foreach (var delimiter in tokens) {
-                if (iterator.StartsWith(delimiter)) {
+        private bool CheckForToken(CharacterIterator iterator, string[] candidates, TokenType type, ref Token token, bool noLetterAfter) {
+            foreach (var candidate in candidates) {
+                if (iterator.StartsWith(candidate)) {
                     // Peeks only when a character exists after the match.
-                    if (noLetterAfter && iterator.Remaining > delimiter.Length && (Char.IsLetterOrDigit(iterator.PeekAhead(delimiter.Length)) || iterator.PeekAhead(delimiter.Length) == '_')) {
+                    if (noLetterAfter && iterator.Remaining > candidate.Length && (Char.IsLetterOrDigit(iterator.PeekAhead(candidate.Length)) || iterator.PeekAhead(candidate.Length) == '_')) {
                         // this.reservedWord*s* -> * is identified as reserved word -> error
                         continue;
                     }
-                    iterator.Skip(delimiter.Length);
-                    token.Value = delimiter;
+                    iterator.Skip(candidate.Length);
+                    token.Value = candidate;
                     token.Type = type;
                     return true;
                 }
