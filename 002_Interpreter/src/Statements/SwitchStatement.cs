@@ -347,7 +347,7 @@ namespace Interpreter.Statements
 
             public void FromTokens(SourceTokenIterator iterator, CContext context)
             {
-                Token type = iterator.Current;
+                Token keyword = iterator.Current;
                 iterator.Next();
                 // Parses a comma-separated list in which each item is either a single value or
                 // "a..b", an inclusive range.
@@ -372,7 +372,7 @@ namespace Interpreter.Statements
                             conditions.Add(caseEqual);
                         }
                     }
-                    else if (!type.Is(SourceTokenType.ReservedWord, "default"))
+                    else if (!keyword.Is(SourceTokenType.ReservedWord, "default"))
                     {
                         context.Events.Add(new Error(ErrorId.MissingExpression, iterator.CurrentTextInterval));
                     }
