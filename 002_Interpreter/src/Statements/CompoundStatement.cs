@@ -43,18 +43,18 @@ namespace Interpreter.Statements
                 }
             }
 
-            MethodCallExpression construct = new MethodCallExpression(new NameSourceInterval("super", null));
-            construct.SkipInDebug = true;
-            ExpressionStatement e = new ExpressionStatement();
-            e.SkipInDebug = true;
-            e.SetExpression(construct);
+            MethodCallExpression superCall = new MethodCallExpression(new NameSourceInterval("super", null));
+            superCall.SkipInDebug = true;
+            ExpressionStatement superCallStatement = new ExpressionStatement();
+            superCallStatement.SkipInDebug = true;
+            superCallStatement.SetExpression(superCall);
             if (!this.statements.Empty())
             {
                 // The inserted call is linked to the old first statement so execution carries on
                 // into it. On an empty block its Next stays unset.
-                e.Next = this.statements.First();
+                superCallStatement.Next = this.statements.First();
             }
-            this.statements.InsertFirst(e);
+            this.statements.InsertFirst(superCallStatement);
         }
 
         internal Statement FirstStatement()
@@ -124,9 +124,9 @@ namespace Interpreter.Statements
             ProgramElementIterator elements = new ProgramElementIterator(context, iterator);
             while (elements.HasMore())
             {
-                ProgramElement target = elements.Next();   
-                QualifierCollection qualcol = elements.Qualifiers;
-                ParserUtils.ParseAndAddStatement(context, iterator, target, qualcol, this.statements);
+                ProgramElement programElement = elements.Next();   
+                QualifierCollection qualifiers = elements.Qualifiers;
+                ParserUtils.ParseAndAddStatement(context, iterator, programElement, qualifiers, this.statements);
             }
 
             // Running out of tokens before the closing brace aborts with an error on the whole
