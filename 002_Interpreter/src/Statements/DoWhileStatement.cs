@@ -102,8 +102,7 @@ namespace Interpreter.Statements
             }
             // Remembers where the condition starts, so a missing ")" is reported over the whole
             // span from there to the last token read.
-            TokenCursor cursor;
-            cursor = iterator.GetCursor();
+            TokenCursor cursor = iterator.GetCursor();
             // The condition is not parsed here. It is assigned through SetExpression when the
             // resolver runs, so it stays unset until then.
             ParserUtils.RequestExpressionResolver(context, iterator, new SetExpressionDelegate(SetExpression));
