@@ -375,10 +375,10 @@ namespace Interpreter.UnitTests
                     tb.Clear();
                     try
                     {
-                        CContext     c = new CContext();
-                        Process      p = compiler.StartCompilation(c);
-                        compiler.CompileFromText(c, p, inputStr);
-                        compiler.EndCompilation(c, p);
+                        CContext     context = new CContext();
+                        Process      process = compiler.StartCompilation(context);
+                        compiler.CompileFromText(context, process, inputStr);
+                        compiler.EndCompilation(context, process);
 
                         CSContext    cs = null;
                         bool         csCompiled = true;
@@ -400,15 +400,15 @@ namespace Interpreter.UnitTests
                                 { }
                             }
 
-                            cs = new CSContext(p);
+                            cs = new CSContext(process);
                             cs.Scopes.EnterGlobalScope();
                             // Each section is rendered into the same CSContext buffer, so
                             // ClearSource must come before each one to keep sections apart. All
                             // four are produced inside one global scope.
-                            cs.ClearSource(); p.ToSourceGlobalDeclarations(cs); string  declarations = cs.ToString();
-                            cs.ClearSource(); p.ToSourceGlobalMethods(cs);      string  methods      = cs.ToString();
-                            cs.ClearSource(); p.ToSourceGlobalStatements(cs);   string  statements   = cs.ToString();
-                            cs.ClearSource(); p.ToSourceClasses(cs);            string  classes      = cs.ToString();
+                            cs.ClearSource(); process.ToSourceGlobalDeclarations(cs); string  declarations = cs.ToString();
+                            cs.ClearSource(); process.ToSourceGlobalMethods(cs);      string  methods      = cs.ToString();
+                            cs.ClearSource(); process.ToSourceGlobalStatements(cs);   string  statements   = cs.ToString();
+                            cs.ClearSource(); process.ToSourceClasses(cs);            string  classes      = cs.ToString();
                             cs.Scopes.ExitGlobalScope();
 
                             string  projectName  = "Program";
@@ -418,7 +418,7 @@ namespace Interpreter.UnitTests
                             csCompiled    = csService.Compile(projectName, declarations, methods, statements, classes);
                         }
 
-                        if (!c.ErrorsFound && csCompiled)
+                        if (!context.ErrorsFound && csCompiled)
                         {
                             if (csharpTest)
                             {
@@ -437,7 +437,7 @@ namespace Interpreter.UnitTests
                             else
                             { 
                                 ExecutionService executionService = ServiceLocator.I.Get<ExecutionService>();
-                                executionService.Execute(p, RuntimeErrorHandler, true);
+                                executionService.Execute(process, RuntimeErrorHandler, true);
                                 while (executionService.State != ExecuteState.Stopped)
                                 {
                                     System.Threading.Thread.Yield();
@@ -498,7 +498,7 @@ namespace Interpreter.UnitTests
                                               + name
                                               + ": compile errors");
                             // Only the errors are listed; a warning beside them is left out.
-                            foreach (Error e in c.Events.FindAll(ev => ev is Error))
+                            foreach (Error e in context.Events.FindAll(ev => ev is Error))
                             {
                                  Console.WriteLine(ErrorInfo(e));
 
