@@ -230,7 +230,7 @@ namespace Interpreter.UnitTests
                         {
                             // Errors with Id 0 are not collected, so they count neither for nor
                             // against a case.
-                            if (e is Error   && ((Error)   e).Id != 0)
+                            if (e is Error   && ((Error)   e).Id != ErrorId.NotSpecified)
                             {
                                 observedEvents.Add("Error." + ((Error) e).Id);
                             }
