@@ -119,7 +119,7 @@ namespace Interpreter.Statements
 
         #endregion
 
-        #region Interpreting
+        #region To Source
 
         internal override void ToSource(CSContext context)
         {
