@@ -106,14 +106,14 @@ namespace Interpreter.Execution {
                     super = true;
                     DotInstance = null;
                 } else {
-                    Instance savedPeek = DotInstance;
+                    Instance dotInstance = DotInstance;
                     DotInstance = null;
-                    return savedPeek.ResolveVariable(name, super, savedPeek.Class);
+                    return dotInstance.ResolveVariable(name, super, dotInstance.Class);
                 }
             } else if (DotStaticClass != null) {
-                Class savedPeek = DotStaticClass;
+                Class dotStaticClass = DotStaticClass;
                 DotStaticClass = null;
-                ResolvedVariable firstTry = savedPeek.ResolveVariable(name);
+                ResolvedVariable firstTry = dotStaticClass.ResolveVariable(name);
                 // A static lookup returns a result only when it names a class; otherwise it gives
                 // null and does not fall back to locals.
                 if (firstTry != null && firstTry.Class != null) {
@@ -150,14 +150,14 @@ namespace Interpreter.Execution {
                     }
                     return secondTry;
                 } else {
-                    Instance savedPeek = DotInstance;
+                    Instance dotInstance = DotInstance;
                     DotInstance = null;
-                    return savedPeek.ResolveMethod(name, parameters, super);
+                    return dotInstance.ResolveMethod(name, parameters, super);
                 }
             } else if (DotStaticClass != null) {
-                Class savedPeek = DotStaticClass;
+                Class dotStaticClass = DotStaticClass;
                 DotStaticClass = null;
-                return savedPeek.ResolveMethod(name, parameters, false);
+                return dotStaticClass.ResolveMethod(name, parameters, false);
             }
             // Exact matches win at once. Otherwise the process-level match takes priority over the
             // activation-stack match, and null comes back only if both are absent.
