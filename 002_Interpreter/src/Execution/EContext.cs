@@ -144,11 +144,11 @@ namespace Interpreter.Execution {
                     DotInstance = null;
                     // Super calls resolve on the superclass of the current method's class, but are
                     // bound to the current instance.
-                    ResolvedMethod secondTry = ActivationStack.Current.Method.Class.SuperClass.ResolveMethod(name, parameters, false);
-                    if (secondTry != null) {
-                        secondTry.Instance = ActivationStack.Current.Instance;
+                    ResolvedMethod superMethod = ActivationStack.Current.Method.Class.SuperClass.ResolveMethod(name, parameters, false);
+                    if (superMethod != null) {
+                        superMethod.Instance = ActivationStack.Current.Instance;
                     }
-                    return secondTry;
+                    return superMethod;
                 } else {
                     Instance dotInstance = DotInstance;
                     DotInstance = null;
@@ -169,12 +169,12 @@ namespace Interpreter.Execution {
                 }
                 returnValue = firstTry;
             }
-            ResolvedMethod secondTry2 = Process.ResolveMethod(name, parameters);
-            if (secondTry2 != null) {
-                if (secondTry2.ExactMatch) {
-                    return secondTry2;
+            ResolvedMethod secondTry = Process.ResolveMethod(name, parameters);
+            if (secondTry != null) {
+                if (secondTry.ExactMatch) {
+                    return secondTry;
                 }
-                returnValue = secondTry2;
+                returnValue = secondTry;
             }
             return returnValue;
         }
