@@ -79,15 +79,15 @@ namespace Interpreter.Execution
 
         internal IDebugable Tick()
         {
-            ActivationThread ate;
+            ActivationThread thread;
             lock (mutex)
             {
                 // The thread is moved to the back before its tick, and the tick runs outside the
                 // lock. Calling this with no ready threads fails.
-                ate = readyThreads.RemoveFirst();
-                readyThreads.InsertLast(ate);
+                thread = readyThreads.RemoveFirst();
+                readyThreads.InsertLast(thread);
             }
-            return ate.Tick();
+            return thread.Tick();
         }
 
         internal IDebugable Peek()
@@ -103,9 +103,9 @@ namespace Interpreter.Execution
         {
             lock (mutex)
             {
-                foreach (ActivationThread ate in readyThreads)
+                foreach (ActivationThread thread in readyThreads)
                 {
-                    ate.PrintState();
+                    thread.PrintState();
                 }
             }
         }
