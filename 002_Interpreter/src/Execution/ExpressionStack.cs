@@ -92,11 +92,11 @@ namespace Interpreter.Execution
         /// </returns>
 		internal IDebugable Tick(EContext context)
 		{
-			IExpression retRef = this.stack.Peek();
+			IExpression expression = this.stack.Peek();
 			// Recorded before Evaluate, so it still names the expression if evaluation throws.
-			context.Process.WasExecuting = retRef;
-			retRef.Evaluate(context);
-			return retRef;
+			context.Process.WasExecuting = expression;
+			expression.Evaluate(context);
+			return expression;
 		}
 
 		/// <summary>
