@@ -145,7 +145,7 @@ namespace Interpreter.Execution {
 			entries.Remove(entry);
 		}
 
-		internal void printState() {
+		internal void PrintState() {
 			ExecutionConsole.I.WriteLine("Heap (objects: " + entries.Count + ")");
 			ExecutionConsole.I.IncIndent();
 			foreach (HeapEntry entry in entries) {

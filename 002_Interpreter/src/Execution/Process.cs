@@ -722,7 +722,7 @@ namespace Interpreter.Execution
             ExecutionConsole.I.WriteLine("Process (id=" + id + ")");
             ExecutionConsole.I.IncIndent();
 
-            heap.printState();
+            heap.PrintState();
             scheduler.PrintState();
 
             ExecutionConsole.I.DecIndent();
