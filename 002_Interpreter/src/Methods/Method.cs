@@ -49,7 +49,7 @@ namespace Interpreter.Methods
         internal override void FromTokens(CContext context, SourceTokenIterator iterator, QualifierCollection qualifiers, bool inInterface)
         {
             // Return type or name error check
-            Token paraToken = iterator.Current;
+            Token firstToken = iterator.Current;
 
             // Return type
             ParserUtils.RequestTypeResolver(context, iterator, SetReturnType);
@@ -61,7 +61,7 @@ namespace Interpreter.Methods
             }
             else
             {
-                Error @event = new Error(ErrorId.MissingReturnTypeOrMethodName, paraToken, iterator.Current);
+                Error @event = new Error(ErrorId.MissingReturnTypeOrMethodName, firstToken, iterator.Current);
 
                 context.AddEvent(@event);
             }
