@@ -722,7 +722,7 @@ namespace Interpreter.Objects
 			// is forced on while it is parsed and then restored. SkipInDebug keeps the debugger
 			// out of it. Interfaces get none.
 			if ((!this.IsInterface) && (this.constructors.Count == 0)) {
-                var ic = context.InStandardLibrary;
+                var wasInStandardLibrary = context.InStandardLibrary;
                 context.InStandardLibrary = true;
 
                 string superLine = "";
@@ -742,7 +742,7 @@ namespace Interpreter.Objects
 				constructor.SkipInDebug = true;
 				this.constructors.Add (constructor);
 			
-                context.InStandardLibrary = ic;
+                context.InStandardLibrary = wasInStandardLibrary;
             }
 		}
 
