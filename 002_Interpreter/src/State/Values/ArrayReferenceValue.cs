@@ -34,9 +34,9 @@ namespace Interpreter.State.Values
         internal ArrayReferenceValue(EContext context, IType elementType, int length) : this(context)
         {
             // new int[10]
-            var value = new List<int>();
-            value.Add((int)length);
-            Initialize(context, elementType, new List<int>(value));
+            var sizes = new List<int>();
+            sizes.Add((int)length);
+            Initialize(context, elementType, new List<int>(sizes));
             type = new ArrayType(elementType, 1);
         }
 
@@ -44,11 +44,11 @@ namespace Interpreter.State.Values
             : this(context)
         {
             // Array array = new Array[10]
-            List<int> value = new List<int>();
-            value.Add((int)length);
+            List<int> sizes = new List<int>();
+            sizes.Add((int)length);
             // The elements are arrays of one fewer dimension; for example, an int[][] of length 10
             // holds ten int[] elements.
-            Initialize(context, new ArrayType(arrayType.ElementType, arrayType.Dimensions - 1), new List<int>(value));
+            Initialize(context, new ArrayType(arrayType.ElementType, arrayType.Dimensions - 1), new List<int>(sizes));
             type = arrayType;
         }
 
