@@ -397,10 +397,10 @@ namespace Interpreter.Methods
             {
                 context.AddEventAndAbort(new Error(ErrorId.ErrorInParmeterList, iterator.CurrentTextInterval));
             }
-            foreach (List<Token> a in partialTokensList)
+            foreach (List<Token> parameterTokens in partialTokensList)
             {
                 FormalParameter formalParameter = new FormalParameter();
-                formalParameter.FromTokens(context, a);
+                formalParameter.FromTokens(context, parameterTokens);
                 // A repeated name is reported and the later parameter dropped, so formalParameters
                 // keeps unique names and indexes shift for any later parameters.
                 if (!DoublicateParameterName(formalParameters, formalParameter))
