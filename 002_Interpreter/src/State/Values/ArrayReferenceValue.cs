@@ -25,7 +25,7 @@ namespace Interpreter.State.Values
         private ArrayReferenceValue(EContext context)
         {
             context.IdBase.Register(this);
-            arrayAsInstance = ClassUtils.CreateObject(context, (Class)ServiceLocator.I.Get<ArrayAsClass>(), new object[0]);
+            arrayAsInstance = ClassUtils.CreateObject(context, ServiceLocator.I.Get<ArrayAsClass>(), new object[0]);
             // The backing instance keeps a link back to this array in its native state, so native
             // members can reach the elements.
             arrayAsInstance.NativeState["ArrayReferenceValue"] = this;
@@ -35,7 +35,7 @@ namespace Interpreter.State.Values
         {
             // new int[10]
             var sizes = new List<int>();
-            sizes.Add((int)length);
+            sizes.Add(length);
             Initialize(context, elementType, new List<int>(sizes));
             type = new ArrayType(elementType, 1);
         }
@@ -45,7 +45,7 @@ namespace Interpreter.State.Values
         {
             // Array array = new Array[10]
             List<int> sizes = new List<int>();
-            sizes.Add((int)length);
+            sizes.Add(length);
             // The elements are arrays of one fewer dimension; for example, an int[][] of length 10
             // holds ten int[] elements.
             Initialize(context, new ArrayType(arrayType.ElementType, arrayType.Dimensions - 1), new List<int>(sizes));
