@@ -33,8 +33,8 @@ internal class IntegerType : SymmetricalType
       {
         get
           {
-            // The explicit cast keeps the boxed default an int, matching BackingType.
-            return (int)0;
+            // The boxed default is an int, matching BackingType.
+            return 0;
           }
       }
 
