@@ -121,11 +121,7 @@ namespace Interpreter.Execution {
                 }
                 return null;
             }
-            ResolvedVariable returnValue = ActivationStack.ResolveVariable(name, super);
-            if (returnValue != null) {
-                return returnValue;
-            }
-            return null;
+            return ActivationStack.ResolveVariable(name, super);
         }
 
         /// <summary>
