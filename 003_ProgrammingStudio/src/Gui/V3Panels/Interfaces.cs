@@ -10,7 +10,7 @@ namespace ProgrammingStudio.Gui.V3Panels
         void OnUpdate(FrameEventArgs e);
     }
 
-    public interface V3IRenderable
+    public interface IV3Renderable
     {
         void OnRender(FrameEventArgs e);
     }

@@ -8,12 +8,12 @@ namespace ProgrammingStudio.Gui.V3Panels
     /// <summary>
     /// Defines a seperate virtual 3D-world
     /// </summary>
-    class V3World : V3IRenderable, IV3Updateable
+    class V3World : IV3Renderable, IV3Updateable
     {
 
         #region private attributes
 
-        private List<V3IRenderable> renderables;
+        private List<IV3Renderable> renderables;
         private List<IV3Updateable> updateables;
         protected V3Player player;
 
@@ -24,7 +24,7 @@ namespace ProgrammingStudio.Gui.V3Panels
         /// </summary>
         public V3World()
         {
-            renderables = new List<V3IRenderable>();
+            renderables = new List<IV3Renderable>();
             updateables = new List<IV3Updateable>();
             // The player starts 15 units along +Z, looking at the axes that cross at the origin.
             player = new V3Player(new Vector3(0,0,15));
@@ -52,8 +52,8 @@ namespace ProgrammingStudio.Gui.V3Panels
             // lands in both lists.
             if (obj is IV3Updateable)
                 updateables.Add((IV3Updateable)obj);
-            if (obj is V3IRenderable)
-                renderables.Add((V3IRenderable)obj);
+            if (obj is IV3Renderable)
+                renderables.Add((IV3Renderable)obj);
         }
 
         #endregion Public Methods
