@@ -80,14 +80,14 @@ namespace ProgrammingStudio.Gui.HexPanels
 			// Both buffers start equal, so the first Update repaints nothing.
 			back = new Color[width, height];
 			front = new Color[width, height];
-			Color backgrondColor = Color.FromRgb(150, 150, 255);
+			Color backgroundColor = Color.FromRgb(150, 150, 255);
 
 			for (int x = 0; x < width; x++)
 			{
 				for (int y = 0; y < height; y++)
 				{
-					back[x, y] = backgrondColor;
-					front[x, y] = backgrondColor;
+					back[x, y] = backgroundColor;
+					front[x, y] = backgroundColor;
 				}
 			}
 
