@@ -17,12 +17,12 @@ namespace ProgrammingStudio.Gui.Sources.CodeCompletion {
 
 		protected override TextLocation CaretOffset {
 			get { 
-				TextLocation strCo = base.CaretOffset;
+				TextLocation caretOffset = base.CaretOffset;
 				// With no parameters there is nothing to type between the parentheses, so the
 				// caret moves past the appended semicolon.
 				if(nParameters == 0)
-					strCo = new TextLocation(strCo.Column + 1, strCo.Line);
-				return strCo;
+					caretOffset = new TextLocation(caretOffset.Column + 1, caretOffset.Line);
+				return caretOffset;
 			}
 		}
 	}
