@@ -10,16 +10,16 @@ namespace ProgrammingStudio.Annotations
     /// </summary>
     class TokenAnnotators : Annotator
     {
-        List<ITokenAnnotator> tokenAnnotaters;
+        List<ITokenAnnotator> tokenAnnotators;
 
         internal TokenAnnotators()
         {
-            tokenAnnotaters = new List<ITokenAnnotator>();
+            tokenAnnotators = new List<ITokenAnnotator>();
         }
 
         internal void Add(ITokenAnnotator annotator)
         {
-            tokenAnnotaters.Add(annotator);
+            tokenAnnotators.Add(annotator);
         }
 
         public override void Annotate(AnnotationModel model, Common.Documents.TextDocument document, int setting)
@@ -29,12 +29,12 @@ namespace ProgrammingStudio.Annotations
                 // The cast assumes a Source always hands out a SourceTokenIterator.
                 var iterator = (SourceTokenIterator)document.GetTokenIterator();
                 iterator.FromText(document.TextSource);
-                foreach (var tokenAnnotater in tokenAnnotaters)
+                foreach (var tokenAnnotator in tokenAnnotators)
                 {
                     // Reset before each annotator so every annotator sees the token stream from
                     // its start.
                     iterator.Reset();
-                    tokenAnnotater.Annotate(model, iterator, setting);
+                    tokenAnnotator.Annotate(model, iterator, setting);
                 }
             }
         }
