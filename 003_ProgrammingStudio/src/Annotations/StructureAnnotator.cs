@@ -267,7 +267,7 @@ namespace ProgrammingStudio.Annotations {
 			structure.FirstToken = iterator.Current;
 			iterator.Next();
 
-			// Check until colon is currentRead or paranthese are closed.
+			// Check until colon is read or paranthese are closed.
 			BracketMatcher bracketMatcher = new BracketMatcher(true);
 			while (iterator.HasCurrent() && (!iterator.IsCurrent(TokenType.Delimiter, ":") || !bracketMatcher.BracketsClosed)) {
 				bracketMatcher.Register(iterator.Current);
