@@ -102,7 +102,7 @@ namespace ProgrammingStudio.Gui {
             foreach (Event ev in events) {
                 if (ev is Error) {
                     Error err = (Error) ev;
-                    // Errors with the Unknown id are dropped, except when the error is the only
+                    // Errors with the NotSpecified id are dropped, except when the error is the only
                     // event, so a lone unknown error still shows up.
                     if (err.Id != ErrorId.NotSpecified || events.Count == 1) {
                         errors.Add(err);
