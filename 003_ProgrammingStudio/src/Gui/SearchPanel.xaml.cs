@@ -30,7 +30,7 @@ namespace ProgrammingStudio.Gui
         {
             // Enter in the field runs the same downward search as the Down button; the event is
             // not marked handled, so the key keeps routing to parent elements.
-            if (e.Key == Key.Return || e.Key == Key.Return)
+            if (e.Key == Key.Return || e.Key == Key.Enter)
             {
                 SearchDown();
             }
