@@ -37,8 +37,8 @@ namespace ProgrammingStudio.Gui.Diagrams {
             // CreateDiagramPane is virtual and is called from this constructor, so subclass fields
             // set in their own constructors are not yet assigned.
             this.diagramPane = CreateDiagramPane();
-            diagramPane.CanvasWidthChanged += OnSourcePaneSizeChanged;
-            diagramPane.CanvasHeightChanged += OnSourcePaneSizeChanged;
+            diagramPane.CanvasWidthChanged += OnDiagramPaneSizeChanged;
+            diagramPane.CanvasHeightChanged += OnDiagramPaneSizeChanged;
             this.Children.Add(diagramPane);
             this.MouseWheel += OnMouseWheel;
             this.PreviewMouseLeftButtonDown += OnPreviewMouseButtonDown;
@@ -124,7 +124,7 @@ namespace ProgrammingStudio.Gui.Diagrams {
                 UpdateScrollBarMaximum();
             }
         }
-        private void OnSourcePaneSizeChanged(object sender) {
+        private void OnDiagramPaneSizeChanged(object sender) {
             UpdateScrollBarMaximum();
         }
 
