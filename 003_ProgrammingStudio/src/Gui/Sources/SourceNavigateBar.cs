@@ -121,7 +121,7 @@ namespace ProgrammingStudio.Gui.Sources
 			/// </summary>
 			internal double Height {
 				set {
-					((Rectangle) shape).Height = FIX_HEIGHT;
+					shape.Height = FIX_HEIGHT;
 					double dy = (value - FIX_HEIGHT) / 2.0;
 					Canvas.SetTop(shape, Y + dy);
 				}
