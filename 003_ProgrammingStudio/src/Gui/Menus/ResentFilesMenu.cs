@@ -71,7 +71,7 @@ namespace ProgrammingStudio.Gui.Menus
 				while (Items.Count > 0)
 				{
 					MenuItem menuItem = (MenuItem)Items[0];
-					{ Items.Remove(menuItem); }
+					Items.Remove(menuItem);
 				}
 
 				foreach (string file in resentFilesCollection)
