@@ -78,7 +78,7 @@ namespace ProgrammingStudio.Gui.Sources
 		{
 			// The marked text is captured before any deletion, so an auto-closed quote or bracket
 			// can wrap the selection.
-			String clipboard = markedArea.IsValid ? CopyText(markedArea.Start, markedArea.End) : "";
+			String markedText = markedArea.IsValid ? CopyText(markedArea.Start, markedArea.End) : "";
 
 			// Auto-completion is skipped while the left mouse button is held, such as during a
 			// drag selection.
@@ -98,7 +98,7 @@ namespace ProgrammingStudio.Gui.Sources
 						if (ServiceLocator.I.Get<SettingsService>().Get<bool>("AutoCompleteStringLiterals") && (!markedArea.IsValid || markedArea.IsSingleLine))
 						{
 							DeleteMarkedArea("Delete marked area");
-							if (InsertEmptyStringLiteral(caret, clipboard))
+							if (InsertEmptyStringLiteral(caret, markedText))
 							{
 								// The chord records that a pair was auto-inserted, so a matching
 								// close typed next can step over it instead of doubling it.
@@ -112,7 +112,7 @@ namespace ProgrammingStudio.Gui.Sources
 						if (ServiceLocator.I.Get<SettingsService>().Get<bool>("AutoCompleteCharacterLiterals") && (!markedArea.IsValid || markedArea.IsSingleLine))
 						{
 							DeleteMarkedArea("Delete marked area");
-							if (InsertEmptyCharacterLiteral(caret, clipboard))
+							if (InsertEmptyCharacterLiteral(caret, markedText))
 							{
 								chord.Set("InsertEmptyCharacterLiteral");
 								return null;
@@ -124,7 +124,7 @@ namespace ProgrammingStudio.Gui.Sources
 						if (ServiceLocator.I.Get<SettingsService>().Get<bool>("AutoCompleteNormalBrackets") && (!markedArea.IsValid || markedArea.IsSingleLine))
 						{
 							DeleteMarkedArea("Delete marked area");
-							if (InsertNormalBrackets(caret, clipboard))
+							if (InsertNormalBrackets(caret, markedText))
 							{
 								chord.Set("InsertNormalBracketPair");
 								return null;
@@ -143,7 +143,7 @@ namespace ProgrammingStudio.Gui.Sources
 						if (ServiceLocator.I.Get<SettingsService>().Get<bool>("AutoCompleteSquareBrackets") && (!markedArea.IsValid || markedArea.IsSingleLine))
 						{
 							DeleteMarkedArea("Delete marked area");
-							if (InsertSquareBrackets(caret, clipboard))
+							if (InsertSquareBrackets(caret, markedText))
 							{
 								chord.Set("InsertSquareBracketPair");
 								return null;
@@ -800,7 +800,7 @@ namespace ProgrammingStudio.Gui.Sources
 			bool trimmedEnd = document[caret.Location.Line].EndsWithNewline;
 
 			int afterPosition = caret.Location.Line + 1;
-			int position1 = afterPosition;
+			int firstAfterPosition = afterPosition;
 
 			TextBuilder builder = new TextBuilder("\n");
 
@@ -876,7 +876,7 @@ namespace ProgrammingStudio.Gui.Sources
 			if (count > 0)
 				caret.Location = new TextLocation(document[afterPosition].LengthWithoutNewLine, afterPosition);
 			else
-				caret.Location = new TextLocation(document[position1].LengthWithoutNewLine, position1);
+				caret.Location = new TextLocation(document[firstAfterPosition].LengthWithoutNewLine, firstAfterPosition);
 		}
 
 		private int DistanceToPreviousText(TextCaret caret)
