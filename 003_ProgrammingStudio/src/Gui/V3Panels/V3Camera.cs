@@ -69,10 +69,10 @@ namespace ProgrammingStudio.Gui.V3Panels
 		public void Turn(float horizontalDelta, float verticalDelta)
 		{
 			// Horizontal movement
-			float y = this.yaw + horizontalDelta;
+			float newYaw = this.yaw + horizontalDelta;
 			// Keeps yaw inside (-2pi, 2pi); the sign follows the sum, as with the C# remainder.
-			y %= 2.0f * (float)Math.PI;
-			this.yaw = y;
+			newYaw %= 2.0f * (float)Math.PI;
+			this.yaw = newYaw;
 
 			// Vertical movement
 			float angle = this.pitch + verticalDelta;
