@@ -63,8 +63,8 @@ namespace ProgrammingStudio.Commands
 			for (int i = 0; i < lines.Length; i++)
 			{
 				// Lines already starting with "//" after leading whitespace are left as is, so
-				// repeating the command does not stack markers; e.g. "  //x" stays "  //x" and "
-				// x" becomes "//  x".
+				// repeating the command does not stack markers; e.g. "  //x" stays "  //x" and
+				// "  x" becomes "//  x".
 				if (!lines[i].Trim().StartsWith("//"))
 				{
 					lines[i] = "//" + lines[i];
