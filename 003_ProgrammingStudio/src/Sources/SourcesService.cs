@@ -149,11 +149,11 @@ namespace ProgrammingStudio.Sources
             if (Directory.Exists(path))
             {
                 string name = "New" + suffix + ".txt";
-                while (File.Exists(path + (char)Path.DirectorySeparatorChar + name))
+                while (File.Exists(path + Path.DirectorySeparatorChar + name))
                 {
                     name = "New" + name;
                 }
-                return path + (char)Path.DirectorySeparatorChar + name;
+                return path + Path.DirectorySeparatorChar + name;
             }
             return null;
         }
@@ -162,11 +162,11 @@ namespace ProgrammingStudio.Sources
             if (Directory.Exists(path))
             {
                 string name = "New" + suffix;
-                while (Directory.Exists(path + (char)Path.DirectorySeparatorChar + name))
+                while (Directory.Exists(path + Path.DirectorySeparatorChar + name))
                 {
                     name = "New" + name;
                 }
-                return path + (char)Path.DirectorySeparatorChar + name;
+                return path + Path.DirectorySeparatorChar + name;
             }
             return null;
         }
