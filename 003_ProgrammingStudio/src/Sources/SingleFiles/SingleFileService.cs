@@ -107,23 +107,23 @@ namespace ProgrammingStudio.Sources.SingleFiles
             ContextMenu contextMenu = new ContextMenu();
 
             MenuItem item = new MenuItem() { Command = new NewRootFileCmd(contextMenu) };
-            LDependencyPropertyBinding dpb1 = new LDependencyPropertyBinding(item, MenuItem.HeaderProperty, "tabs.files.menu-item.new-file");
+            new LDependencyPropertyBinding(item, MenuItem.HeaderProperty, "tabs.files.menu-item.new-file");
             contextMenu.Items.Add(item);
 
             item = new MenuItem() { Command = new NewRootDirectoryCmd(contextMenu) };
-            LDependencyPropertyBinding dpb2 = new LDependencyPropertyBinding(item, MenuItem.HeaderProperty, "tabs.files.menu-item.new-folder");
+            new LDependencyPropertyBinding(item, MenuItem.HeaderProperty, "tabs.files.menu-item.new-folder");
             contextMenu.Items.Add(item);
 
             contextMenu.Items.Add(new Separator());
 
             item = new MenuItem() { Command = new PasteAsNewRootFileCmd(contextMenu) };
-            LDependencyPropertyBinding dpb3 = new LDependencyPropertyBinding(item, MenuItem.HeaderProperty, "tabs.files.menu-item.paste-as-new-file");
+            new LDependencyPropertyBinding(item, MenuItem.HeaderProperty, "tabs.files.menu-item.paste-as-new-file");
             contextMenu.Items.Add(item);
 
             contextMenu.Items.Add(new Separator());
 
             item = new MenuItem() { Command = new DelegatedCommand(contextMenu, OnUpdate) };
-            LDependencyPropertyBinding dpb4 = new LDependencyPropertyBinding(item, MenuItem.HeaderProperty, "tabs.files.menu-item.update");
+            new LDependencyPropertyBinding(item, MenuItem.HeaderProperty, "tabs.files.menu-item.update");
             contextMenu.Items.Add(item);
 
             return contextMenu;
