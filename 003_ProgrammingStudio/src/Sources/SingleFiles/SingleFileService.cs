@@ -198,11 +198,11 @@ namespace ProgrammingStudio.Sources.SingleFiles
                             fileWriter.Write(content);
                         }
                     }
-                    SingleSource newForm = new SingleSource(path);
-                    this.treeView.Items.Add(newForm);
+                    SingleSource fileNode = new SingleSource(path);
+                    this.treeView.Items.Add(fileNode);
                     Sort(this.treeView.Items);
                     ServiceLocator.I.Get<OpenedSourceFileService>().OpenSourceFile(path);
-                    newForm.Edit();
+                    fileNode.Edit();
                     return true;
                 }
                 return false;
@@ -230,13 +230,13 @@ namespace ProgrammingStudio.Sources.SingleFiles
                             fileWriter.Write(content);
                         }
                     }
-                    SingleSource newForm = new SingleSource(path);
-                    node.Items.Add(newForm);
+                    SingleSource fileNode = new SingleSource(path);
+                    node.Items.Add(fileNode);
                     Sort(node.Items);
                     ServiceLocator.I.Get<OpenedSourceFileService>().OpenSourceFile(path);
                     // The folder is expanded so the new item is visible while its name is edited.
                     node.IsExpanded = true;
-                    newForm.Edit();
+                    fileNode.Edit();
                     return true;
                 }
                 return false;
