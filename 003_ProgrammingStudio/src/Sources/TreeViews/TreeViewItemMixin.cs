@@ -94,11 +94,11 @@ namespace ProgrammingStudio.Sources.TreeViews
 
     protected void Activate()
     {
-      ReferenceMediator sourceFile = ServiceLocator.I.Get<OpenedSourceFileService>().OpenSourceFile(path);
-      if (sourceFile == null)
+      ReferenceMediator mediator = ServiceLocator.I.Get<OpenedSourceFileService>().OpenSourceFile(path);
+      if (mediator == null)
         return;
-      sourceFile.Get<SourceTabPage>().Select();
-      new DelayedFocusSetter(sourceFile.Get<SourcePane>());
+      mediator.Get<SourceTabPage>().Select();
+      new DelayedFocusSetter(mediator.Get<SourcePane>());
     }
 
     internal void OnPathChanged(string oldPath, string newPath)
