@@ -136,7 +136,7 @@ namespace ProgrammingStudio.Sources.TreeViews
         string oldValue = path;
         string newValue = System.IO.Path.GetDirectoryName(path) + System.IO.Path.DirectorySeparatorChar + adjustedName;
         // When the name is unchanged, nothing is renamed.
-        if (!(oldValue != newValue))
+        if (oldValue == newValue)
           return;
         OnTextChangedHook(oldValue, newValue);
       }
