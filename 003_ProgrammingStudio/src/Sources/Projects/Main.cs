@@ -18,7 +18,7 @@ namespace ProgrammingStudio.Sources.Projects
         /// </summary>
         /// <param name="path">Path of the main program.</param>
         internal Main(string path)
-            : base(path, ExtensionMethods.Clone(ResourceBase.I.Resources["textIcon"] as Image))
+            : base(path, (ResourceBase.I.Resources["textIcon"] as Image).Clone())
         {
             // Sets the drag and drop drop target advisor.
             this.header.SetValue(Common.DragAndDrop.DragDropManager.DropTargetAdvisorProperty, new DropOnMainAdvisor());

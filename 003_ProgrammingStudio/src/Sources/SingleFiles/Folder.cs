@@ -28,7 +28,7 @@ namespace ProgrammingStudio.Sources.SingleFiles
         /// </summary>
         /// <param name="path">Path of the folder.</param>
         internal Folder(string path)
-            : base(path, ExtensionMethods.Clone(ResourceBase.I.Resources["folderIcon"] as Image))
+            : base(path, (ResourceBase.I.Resources["folderIcon"] as Image).Clone())
         {
             // Sets the drag and drop drop target advisor.
             this.header.SetValue(DragDropManager.DropTargetAdvisorProperty, new DropOnFolder());

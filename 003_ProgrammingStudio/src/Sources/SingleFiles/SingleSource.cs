@@ -25,7 +25,7 @@ namespace ProgrammingStudio.Sources.SingleFiles
         /// </summary>
         /// <param name="path">Path of the source.</param>
         internal SingleSource(string path)
-            : base(path, ExtensionMethods.Clone(ResourceBase.I.Resources["textIcon"] as Image))
+            : base(path, (ResourceBase.I.Resources["textIcon"] as Image).Clone())
         {
             // Sets the drag and drop drop target advisor.
             this.header.SetValue(Common.DragAndDrop.DragDropManager.DropTargetAdvisorProperty, new DragAndDrop.DropOnFile());
