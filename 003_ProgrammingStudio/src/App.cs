@@ -34,7 +34,7 @@ namespace ProgrammingStudio
         if (args.Args.Length == 1 && args.Args[0] == "-updated")
         {
           // The release history only opens when the version string holds exactly one dot.
-          if (Common.ExtensionMethods.InstancesOf(Version, ".") == 1)
+          if (Version.InstancesOf(".") == 1)
             Process.Start("http://www.studio-vendor.example/docps/ide/release_history.htm");
           OpenApplicationWindow();
         }
