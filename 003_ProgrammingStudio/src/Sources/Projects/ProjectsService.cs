@@ -191,10 +191,9 @@ namespace ProgrammingStudio.Sources.Projects
 					path = node.Path + Path.DirectorySeparatorChar + className + ".txt";
 				else
 					path = GetNewFileName(node.Path, "Class");
-				string body = content;
 				FileStream fs = new FileStream(path, FileMode.Create, FileAccess.Write);
 				using (StreamWriter writer = new StreamWriter(fs, Encoding.UTF8)) {
-					writer.Write(body);
+					writer.Write(content);
 				}
 
 				Class classNode = new Class(path);
