@@ -34,8 +34,7 @@ namespace ProgrammingStudio.Sources.Projects.Commands
 		{
 			// The service is looked up on each execution rather than in the constructor, so the
 			// command uses whatever instance is registered when it runs.
-			ProjectsService service = ServiceLocator.I.Get<ProjectsService>();
-			service.CreateNewDirectory(node);
+			ServiceLocator.I.Get<ProjectsService>().CreateNewDirectory(node);
 		}
 	}
 }
