@@ -95,24 +95,24 @@ namespace ProgrammingStudio.HeapViews
             double diff = Math.PI * 2 / this.methodNames.Count;
             double angle = 0;
             // Centre of the disc, used for both x and y because the drawing is square.
-            double x = this.diameter / 2;
+            double centre = this.diameter / 2;
             for (int i = 0; i < this.methodNames.Count; i++)
             {
                 Line line = this.lines[i];
                 // Angle 0 points straight up; sin and cos give a clockwise turn because canvas y
                 // grows downward.
-                line.X1 = x + Math.Sin(angle) * this.diameter * innerDiscRelative / 2;
-                line.Y1 = x - Math.Cos(angle) * this.diameter * innerDiscRelative / 2;
-                line.X2 = x + Math.Sin(angle) * this.diameter / 2;
-                line.Y2 = x - Math.Cos(angle) * this.diameter / 2;
+                line.X1 = centre + Math.Sin(angle) * this.diameter * innerDiscRelative / 2;
+                line.Y1 = centre - Math.Cos(angle) * this.diameter * innerDiscRelative / 2;
+                line.X2 = centre + Math.Sin(angle) * this.diameter / 2;
+                line.Y2 = centre - Math.Cos(angle) * this.diameter / 2;
 
                 TextBlock textBlock = this.methodNameViews[i];
                 // The label starts 20% past the inner radius, e.g. 150*0.45/2*1.2 = 40.5 from the
                 // centre.
                 double w = this.diameter * innerDiscRelative / 2 * 1.2;
                 double h = this.nameFontSize;
-                Canvas.SetLeft(textBlock, x + w);
-                Canvas.SetTop(textBlock, x - h / 2);
+                Canvas.SetLeft(textBlock, centre + w);
+                Canvas.SetTop(textBlock, centre - h / 2);
                 TransformGroup transformGroup = new TransformGroup();
                 // Turns the label around the disc centre, relative to its own top-left, so it
                 // points outward; -90 lines up the horizontal text with the spoke and diff/2 puts
