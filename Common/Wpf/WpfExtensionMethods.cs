@@ -34,20 +34,4 @@ namespace Common {
 
     }
 
-    /// <summary>
-    /// The IDE also calls Clone as ExtensionMethods.Clone(image). Common.ExtensionMethods is in the
-    /// assembly without WPF, so this C# 14 static extension adds Clone to it from here.
-    /// </summary>
-    public static class ExtensionMethodsWpfStatics {
-
-        extension(ExtensionMethods) {
-
-            public static Image Clone(Image image) {
-                return WpfExtensionMethods.Clone(image);
-            }
-
-        }
-
-    }
-
 }
