@@ -71,20 +71,20 @@ namespace ProgrammingStudio.Gui.V3Panels
 			// Horizontal movement
 			float newYaw = this.yaw + horizontalDelta;
 			// Keeps yaw inside (-2pi, 2pi); the sign follows the sum, as with the C# remainder.
-			newYaw %= 2.0f * (float)Math.PI;
+			newYaw %= V3Angles.FLOAT_TAU;
 			this.yaw = newYaw;
 
 			// Vertical movement
 			float angle = this.pitch + verticalDelta;
 			// Pitch is clamped just inside [-pi/2, pi/2] so the view cannot flip over the top, nor
 			// look along the up vector, where LookAt finds no sideways axis.
-			if (angle > (float)Math.PI / 2 - 0.01f)
+			if (angle > V3Angles.FLOAT_PI_HALF - 0.01f)
 			{
-				angle = (float)Math.PI / 2 - 0.01f;
+				angle = V3Angles.FLOAT_PI_HALF - 0.01f;
 			}
-			else if (angle < -(float)Math.PI / 2 + 0.01f)
+			else if (angle < -V3Angles.FLOAT_PI_HALF + 0.01f)
 			{
-				angle = -(float)Math.PI / 2 + 0.01f;
+				angle = -V3Angles.FLOAT_PI_HALF + 0.01f;
 			}
 
 			// Set tilt
