@@ -18,20 +18,15 @@ public class Settings {
 		AcceptClasses = false;
 	}
 	
-	/// <summary>Instead of adding code enclosed by a '#if DEBUG .. #endif',
-	/// it is simply removed before parsing. This can help compliat regular
-	/// compiling more than executing scripts.</summary>
+	/// <summary>Statements parsed while this is set are marked SkipInDebug, so the debugger
+	/// steps over them; the standard library is parsed so.</summary>
 	public bool SkipInDebug { get; set; }
 	
-	/// <summary>When true, single-level blocks (i.e. with no open/close brackets)
-	/// will parse any global declarations within, not related to classes, functions,
-	/// or variables. Useful for script languages where there are some declarations
-	/// you would like to place in a file to use with many other scripts. When false,
-	/// just functions and classes are okay at the top-level.</summary>
+	/// <summary>Whether global variables, methods and statements are accepted at the top level.
+	/// The IDE and the standard library's compilation set it; no parsing step reads it.</summary>
 	public bool AcceptGlobals { get; set; }
 	
-	/// <summary>Like AcceptGlobals, but applies to declaration keyword 'class'
-	/// instead of 'var'.</summary>
+	/// <summary>Like AcceptGlobals, but for class declarations.</summary>
 	public bool AcceptClasses { get; set; }
 }
 }
